@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using LanriMex;
+using IxsaTia;

@@ -1,0 +1,13 @@
+namespace IxsaTia {
+    /// <summary>
+    /// Basically a simpler way of return simply whether to continue or break
+    /// </summary>
+    public enum DelReturn {
+        /// <summary>
+        /// Continue is 0, so a callback that returns the default keeps iterating.
+        /// </summary>
+        Continue = 0,
+        Break,
+        RemoveAndContinue
+    } //DelReturn
+}

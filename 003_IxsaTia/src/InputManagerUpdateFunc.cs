@@ -1,0 +1,6 @@
+namespace IxsaTia {
+	/// <summary>
+	/// Takes no arguments and returns nothing.
+	/// </summary>
+	public delegate void InputManagerUpdateFunc();
+}
