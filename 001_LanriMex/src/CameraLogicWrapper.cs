@@ -32,7 +32,7 @@ namespace LanriMex
                 return;
             // Main and galaxy cameras read separate settings and handler indices.
             CameraSettings cameraSettings =  IsMainGameCamera ? GameSettings_AIW2.Current.CameraMain : GameSettings_AIW2.Current.CameraGalaxy;
-            int Index = GameSettings_AIW2.Current.GetInt( IsMainGameCamera ? ZenmevelIntSetting_AIW2.CameraHandlerMain : ZenmevelIntSetting_AIW2.CameraHandlerGalaxy );
+            int Index = GameSettings_AIW2.Current.GetInt( IsMainGameCamera ? ZenmevelIntSetting_AIW2.CameraMain_CameraTypeClass : ZenmevelIntSetting_AIW2.CameraGalaxy_CameraTypeClass );
             // Rebuilding when the index changes makes a new setting take effect on the next update
             // without a restart.
             if ( CamLogic == null || lastCameraHandlerIndex != Index )

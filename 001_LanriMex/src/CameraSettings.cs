@@ -20,47 +20,43 @@ namespace LanriMex
         /// The fast multipliers are kept per action (pan, zoom, rotate), but there is a single
         /// shared slow multiplier.
         /// </summary>
-        public float PanSpeedMultiplierFast { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraPanSpeedMultiplier_Fast : ZenmevelFloatSetting_AIW2.GalaxyCameraPanSpeedMultiplier_Fast ); } }
-        public float ZoomSpeedMultiplierFast { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraZoomSpeedMultiplier_Fast : ZenmevelFloatSetting_AIW2.GalaxyCameraZoomSpeedMultiplier_Fast ); } }
-        public float RotateSpeedMultiplierFast { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraRotateSpeedMultiplier_Fast : ZenmevelFloatSetting_AIW2.GalaxyCameraRotateSpeedMultiplier_Fast ); } }
-        public float SpeedMultiplierSlow { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraSpeedMultiplier_Slow : ZenmevelFloatSetting_AIW2.GalaxyCameraSpeedMultiplier_Slow ); } }
+        public float PanSpeedMultiplierFast { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_PanSpeedMultiplierFast : ZenmevelFloatSetting_AIW2.CameraGalaxy_PanSpeedMultiplierFast ); } }
+        public float ZoomSpeedMultiplierFast { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_ZoomSpeedMultiplierFast : ZenmevelFloatSetting_AIW2.CameraGalaxy_ZoomSpeedMultiplierFast ); } }
+        public float RotateSpeedMultiplierFast { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_RotateSpeedMultiplierFast : ZenmevelFloatSetting_AIW2.CameraGalaxy_RotateSpeedMultiplierFast ); } }
+        public float SpeedMultiplierSlow { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_SpeedMultiplierSlow : ZenmevelFloatSetting_AIW2.CameraGalaxy_SpeedMultiplierSlow ); } }
         /// <summary>
         /// The two edge options are on/off values read through GetBool. Everything else in this
         /// class is a float read through GetFloat.
         /// </summary>
-        public bool AllowScreenEdgePanning { get { return Core.GameSettings_AIW2.Current.GetBool( this.IsMain ? ZenmevelBoolSetting_AIW2.Camera_AllowScreenEdgePan : ZenmevelBoolSetting_AIW2.GalaxyCamera_AllowScreenEdgePan ); } }
-        public bool AllowFreelookEdgeRotation { get { return Core.GameSettings_AIW2.Current.GetBool( this.IsMain ? ZenmevelBoolSetting_AIW2.Camera_AllowFreelookEdgeRotation : ZenmevelBoolSetting_AIW2.GalaxyCamera_AllowFreelookEdgeRotation ); } }
+        public bool AllowScreenEdgePanning { get { return GameSettings_AIW2.Current.GetBool( this.IsMain ? ZenmevelBoolSetting_AIW2.CameraMain_AllowScreenEdgePanning : ZenmevelBoolSetting_AIW2.CameraGalaxy_AllowScreenEdgePanning ); } }
+        public bool AllowFreelookEdgeRotation { get { return GameSettings_AIW2.Current.GetBool( this.IsMain ? ZenmevelBoolSetting_AIW2.CameraMain_AllowFreelookEdgeRotation : ZenmevelBoolSetting_AIW2.CameraGalaxy_AllowFreelookEdgeRotation ); } }
 
-        public float KeyboardMoveSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraKeyboardMoveSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraKeyboardMoveSpeed ); } }
-        public float MouseEdgeMoveSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMouseEdgeMoveSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraMouseEdgeMoveSpeed ); } }
-        public float MouseGrabDragSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMouseGrabDragSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraMouseGrabDragSpeed ); } }
-        public float KeyboardRotateSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraKeyboardRotateSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraKeyboardRotateSpeed ); } }
-        public float KeyboardZoomSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraKeyboardZoomSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraKeyboardZoomSpeed ); } }
-        public float MouseZoomSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMouseZoomSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraMouseZoomSpeed ); } }
+        public float KeyboardMoveSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_KeyboardMoveSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_KeyboardMoveSpeed ); } }
+        public float MouseEdgeMoveSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_MouseEdgeMoveSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_MouseEdgeMoveSpeed ); } }
+        public float MouseGrabDragSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_MouseGrabDragSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_MouseGrabDragSpeed ); } }
+        public float KeyboardRotateSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_KeyboardRotateSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_KeyboardRotateSpeed ); } }
+        public float KeyboardZoomSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_KeyboardZoomSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_KeyboardZoomSpeed ); } }
+        public float MouseZoomSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_MouseZoomSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_MouseZoomSpeed ); } }
 
 
         /// <summary>
         /// The lerp speeds set how quickly the camera eases toward its target position, rotation
         /// and zoom.
         /// </summary>
-        public float MovementLerpSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMovementLerpSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraMovementLerpSpeed ); } }
-        public float RotationLerpSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraRotationLerpSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraRotationLerpSpeed ); } }
-        public float ZoomLerpSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraZoomLerpSpeed : ZenmevelFloatSetting_AIW2.GalaxyCameraZoomLerpSpeed ); } }
+        public float MovementLerpSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_MovementLerpSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_MovementLerpSpeed ); } }
+        public float RotationLerpSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_RotationLerpSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_RotationLerpSpeed ); } }
+        public float ZoomLerpSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_ZoomLerpSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_ZoomLerpSpeed ); } }
 
 
         /// <summary>
         /// The freelook values have their own settings, separate from the normal keyboard and mouse
         /// speeds above.
         /// </summary>
-        public float FreelookMoveSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.Camera_FreelookMoveSpeed : ZenmevelFloatSetting_AIW2.GalaxyCamera_FreelookMoveSpeed ); } }
-        public float FreelookRotationSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.Camera_FreelookRotationSpeed : ZenmevelFloatSetting_AIW2.GalaxyCamera_FreelookRotationSpeed ); } }
-        public float FreelookMouseZoomAmount { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.Camera_FreelookMouseZoomAmount : ZenmevelFloatSetting_AIW2.GalaxyCamera_FreelookMouseZoomAmount ); } }
-        public float FreelookKeyboardZoomSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.Camera_FreelookKeyboardZoomSpeed : ZenmevelFloatSetting_AIW2.GalaxyCamera_FreelookKeyboardZoomSpeed ); } }
+        public float FreelookMoveSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_FreelookMoveSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_FreelookMoveSpeed ); } }
+        public float FreelookRotationSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_FreelookRotationSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_FreelookRotationSpeed ); } }
+        public float FreelookMouseZoomAmount { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_FreelookMouseZoomAmount : ZenmevelFloatSetting_AIW2.CameraGalaxy_FreelookMouseZoomAmount ); } }
+        public float FreelookKeyboardZoomSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_FreelookKeyboardZoomSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_FreelookKeyboardZoomSpeed ); } }
 
-        /// <summary>
-        /// The property name puts "Edge" last, while the setting it reads is named
-        /// ...FreelookRotationEdgeSpeed. Searches by either name will miss the other.
-        /// </summary>
-        public float FreelookEdgeRotationSpeed { get { return Core.GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.Camera_FreelookRotationEdgeSpeed : ZenmevelFloatSetting_AIW2.GalaxyCamera_FreelookRotationEdgeSpeed ); } }
+        public float FreelookEdgeRotationSpeed { get { return GameSettings_AIW2.Current.GetFloat( this.IsMain ? ZenmevelFloatSetting_AIW2.CameraMain_FreelookEdgeRotationSpeed : ZenmevelFloatSetting_AIW2.CameraGalaxy_FreelookEdgeRotationSpeed ); } }
     }
 }

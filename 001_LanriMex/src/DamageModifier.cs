@@ -379,7 +379,7 @@ namespace LanriMex
                 case EntityRollupType.CivilWarWhenNoneLeft:
                     return Data.TriggerCivilWarWhenNoneLeft;
                 case EntityRollupType.HasExternalInvulnerability:
-                    if ( Data.InvulnerabilityRegion != InvulnerabilityRegion.None )
+                    if ( Data.InvulnerabilityRegion != ExternalInvulnerabilityRegion.None )
                         return true;
                     return false;
                 case EntityRollupType.BuildMenuPopulator:
@@ -396,7 +396,7 @@ namespace LanriMex
                             if (
                                 Data.FleetDesignTemplatesIAlwaysGrant.Count > 0
                                 ||
-                                    Data.FleetDesignLogicIGrantOneOf != FleetDesignLogicType.None
+                                    Data.FleetDesignLogicIGrantOneOf != FleetDesignLogic.None
                             )
                                 return true;
                             return false;

@@ -402,7 +402,7 @@ namespace LanriMex
             }
             PresentationLayer.TurnOnOrOffCanvasCamera(shouldShowMessageCanvas);
 
-            if (!GameSettings.Current.GetBool(ZenmevelBoolSetting_Universal.MusicIsEnabled) ||
+            if (!GameSettings.Current.GetBool(ZenmevelBoolSetting_Universal.EnableMusic) ||
                 MusicTypeData.Lookup == null )
             {
                 ZenmevelMusicPlayer.Instance.StopMusic();

@@ -9,7 +9,7 @@ namespace LanriMex
         public EntityOrderTypeData TypeData;
         public int EntityWithOrder;
         public ZenmevelPoint RelatedPoint;
-        public LazyLoadSquadWrapper RelatedSquad = null;
+        public LazyLoadSquadWrapper RelatedSquad;
         public int RelatedPlanetIndex = -1;
         public bool ShouldOverrideBehavior = false;//this is the sort of thing applicable only in player vs enemy cases - whether the move was happening after a left-click or a right-click
         public bool RefuseToWait = false;

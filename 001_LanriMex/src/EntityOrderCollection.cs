@@ -18,7 +18,7 @@ namespace LanriMex
         /// </summary>
         public int BehaviorRelatedFactionIndex = -1;
 
-        public readonly System.Collections.Generic.List<EntityOrder> QueuedOrders = new System.Collections.Generic.List<AIW2.Core.EntityOrder>();
+        public readonly System.Collections.Generic.List<EntityOrder> QueuedOrders = new System.Collections.Generic.List<EntityOrder>();
 
 
         public EntityOrderCollection( GameEntity_Squad ParentEntity )

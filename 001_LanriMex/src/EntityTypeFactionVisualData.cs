@@ -16,7 +16,7 @@ namespace LanriMex
         /// </summary>
         public FactionType FactionType = FactionType.Length;
         public IxsaTia.ZenmevelAssetBundlePath CoreVisualsFilename = new ZenmevelAssetBundlePath();
-        public IxsaTia.ZenmevelGameObjectResourcePool CoreVisualPool;
+        public ZenmevelGameObjectResourcePool CoreVisualPool;
         public bool IsSharedPool = false;
         //the game object to actually spawn.  This is stored in the asset bundle, and always lives in a "Goodie Box" folder that sits at the root of the asset bundle
         public UnityEngine.GameObject PrototypeObject;
@@ -26,7 +26,7 @@ namespace LanriMex
         public InstancedRendererBase SubInstancedRenderer;
 
         //an aux pool for the purposes of visuals.  This might be a zoomed out version of the actual thing, or something similar
-        public IxsaTia.ZenmevelGameObjectResourcePool VisualPoolToSpawnFrom;
+        public ZenmevelGameObjectResourcePool VisualPoolToSpawnFrom;
 
 
         public EntityTypeFactionVisualData()

@@ -2565,7 +2565,7 @@ namespace LanriMex
                 // the flagship's type.
                 if ( Entities.Count == 0 || centerpieceSquad == null )
                     return; //no ships in this group to worry about
-                if ( TypeData.GetCanBeTransported() != TransportableEntityType.NotTransportable )
+                if ( TypeData.GetCanBeTransported() == CannotTransportReason.TranportingIsFine )
                     return; //can't load other ships
                 if ( centerpieceSquad.TypeData == TypeData )
                     return;

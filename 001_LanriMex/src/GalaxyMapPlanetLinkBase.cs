@@ -13,7 +13,10 @@ namespace LanriMex
         {
             None = 0,
             WarpGateActive = 1,
-            IncomingWave = 2
+            IncomingWave = 2,
+            // The link visual reads these names: an active warp gate means waves may come.
+            PotentialWaves = WarpGateActive,
+            IncomingWaves = IncomingWave
         }
 
         public Planet PlanetOne;

@@ -2,30 +2,6 @@ using IxsaTia;
 
 namespace LanriMex
 {
-    /// <summary>
-    /// One mark level row; ColorHexStart and MapDisplayWithColor are built when the row is
-    /// processed.
-    /// </summary>
-    public class Balance_MarkLevel : ZenmevelDynamicTableRow
-    {
-        #region Variables
-        public int Ordinal;
-        public string Abbreviation;
-        public string ColorHex;
-        public string MapDisplay;
-        public float AttackMultiplier;
-        public float SquadCapMultiplier;
-        public float HullPointsMultiplier;
-        public int PlanetDireGuardianCount;
-        public float AIPlanetDefenseMultiplier;
-        public float AssistRangeMultiplier;
-        public float ShieldRadiusMultiplier;
-
-        public string ColorHexStart;
-        public string MapDisplayWithColor;
-        #endregion
-    }
-
     public class Balance_MarkLevelTable : ZenmevelDynamicTable<Balance_MarkLevel>
     {
         public static readonly Balance_MarkLevelTable Instance = new Balance_MarkLevelTable();

@@ -44,7 +44,9 @@ namespace LanriMex
         /// <summary>
         /// New reasons go at the end, so existing values keep their numbers.
         /// </summary>
-        SelfDestructOnTooHighOfCap
+        SelfDestructOnTooHighOfCap,
+        RendererPointerNull,
+        RendererPointerMismatch
     }
     /// <summary>
     /// Length is a count sentinel for sizing arrays indexed by this enum; keep it last.
@@ -61,7 +63,9 @@ namespace LanriMex
         RepairingEnginesOfFriendlies,
         RebuildingRemains,
         AssistConstruction,
-        Length
+        Length,
+        SIZE = Length,
+        XXX_MAX = Length
     }
     /// <summary>
     /// Lower numbers are more urgent; P1 is top priority.
@@ -107,7 +111,8 @@ namespace LanriMex
     {
         None = 0,
         Wormhole,
-        Length
+        Length,
+        XXX_MAX = Length
     }
     /// <summary>
     /// Tier numbers order planets by how much visual attention they get, Tier1 most.
@@ -147,7 +152,8 @@ namespace LanriMex
         None = 0,
         TryToCapture,       //likeliness of this being set to true will reflect where the faction needs to capture more
         DoNotPathThrough,
-        Length
+        Length,
+        MAX = Length
     }
     /// <summary>
     /// Values are ordered roughly from least to most knowledge, so code may compare levels by
@@ -160,14 +166,27 @@ namespace LanriMex
         ExploredByNaturalMeans,//ships have at some point been at the planet, we know planet type, resources, and the large shapes of various things (e.g. a buildable factory or shed, but not a city center)
         CurrentlyWatched,//either humans are sitting there now, or humans has vision and can see the planet where it is now
         WatchedUntilReconquered,//same as currently watched, but the human ark is just warping around and the last seen data hasn't been wiped
-        PermanentlyWatched//probably a player home command or battlestation or production controller or loaned to humans planet or human ark or similar - his is held in case it is captured by an enemy
+        PermanentlyWatched,//probably a player home command or battlestation or production controller or loaned to humans planet or human ark or similar - his is held in case it is captured by an enemy
+        /// <summary>
+        /// The names below are other names for levels above: Nothing is no intel at all, Discovered
+        /// the lowest level with any knowledge, and HumansFarmedIt the level that always has vision.
+        /// </summary>
+        Nothing = Unexplored,
+        Discovered = ExploredByDistantHacking,
+        HumansFarmedIt = PermanentlyWatched
     }
     public enum PlanetPopulationType
     {
         None = 0,
         HumanHomeworld,     //used to add a station support building, mostly
         AIHomeworld,      //does nothing at present
-        NonHomeworld        //does nothing at present
+        NonHomeworld,       //does nothing at present
+        /// <summary>
+        /// Unassigned is None before mapgen picks a type; Captured_HumanForts is a human homeworld,
+        /// read when an AI holds it.
+        /// </summary>
+        Unassigned = None,
+        Captured_HumanForts = HumanHomeworld
     }
     public enum PlanetSeedingZone
     {
@@ -184,7 +203,8 @@ namespace LanriMex
         Normal,
         Nomad,
         Star,
-        Length
+        Length,
+        _Count = Length
     }
     /// <summary>
     /// Ordered from most to least willing to autotarget.
@@ -231,7 +251,7 @@ namespace LanriMex
     /// </summary>
     public enum ResourceType
     {
-        None = 0, Metal, Energy, Science, Hacking, Length
+        None = 0, Metal, Energy, Science, Hacking, Length, SIZE = Length
     }
     public enum SFXItemType_NonPositional
     {
@@ -392,7 +412,13 @@ namespace LanriMex
         LargeShipYesStacks,
         SmallShipYesStacks,
         MobileCustomStrikeCombatFleetFlagship,
-        Length
+        Length,
+        XXX_MAX = Length,
+        /// <summary>
+        /// Other names for the two AI king types: the king command station and the mobile king.
+        /// </summary>
+        AI_King = AIKingCommandStation,
+        AI_King_NonCore = AIKingMobile
     }
     public enum SquadDisplayType
     {
@@ -417,13 +443,14 @@ namespace LanriMex
         Unknown = 0,
         Wormhole,
         SquadOfShips,
-        Shot
+        Shot,
+        Planet
     }
     /// <summary>
     /// Has only None and Length, so there are no real progress types yet.
     /// </summary>
     public enum WorkThreadProgressType
     {
-        None = 0, Length
+        None = 0, Length, DoNotUse_NumberOfFlags = Length
     }
 }

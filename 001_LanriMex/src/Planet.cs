@@ -1431,7 +1431,7 @@ namespace LanriMex
 			if ( World_AIW2.Instance.Debug_JustShowEverything || Engine_AIW2.Instance.IsTestChamber )
 				return true;
 
-			if ( World_AIW2.Instance.ConclusionType != GameConclusionType.None )
+			if ( World.Instance.ConclusionType != CampaignConclusionType.None )
 				return true; //if you win, we set this to true for all planets
 
 			//if the human@ success, then we want to drop all the fog and such. Just make things simple. I am sure we got it right
@@ -1460,7 +1460,7 @@ namespace LanriMex
 			if ( World_AIW2.Instance.Debug_JustShowEverything || Engine_AIW2.Instance.IsTestChamber )
 				return true;
 
-			if ( World_AIW2.Instance.ConclusionType != GameConclusionType.None )
+			if ( World.Instance.ConclusionType != CampaignConclusionType.None )
 				return true; //if you win, we set this to true for all planets
 
 			if ( GameSecondLastHadVisionBase < World_AIW2.Instance.GameSecond - 2 )

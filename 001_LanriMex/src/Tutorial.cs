@@ -92,10 +92,10 @@ namespace LanriMex
         /// </summary>
         public void ParseXml( IxsaTia.ZenmevelXMLElement node )
         {
-            node.Fill( "description", ref Description, !Universal.ZenmevelXML.ReadingPartialRecord );
-            node.Fill( "category", TutorialCategoryTable.Instance, ref Category, !Universal.ZenmevelXML.ReadingPartialRecord );
-            node.Fill( "scenario", ScenarioDataTable.Instance, ref Scenario, !Universal.ZenmevelXML.ReadingPartialRecord );
-            node.Fill( "sort_priority", ref SortPriority, !Universal.ZenmevelXML.ReadingPartialRecord );
+            node.Fill( "description", ref Description, !ZenmevelXML.ReadingPartialRecord );
+            node.Fill( "category", TutorialCategoryTable.Instance, ref Category, !ZenmevelXML.ReadingPartialRecord );
+            node.Fill( "scenario", ScenarioDataTable.Instance, ref Scenario, !ZenmevelXML.ReadingPartialRecord );
+            node.Fill( "sort_priority", ref SortPriority, !ZenmevelXML.ReadingPartialRecord );
             node.Fill( "debug_all_step_text_on_load", ref DebugAllStepTextOnLoad, false );
             node.Fill( "do_not_serialize_setup_to_or_from_settings", ref DoNotSerializeSetupToOrFromSettings, false );
             node.Fill( "skip_determine_ai_ownership", ref SkipDetermineAiOwnership, false );
@@ -188,7 +188,7 @@ namespace LanriMex
             {
                 for ( int i = 0; i < this.Steps.Count; i++ )
                 {
-                    IxsaTia.ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Step " + i + ": " + this.Steps[i].CalculateTextToShow(), Universal.Verbosity.Resolution_Essential );
+                    IxsaTia.ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Step " + i + ": " + this.Steps[i].CalculateTextToShow(), Verbosity.Resolution_Essential );
                 }
             }
         }
@@ -205,13 +205,13 @@ namespace LanriMex
             public SpecialFactionData AddNewWithType = null;
             public TeamColorDefinition CenterColor = null;
             public TeamColorDefinition BorderColor = null;
-            public List<Universal.RefPair<string, string>> CustomFieldValues = new List<Universal.RefPair<string, string>>();
+            public List<RefPair<string, string>> CustomFieldValues = new List<RefPair<string, string>>();
             /// <summary>
             /// Saves the error-log sub-row name and restores it afterwards, so that errors from the
             /// custom_field children are labelled with a suffix but the caller's label is not
             /// changed.
             /// </summary>
-            public void ParseCustomFieldValuesIfAny(Universal.ZenmevelXMLElement Data)
+            public void ParseCustomFieldValuesIfAny(ZenmevelXMLElement Data)
             {
                 string SubRowName = IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName;
                 System.Collections.Generic.List<IxsaTia.ZenmevelXMLElement> Kids = Data.GetChildrenOfType("custom_field");
@@ -225,7 +225,7 @@ namespace LanriMex
                     Kid.Fill("val", ref Val, true);
                     // Kept in XML order, with duplicates allowed. When they are applied, a later
                     // pair with the same key overwrites an earlier one.
-                    CustomFieldValues.Add(Universal.RefPair<string, string>.Create(Key, Val) );
+                    CustomFieldValues.Add(RefPair<string, string>.Create(Key, Val) );
                 }
                 IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = SubRowName;
             }
@@ -243,7 +243,7 @@ namespace LanriMex
                     Config.ChosenBorderColor = this.BorderColor;
                 for ( int i = 0; i < this.CustomFieldValues.Count; i++ )
                 {
-                    Universal.RefPair<string,string> CustomFieldAndValue = this.CustomFieldValues[i];
+                    RefPair<string,string> CustomFieldAndValue = this.CustomFieldValues[i];
                     Config.CustomFieldValues[CustomFieldAndValue.LeftItem] = CustomFieldAndValue.RightItem;
                 }
             }
@@ -262,7 +262,7 @@ namespace LanriMex
             /// Saves and restores the error-log sub-row name around the link children. Link names
             /// are stored as given and are not checked here.
             /// </summary>
-            public void ParseLinksIfAny(Universal.ZenmevelXMLElement Data)
+            public void ParseLinksIfAny(ZenmevelXMLElement Data)
             {
                 string SubRowName = IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName;
                 System.Collections.Generic.List<IxsaTia.ZenmevelXMLElement> Kids = Data.GetChildrenOfType( "link" );
@@ -357,21 +357,21 @@ namespace LanriMex
                 {
                     this.InitialPlayerCombatFleet = FleetDesignTemplateTable.Instance.GetRowByName( SpecificFleetString, false );
                     if ( this.InitialPlayerCombatFleet == null )
-                        Universal.ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the fleet design template of type '" + SpecificFleetString + "' referenced in a tutorial.", Universal.Verbosity.ShowAsError );
+                        ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the fleet design template of type '" + SpecificFleetString + "' referenced in a tutorial.", Verbosity.ShowAsError );
                 }
                 SpecificFleetString = node.GetString("initial_battlestation_fleet", string.Empty);
                 if ( SpecificFleetString.Length > 0 )
                 {
                     this.InitialPlayerBattlestationFleet = FleetDesignTemplateTable.Instance.GetRowByName( SpecificFleetString, false );
                     if ( this.InitialPlayerBattlestationFleet == null )
-                        Universal.ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the fleet design template of type '" + SpecificFleetString + "' referenced in a tutorial.", Universal.Verbosity.ShowAsError );
+                        ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the fleet design template of type '" + SpecificFleetString + "' referenced in a tutorial.", Verbosity.ShowAsError );
                 }
                 SpecificFleetString = node.GetString("initial_support_fleet", string.Empty);
                 if ( SpecificFleetString.Length > 0 )
                 {
                     this.InitialPlayerSupportFleet = FleetDesignTemplateTable.Instance.GetRowByName( SpecificFleetString, false );
                     if ( this.InitialPlayerSupportFleet == null )
-                        Universal.ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the fleet design template of type '" + SpecificFleetString + "' referenced in a tutorial.", Universal.Verbosity.ShowAsError );
+                        ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the fleet design template of type '" + SpecificFleetString + "' referenced in a tutorial.", Verbosity.ShowAsError );
                 }
                 node.Fill("number_of_metal_spots", ref this.NumberOfMetalSpots, false);
 
@@ -405,7 +405,7 @@ namespace LanriMex
                 // that consumes this has to cope with that.
                 this.TypeDataToSeed = GameEntityTypeDataTable.Instance.GetRowByName( node.GetStringAndComplainIfMissing("type"), false );
                 if ( this.TypeDataToSeed == null )
-                    Universal.ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the ship of type '" + node.GetStringAndComplainIfMissing("type") + "' referenced in a tutorial.", Universal.Verbosity.ShowAsError );
+                    ZenmevelDebugging.ZenmevelDebugLogSingleLine( "Could not find the ship of type '" + node.GetStringAndComplainIfMissing("type") + "' referenced in a tutorial.", Verbosity.ShowAsError );
                 node.Fill("placement_point", ref this.PlacementPointOrZeroForRandom, false);
                 node.Fill("faction", ref this.FactionName, false);
             }

@@ -22,7 +22,7 @@ namespace LanriMex
             List<IxsaTia.ZenmevelXMLElement> FactionInitialSetupNodes = Data.GetChildrenOfType("faction_initial_setup");
             // The sub-row name is set here and not saved, so whatever value was there before is
             // lost. The nested helpers do restore it to this group name when they finish.
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = "faction_initial_setup";
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = "faction_initial_setup";
             for (int i = 0; i < FactionInitialSetupNodes.Count; i++)
             {
                 IxsaTia.ZenmevelXMLElement element = FactionInitialSetupNodes[i];
@@ -37,10 +37,10 @@ namespace LanriMex
                 TypeDataObject.FactionInitialSetups.Add( Setup );
             }
 
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
 
             List<IxsaTia.ZenmevelXMLElement> PlanetSetupNodes = Data.GetChildrenOfType("tutorial_planet");
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = "tutorial_planet";
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = "tutorial_planet";
             for (int i = 0; i < PlanetSetupNodes.Count; i++)
             {
                 IxsaTia.ZenmevelXMLElement element = PlanetSetupNodes[i];
@@ -52,10 +52,10 @@ namespace LanriMex
                 TypeDataObject.PlanetSetups.Add( Setup );
             }
 
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
 
             List<IxsaTia.ZenmevelXMLElement> PlanetOwnershipAndAssistantSpawningNodes = Data.GetChildrenOfType("planet_ownership_and_spawning");
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = "planet_ownership_and_spawning";
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = "planet_ownership_and_spawning";
             for (int i = 0; i < PlanetOwnershipAndAssistantSpawningNodes.Count; i++)
             {
                 IxsaTia.ZenmevelXMLElement element = PlanetOwnershipAndAssistantSpawningNodes[i];
@@ -64,11 +64,11 @@ namespace LanriMex
                 TypeDataObject.PlanetOwnershipsAndSpawning.Add( Setup );
             }
 
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
 
             // Despite the variable name, these nodes are tutorial_step elements.
             List<IxsaTia.ZenmevelXMLElement> CommandStationPointNodes = Data.GetChildrenOfType("tutorial_step");
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = "tutorial_step";
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = "tutorial_step";
             for (int i = 0; i < CommandStationPointNodes.Count; i++)
             {
                 IxsaTia.ZenmevelXMLElement element = CommandStationPointNodes[i];
@@ -77,7 +77,7 @@ namespace LanriMex
                 TypeDataObject.Steps.Add( Step );
             }
 
-            Universal.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
+            IxsaTia.ZenmevelXML.CurrentErrorLog_SubRowName = string.Empty;
 
             return IxsaTia.DelReturn.Continue;
         }

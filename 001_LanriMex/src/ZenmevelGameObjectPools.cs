@@ -19,7 +19,11 @@ namespace LanriMex
             OtherSpecialEffect,
             Shot,
             Planet,
-            None
+            None,
+            // Other names callers use: a squad pool has no fixed parent, and effect pools hold
+            // special effects.
+            Squad = GenericOrSquadOnly,
+            EffectPools = OtherSpecialEffect
         }
 
         public static Transform ParentForObjects;

@@ -151,6 +151,7 @@ namespace LanriMex
         CustomDropdownArbitraryOptions,
         CustomDropdownSurrogateTable,
         CustomDropdownCoreTable,
+        FloatSlider,
         Length
     }
     /// <summary>

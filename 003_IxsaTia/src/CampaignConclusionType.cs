@@ -8,6 +8,15 @@ namespace IxsaTia {
         /// </summary>
         NotConcluded,
         Won,
-        Lost
+        Lost,
+
+        /// <summary>
+        /// Other names for the three outcomes, as the game core calls them.
+        /// </summary>
+        None = NotConcluded,
+        Victory = Won,
+        PlayerVictory = Won,
+        Loss = Lost,
+        PlayerLoss = Lost
     } //CampaignConclusionType
 }

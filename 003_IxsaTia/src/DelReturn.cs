@@ -8,6 +8,11 @@ namespace IxsaTia {
         /// </summary>
         Continue = 0,
         Break,
-        RemoveAndContinue
+        RemoveAndContinue,
+        /// <summary>
+        /// Another name for RemoveAndContinue: the selection walk unselects the squad and keeps
+        /// going.
+        /// </summary>
+        Break_And_Remove_As_Unbuildable_Selection = RemoveAndContinue
     } //DelReturn
 }

@@ -164,6 +164,14 @@ namespace IxsaTia
             ShortTermBackgroundThreadSubItem,
             BackgroundSimThreadEntry,
             BackgroundSimThreadSubItem,
+
+            /// <summary>
+            /// Other names the game core uses: the frame update, the sim step it drives, and the
+            /// parts of the world step run on the background sim thread.
+            /// </summary>
+            WholeStep = MainNonSimThreadEntry,
+            SimStep = MainSimThreadEntry,
+            Simulation = BackgroundSimThreadSubItem,
         }
     }
 }

@@ -35,7 +35,7 @@ namespace IxsaTia
 
         public void DeserializeFrom(ZenmevelDeserializationBuffer Buffer)
         {
-            Buffer.Fill(out Index);
+            Buffer.Fill(ref Index);
             Buffer.Fill(out Message);
             RealTime = DateTime.FromBinary(Buffer.ReadInt64());
             World.Instance.GameSpecificSubObject.DeserializeGameSpecificDataForMessageLogEntry(this, Buffer);

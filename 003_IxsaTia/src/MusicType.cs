@@ -10,6 +10,16 @@ namespace IxsaTia {
         GameWin_Stage2,
         GameLoss_Stage1,
 
-        Length
+        Length,
+
+        /// <summary>
+        /// Other names for the types above, as the game core calls them; EndOfGame is what plays
+        /// during a game that has not been won or lost.
+        /// </summary>
+        MainMenu = TitleScreen,
+        EndOfGame = InGame,
+        Victory1 = GameWin_Stage1,
+        Victory2 = GameWin_Stage2,
+        Loss1 = GameLoss_Stage1
 	} //MusicType
 }

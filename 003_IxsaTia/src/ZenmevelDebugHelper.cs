@@ -90,7 +90,7 @@ namespace IxsaTia
         public static void ZenmevelDebugLog(Exception Exception) { ZenmevelDebugLog(Exception.ToString() + Environment.NewLine + Environment.NewLine + Exception.StackTrace, DebugLogDestination.ZenmevelDebugLog, Verbosity.ShowAsError); }
         public static void ZenmevelDebugLogWrapper(string Message) { ZenmevelDebugLog(Message, Verbosity.DoNotShow); } //Adding this in to assist with some of NAT's code
         public static void ZenmevelDebugLogErrorWrapper(string Message) { ZenmevelDebugLog(Message, Verbosity.ShowAsError); } //Adding this in to assist with some of NAT's code
-        public static void ZenmevelDebugLog(string Message, Verbosity Verbosity) { ZenmevelDebugLog(Message, DebugLogDestination.ZenmevelDebugLog, Verbosity); }
+        public static void ZenmevelDebugLog(string Message, Verbosity Verbosity = Verbosity.ShowAsError) { ZenmevelDebugLog(Message, DebugLogDestination.ZenmevelDebugLog, Verbosity); }
         public static void QuickDebug(string Message) { ZenmevelDebugLog(Message, DebugLogDestination.ZenmevelDebugLog, true, Verbosity.DoNotShow); }
         public static void SingleLineQuickDebug(string Message) { ZenmevelDebugLog(Message, DebugLogDestination.ZenmevelDebugLog, false, Verbosity.DoNotShow); }
         public static void ZenmevelDebugLogSingleLine(string Message, Verbosity Verbosity) { ZenmevelDebugLog(Message, DebugLogDestination.ZenmevelDebugLog, false, Verbosity); }

@@ -49,7 +49,7 @@ namespace IxsaTia
         public int MinGameVersion_Minor_ToComplainAboutDeserializationIssues = 0;
 
         //Constructors
-        protected ZenmevelDynamicTable(string SourceName, ZenmevelDynamicTableType TableType, bool IsPrimaryKeyStrict, bool AreSerializationsByIndex)
+        protected ZenmevelDynamicTable(string SourceName, ZenmevelDynamicTableType TableType = ZenmevelDynamicTableType.XMLDirectory, bool IsPrimaryKeyStrict = true, bool AreSerializationsByIndex = false)
             :base(SourceName)
         {
             this.TableType = TableType;
@@ -186,6 +186,14 @@ namespace IxsaTia
             ZenmevelXML.CurrentErrorLog = null;
         }
 
+        public T GetRowByName(string Name)
+        {
+            return GetRowByName(Name, false, null);
+        }
+        public T GetRowByName(string Name, bool CreateIfNotPresent)
+        {
+            return GetRowByName(Name, CreateIfNotPresent, null);
+        }
         public T GetRowByName(string Name, bool CreateIfNotPresent, Expansion ForExpansion)
         {
             return GetRowByName(Name, CreateIfNotPresent, ForExpansion, false, LookupSwapAllowed.Yes);

@@ -121,7 +121,7 @@ namespace IxsaTia
             if (ForbidApproximationsButUseImprecise)
                 return Mat.DistanceBetweenPointsImprecise(this, Other);
             else
-                return Mat.ApproxDistanceBetweenPointsFast(this, Other);
+                return Mat.ApproxDistanceBetweenPointsFast(this, Other, 0);
         }
         /// <summary>
         /// Chebyshev distance, the larger axis gap. Example: (0,0) to (3,7) gives 7.

@@ -5,6 +5,6 @@ namespace IxsaTia {
     public enum ZenmevelSerializationMode {
         CharArray = 0,
         ByteArray,
-        BuzzsawBinaryByteArray
+        PrivivoBinaryByteArray
     } //ZenmevelSerializationMode
 }

@@ -18,6 +18,9 @@ namespace IxsaTia {
 
       return returnThis;
     }
+    public static ZenmevelUIWrapperedUnityImage Create( Image ImageObject, ZenmevelUI_Element Element ) {
+      return Create( ImageObject );
+    }
 
     private Image ReferenceImage;
     private Sprite LastSprite;

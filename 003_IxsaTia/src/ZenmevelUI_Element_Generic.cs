@@ -6,8 +6,6 @@ using TMPro;
 
 namespace IxsaTia
 {
-    public delegate MouseHandlingResult MouseHandlingDelegate( PointerEventData eventData );
-
     /// <summary>
     /// Base for every interface element: keeps its layout box in interface space, tracks the
     /// pointer by update cycle, and lets its controller decide whether it shows.

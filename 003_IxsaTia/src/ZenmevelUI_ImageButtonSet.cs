@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Engine_Universal;
+using static IxsaTia.Engine_Universal;
 
 namespace IxsaTia
 {

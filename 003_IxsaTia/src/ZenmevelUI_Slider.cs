@@ -1,4 +1,4 @@
-using Engine_Universal;
+using static IxsaTia.Engine_Universal;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -426,7 +426,7 @@ namespace IxsaTia
                 }
             }
         }
-        public void Fill(string AttributeName, ref string ItemToFill, bool ComplainIfMissingOrEmpty)
+        public void Fill(string AttributeName, ref string ItemToFill, bool ComplainIfMissingOrEmpty = false)
         {
             if (ComplainIfMissingOrEmpty && !this.Element.HasAttribute(AttributeName))
             {
@@ -457,7 +457,7 @@ namespace IxsaTia
                 ItemToFill.Add(tempSplit[i]);
             }
         }
-        public void Fill(string AttributeName, ref int ItemToFill, bool ComplainIfMissingOrZero)
+        public void Fill(string AttributeName, ref int ItemToFill, bool ComplainIfMissingOrZero = false)
         {
             if (ComplainIfMissingOrZero && !this.Element.HasAttribute(AttributeName))
             {
@@ -491,7 +491,7 @@ namespace IxsaTia
                     ZenmevelXML.Log("has invalid float '" + tempSplit[i] + "' in attribute " + AttributeName);
             }
         }
-        public void Fill(string AttributeName, ref float ItemToFill, bool ComplainIfMissingOrZero)
+        public void Fill(string AttributeName, ref float ItemToFill, bool ComplainIfMissingOrZero = false)
         {
             if (ComplainIfMissingOrZero && !this.Element.HasAttribute(AttributeName))
             {
@@ -526,7 +526,7 @@ namespace IxsaTia
             }
         }
 
-        public void Fill(string AttributeName, ref bool ItemToFill, bool ComplainIfMissing)
+        public void Fill(string AttributeName, ref bool ItemToFill, bool ComplainIfMissing = false)
         {
             if (ComplainIfMissing && !this.Element.HasAttribute(AttributeName))
             {
@@ -888,7 +888,7 @@ namespace IxsaTia
         /// Will then access by-name.
         /// Will then, if empty, fall back to the default.
         /// </summary>
-        public void Fill<T>(string AttributeName, ZenmevelDynamicTable<T> Table, ref T ItemToFill, bool ComplainIfDefault, Expansion ForExpansion) where T : ZenmevelDynamicTableRow, new()
+        public void Fill<T>(string AttributeName, ZenmevelDynamicTable<T> Table, ref T ItemToFill, bool ComplainIfDefault = false, Expansion ForExpansion = null) where T : ZenmevelDynamicTableRow, new()
         {
             Fill(AttributeName, Table, ref ItemToFill, ComplainIfDefault, ForExpansion, false);
         }
@@ -919,7 +919,7 @@ namespace IxsaTia
         /// <summary>
         /// Will access by-name.
         /// </summary>
-        public void FillList<T>(string AttributeName, ZenmevelDynamicTable<T> Table, List<T> ItemToFill, bool ComplainIfEmpty, bool ClearFirst, Expansion ForExpansion) where T : ZenmevelDynamicTableRow, new()
+        public void FillList<T>(string AttributeName, ZenmevelDynamicTable<T> Table, List<T> ItemToFill, bool ComplainIfEmpty, bool ClearFirst, Expansion ForExpansion = null) where T : ZenmevelDynamicTableRow, new()
         {
             FillList(AttributeName, Table, ItemToFill, ComplainIfEmpty, ClearFirst, ForExpansion, false);
         }

@@ -38,6 +38,14 @@ namespace IxsaTia
         /// static logging delegate writers, and no one is ever allowed to use this besides them!
         /// </summary>
         DoNotShowAndAlsoDoNotSendToUnityLog,
+
+        /// <summary>
+        /// Other names for ShowAsInfo: startup detail, essential notes and brief warnings are
+        /// logged as information, not as errors.
+        /// </summary>
+        GameStartupDetail = ShowAsInfo,
+        Resolution_Essential = ShowAsInfo,
+        WarningBrief = ShowAsInfo,
     }
     /// <summary>
     /// Values here are implicit by position, so per the note above, entries must not be reordered,
@@ -45,7 +53,9 @@ namespace IxsaTia
     /// </summary>
     public enum RunStatus {
         GameStart,
-        Running
+        Running,
+        OnMainMenu,
+        Shutdown
     }
     public enum ShouldWriteToSerializationTester {
         No,
@@ -96,7 +106,12 @@ namespace IxsaTia
     /// </summary>
     public enum XmlLoadType {
         LoadBaseOnly,
-        LoadBaseAndExpansionsAndMods
+        LoadBaseAndExpansionsAndMods,
+        /// <summary>
+        /// Another name for LoadBaseAndExpansionsAndMods: a table loaded from its XML directory
+        /// also takes rows from expansions and mods.
+        /// </summary>
+        Directory = LoadBaseAndExpansionsAndMods
     }
 	/// <summary>
 	/// Names nest by underscore to mirror how timing sections sit inside one another,
@@ -143,6 +158,16 @@ namespace IxsaTia
         /// Always last, so it equals the count of real sections and can size one array slot per
         /// section; new sections go before it.
         /// </summary>
-        Length
+        Length,
+
+        /// <summary>
+        /// Other names for the world step sections above, as the game core's step logic calls them.
+        /// </summary>
+        WorldOnlyStuff = World_Second,
+        FactionStep = World_Side,
+        PlanetAndSystemStep = World_Combat,
+        EntityCleanup = World_Cleanup,
+        UnitAIStep = World_EntityAI,
+        GlobalSuffixWork = World_Suffix
 	}
 }

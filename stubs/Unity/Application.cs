@@ -1,0 +1,104 @@
+// Stand-in for the game engine's API (see README): keeps values, does the math, renders nothing.
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        LinuxPlayer = 13,
+        LinuxEditor = 16
+    }
+
+    public static class Application
+    {
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static int targetFrameRate { get; set; } = -1;
+        public static string unityVersion { get { return "stand-in"; } }
+
+        public static RuntimePlatform platform
+        {
+            get
+            {
+                if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                    return RuntimePlatform.WindowsPlayer;
+                return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+            }
+        }
+
+        /// <summary>Set by Quit; the host reads it to end its frame loop.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        public static void Quit() { QuitRequested = true; }
+    }
+
+    public struct Resolution
+    {
+        public int width { get; set; }
+        public int height { get; set; }
+
+        public override string ToString() { return width + " x " + height; }
+    }
+
+    /// <summary>The window size, 1920 x 1080 until SetResolution changes it.</summary>
+    public static class Screen
+    {
+        public static int width { get; private set; } = 1920;
+        public static int height { get; private set; } = 1080;
+        public static bool fullScreen { get; set; }
+
+        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
+
+        public static void SetResolution(int width, int height, bool fullscreen)
+        {
+            Screen.width = width;
+            Screen.height = height;
+            fullScreen = fullscreen;
+        }
+    }
+
+    public enum AnisotropicFiltering
+    {
+        Disable,
+        Enable,
+        ForceEnable
+    }
+
+    public static class QualitySettings
+    {
+        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
+        public static int antiAliasing { get; set; }
+        public static bool billboardsFaceCameraPosition { get; set; }
+        public static int masterTextureLimit { get; set; }
+        public static bool softParticles { get; set; }
+        public static int vSyncCount { get; set; } = 1;
+    }
+
+    /// <summary>Keeps its keys in memory for the run; Save writes nothing.</summary>
+    public static class PlayerPrefs
+    {
+        private static readonly Dictionary<string, int> values = new Dictionary<string, int>();
+
+        public static bool HasKey(string key) { return values.ContainsKey(key); }
+        public static void DeleteKey(string key) { values.Remove(key); }
+        public static void SetInt(string key, int value) { values[key] = value; }
+        public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out int v) ? v : defaultValue; }
+
+        public static void Save()
+        {
+        }
+    }
+
+    /// <summary>Renders nothing and writes no file: it records the file names asked for.</summary>
+    public static class ScreenCapture
+    {
+        public static readonly List<string> CapturedFilenames = new List<string>();
+
+        public static void CaptureScreenshot(string filename) { CapturedFilenames.Add(filename); }
+    }
+}

@@ -1,0 +1,47 @@
+// Stand-in for the game engine's API (see README): keeps values, does the math, renders nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+    }
+
+    /// <summary>Plays nothing: Play and PlayDelayed set isPlaying, Stop clears it.</summary>
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float pitch { get; set; } = 1f;
+        public float spatialBlend { get; set; }
+        public float dopplerLevel { get; set; } = 1f;
+        public float minDistance { get; set; } = 1f;
+        public float maxDistance { get; set; } = 500f;
+        public bool isPlaying { get; private set; }
+
+        public void Play() { isPlaying = true; }
+        public void PlayDelayed(float delay) { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+    }
+}
+
+namespace UnityEngine.Audio
+{
+    /// <summary>Keeps the exposed parameters set on it.</summary>
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> parameters = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            parameters[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
+    }
+}

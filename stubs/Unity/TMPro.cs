@@ -1,0 +1,68 @@
+// Stand-in for the game engine's API (see README): keeps values, does the math, renders nothing.
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public enum TextAlignmentOptions
+    {
+        TopLeft = 257,
+        Top = 258,
+        TopRight = 260,
+        Left = 513,
+        Center = 514,
+        Right = 516,
+        BottomLeft = 1025,
+        Bottom = 1026,
+        BottomRight = 1028
+    }
+
+    /// <summary>Keeps its text and style; lays out nothing.</summary>
+    public class TMP_Text : Graphic
+    {
+        public string text { get; set; } = string.Empty;
+        public float fontSize { get; set; } = 36f;
+        public bool richText { get; set; } = true;
+        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
+    }
+
+    public class TextMeshPro : TMP_Text
+    {
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    /// <summary>
+    /// Keeps its text. Nothing is typed into it by the engine; SimulateTyping and SimulateSubmit
+    /// let the host or a test act as the player (each character passes through onValidateInput,
+    /// and a '\0' answer drops it).
+    /// </summary>
+    public class TMP_InputField : Selectable
+    {
+        public delegate char OnValidateInput(string text, int charIndex, char addedChar);
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public string text { get; set; } = string.Empty;
+        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
+        public OnValidateInput onValidateInput { get; set; }
+
+        public void SimulateTyping(string characters)
+        {
+            foreach (char c in characters)
+            {
+                char added = onValidateInput != null ? onValidateInput(text, text.Length, c) : c;
+                if (added != '\0')
+                    text += added;
+            }
+        }
+
+        public void SimulateSubmit() { onSubmit?.Invoke(text); }
+    }
+}
