@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using IxsaTia;
 using Xunit;
 
@@ -28,9 +29,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Char mode reads the writer's string. The byte modes read the occupied bytes of the
-        /// writer's buffer, not WriteToStream, which drops the last partly filled byte of the
-        /// bit-packed mode.
+        /// Char mode reads the writer's string; the byte modes read what WriteToStream writes.
         /// </summary>
         private static ZenmevelDeserializationBuffer ReaderFor( ZenmevelSerializationBuffer Writer )
         {
@@ -41,9 +40,9 @@ namespace Tests
             }
             else
             {
-                byte[] bytes = new byte[Writer.GetInternalOccupiedBytes()];
-                Array.Copy( Writer.DebugOnly_GetInternalBuffer_BinaryOnly(), bytes, bytes.Length );
-                reader.ClearAndSwitchTo( bytes, false, null, ShouldWriteToSerializationTester.No );
+                MemoryStream stream = new MemoryStream();
+                Writer.WriteToStream( new BinaryWriter( stream ) );
+                reader.ClearAndSwitchTo( stream.ToArray(), false, null, ShouldWriteToSerializationTester.No );
             }
             return reader;
         }

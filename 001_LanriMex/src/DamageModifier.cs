@@ -375,7 +375,7 @@ namespace LanriMex
                 case EntityRollupType.KingUnitsOnly:
                     return Data.SpecialType.GetIsKingUnit();
                 case EntityRollupType.AIPOnDeathWhenNoneLeft:
-                    return Data.AIPOnDeathWhenNoneLeft != GameEntityTypeData.SpecialAIPAllottmentCases.None;
+                    return Data.AIPOnDeathWhenNoneLeft != 0;
                 case EntityRollupType.CivilWarWhenNoneLeft:
                     return Data.TriggerCivilWarWhenNoneLeft;
                 case EntityRollupType.HasExternalInvulnerability:

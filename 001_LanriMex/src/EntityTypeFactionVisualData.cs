@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmevel.AIW2.External;
 using IxsaTia;
 
 namespace LanriMex

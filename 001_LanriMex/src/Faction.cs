@@ -309,8 +309,8 @@ namespace LanriMex
 
         /// <summary>
         /// Recounts, from every finished squad's current mark stats, the faction's per-second metal,
-        /// science and hacking income, its energy and its metal storage. A stack counts once per
-        /// squad in it. Negative metal production is metal spent.
+        /// science and hacking income, its energy and its metal storage. Remains count for nothing;
+        /// a stack counts once per squad in it. Negative metal production is metal spent.
         /// </summary>
         public void DoPerSecondSimUpdate( ZenmevelSimContext Context )
         {
@@ -318,7 +318,7 @@ namespace LanriMex
             int energyProduced = 0, energyConsumed = 0, storage = 0;
             this.Entities.DoForEntities( delegate( GameEntity_Squad entity )
             {
-                if ( entity.SelfBuildingMetalRemaining > FInt.Zero )
+                if ( entity.SelfBuildingMetalRemaining > FInt.Zero || entity.SecondsSpentAsRemains >= 0 )
                     return DelReturn.Continue;
                 int squads = 1 + entity.ExtraStackedSquadsInThis;
                 GameEntityTypeData.MarkLevelStats stats = entity.DataForMark;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
@@ -180,6 +181,25 @@ namespace IxsaTia
         public static readonly List<ModalPopupData> CurrentPopups = new List<ModalPopupData>();
 
         /// <summary>
+        /// Messages for this player only, never sent to other players, each with the color it is
+        /// shown in, oldest first.
+        /// </summary>
+        public static readonly List<Pair<string, Color>> LocalMessages = new List<Pair<string, Color>>();
+
+        public static void AddLocalMessage( string Message, Color TextColor )
+        {
+            LocalMessages.Add( Pair<string, Color>.Create( Message, TextColor ) );
+        }
+
+        /// <summary>
+        /// Queues a popup with an OK button that just closes it.
+        /// </summary>
+        public static void ShowInternalPopup( string Title, string Message )
+        {
+            ModalPopupData.CreateAndLogOKStyle( false, null, Title, Message, "OK" );
+        }
+
+        /// <summary>
         /// For randomness outside the simulation (music order, sound pitch, fresh map seeds), so it
         /// is seeded from the clock and differs from run to run.
         /// </summary>
@@ -195,6 +215,25 @@ namespace IxsaTia
         /// The timings being gathered for the current frame.
         /// </summary>
         public static FramePartTimings NewTimingsBeingBuilt = new FramePartTimings();
+
+        /// <summary>
+        /// One stopwatch per section of the world step, each adding up the time spent between
+        /// BeginStopwatchSegment and EndStopwatchSegment for its section over all steps. A section's
+        /// stopwatch is made the first time it begins.
+        /// </summary>
+        public static readonly ZenmevelEnumIndexedArray_PerformanceSegment<Stopwatch> SegmentStopwatches = new ZenmevelEnumIndexedArray_PerformanceSegment<Stopwatch>();
+
+        public static void BeginStopwatchSegment( PerformanceSegment Segment )
+        {
+            if ( SegmentStopwatches[Segment] == null )
+                SegmentStopwatches[Segment] = new Stopwatch();
+            SegmentStopwatches[Segment].Start();
+        }
+
+        public static void EndStopwatchSegment( PerformanceSegment Segment )
+        {
+            SegmentStopwatches[Segment].Stop();
+        }
 
         /// <summary>
         /// True only in the store build.
@@ -257,6 +296,33 @@ namespace IxsaTia
         public static bool GetIsClientMode()
         {
             return NetworkHandler != null && NetworkHandler.GetIsClientMode();
+        }
+
+        /// <summary>
+        /// True unless this game is a client of another host: a game with no network layer, or
+        /// one played alone, is its own host.
+        /// </summary>
+        public static bool GetIsHostMode()
+        {
+            return !GetIsClientMode();
+        }
+
+        /// <summary>
+        /// True when a network layer is present and says other players take part in this game.
+        /// </summary>
+        public static bool GetIsThisGameCurrentlyMultiplayer()
+        {
+            return NetworkHandler != null && NetworkHandler.GetIsThisGameCurrentlyMultiplayer();
+        }
+
+        /// <summary>
+        /// Has the network layer, if there is one, start or stop listening for other players to
+        /// match the game now running. Without one there is nothing to listen with.
+        /// </summary>
+        public static void CheckForStartOrStopServerListening()
+        {
+            if ( NetworkHandler != null )
+                NetworkHandler.CheckForStartOrStopServerListening();
         }
 
         /// <summary>
@@ -333,11 +399,27 @@ namespace IxsaTia
             }
         }
 
+        /// <summary>
+        /// Writes an error entry to the named file in the player data folder: the time and the kind
+        /// of error on one line, then the text. Append false replaces the file's old contents. IO
+        /// errors reach the caller.
+        /// </summary>
+        public static void WriteToErrorFile( string FileName, string ErrorType, string Text, bool Append )
+        {
+            WriteToInfoFile( FileName, DateTime.Now + "\t" + ErrorType + Environment.NewLine + Text + Environment.NewLine, Append );
+        }
+
         private static string GetOldCopyPath( string Filepath, int CopyNumber )
         {
             return Path.Combine( Path.GetDirectoryName( Filepath ),
                 Path.GetFileNameWithoutExtension( Filepath ) + "_old" + CopyNumber + Path.GetExtension( Filepath ) );
         }
+
+        /// <summary>
+        /// The extension of a saved game's main file; the saver writes it and the save lists look
+        /// for it.
+        /// </summary>
+        public const string SaveMainExtension = ".save";
 
         /// <summary>
         /// The characters that no file name may hold on any platform the game runs on, so a name
@@ -382,9 +464,77 @@ namespace IxsaTia
         {
             return WriteNextInitStage( StageText + " (" + Current + "/" + Total + ")" );
         }
+
+        /// <summary>
+        /// The loading coroutines yield what this returns, which runs the routine to its end as a
+        /// nested coroutine. An exception thrown by the routine is logged as an error and ends just
+        /// the routine, so the loading coroutine that yielded it goes on.
+        /// </summary>
+        public static IEnumerator SafelyWrappedStartCoroutine( IEnumerator Routine )
+        {
+            while ( true )
+            {
+                bool hasMore;
+                try
+                {
+                    hasMore = Routine.MoveNext();
+                }
+                catch ( Exception e )
+                {
+                    ZenmevelDebugging.LogException( e, "Coroutine failed:", Verbosity.ShowAsError );
+                    hasMore = false;
+                }
+                if ( !hasMore )
+                    yield break;
+                yield return Routine.Current;
+            }
+        }
+        #endregion
+
+        #region Game
+        /// <summary>
+        /// Clears the game being played, so that a new one can be made or loaded, or the main menu
+        /// shown: the game-specific engine's own traces of it, the world with its accounts (a fresh
+        /// world takes its place), and which stages of the win and loss music have played.
+        /// </summary>
+        public static void ClearAllTraceOfExistingGame()
+        {
+            GameSpecificEngine.ClearAllTraceOfExistingGame();
+            World.ClearAllState();
+            HasPlayedGameWin_Stage1 = false;
+            HasPlayedGameWin_Stage2 = false;
+            HasPlayedGameLoss_Stage1 = false;
+        }
+
+        /// <summary>
+        /// Called when the program is about to quit. Marks the run as shutting down, which stops
+        /// further automatic game commands, then lets the game-specific engine and the network
+        /// layer, where present, do their own shutdown. Runs once, though each camera wrapper in
+        /// the scene reports the quit.
+        /// </summary>
+        public static void OnPreQuit()
+        {
+            if ( RunStatus == RunStatus.Shutdown )
+                return;
+            SetRunStatus( RunStatus.Shutdown );
+            if ( GameSpecificEngine != null )
+                GameSpecificEngine.OnPreQuit();
+            if ( NetworkHandler != null )
+                NetworkHandler.Shutdown();
+        }
         #endregion
 
         #region Helpers
+        /// <summary>
+        /// The distance and angle of the point from 0,0, the distance measured exactly rather than
+        /// by the fast estimate, so a point placed again from them lands where it was given.
+        /// </summary>
+        public static void GetVisuallyReliableDistanceAndAngle( ZenmevelPoint Point, out int Distance, out AngleRadians Angle )
+        {
+            Distance = Mat.DistanceBetweenPointsImprecise( ZenmevelPoint.ZeroZeroPoint, Point );
+            Angle = ZenmevelPoint.ZeroZeroPoint.GetAngleToRadians( Point );
+        }
+
         /// <summary>
         /// For example 3900 seconds gives "1:05".
         /// </summary>

@@ -814,10 +814,8 @@ namespace IxsaTia
                     throw new Exception( "Tried to call WriteToStream() on ZenmevelSerializationBuffer of mode " + Mode + ", which is not supported functionality.  Call ToString() instead." );
                 case ZenmevelSerializationMode.ByteArray:
                 case ZenmevelSerializationMode.PrivivoBinaryByteArray:
-                    // In the bit-packed mode this stops before the partly filled last byte, so up
-                    // to 7 trailing bits are not written; GetInternalOccupiedBytes does count that
-                    // byte.
-                    ByteWriter.Write( byteBuffer, 0, (int)indexOfNextCharacterOrByte ); //this has to be an INT for this to be the proper overload
+                    // In the bit-packed mode this includes the partly filled last byte.
+                    ByteWriter.Write( byteBuffer, 0, GetInternalOccupiedBytes() ); //this has to be an INT for this to be the proper overload
                     break;
             }
         }
