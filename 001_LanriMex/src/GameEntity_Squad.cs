@@ -576,14 +576,11 @@ namespace LanriMex
 
         #region Sim logic
         /// <summary>
-        /// Steps the systems, then moves toward the first valid order's point, squad or wormhole at
-        /// CalculatedSpeed, stopping on arrival.
+        /// Moves toward the first valid order's point, squad or wormhole at CalculatedSpeed,
+        /// stopping on arrival.
         /// </summary>
         public void DoEntityStepLogic_Ship( FInt LocalDeltaTime, ZenmevelSimContext Context )
         {
-            for ( int i = 0; i < this.Systems.Count; i++ )
-                EntitySimLogic.Instance.DoSystemStep( LocalDeltaTime, Context, this.Systems[i] );
-
             this.CalculatedCurrentShieldRadius = this.GetCurrentShieldPoints() > 0 ? this.DataForMark.ShieldRadius : 0;
             this.CalculatedSpeed = this.CalculateSpeed();
             this.MovedLastFrame = false;

@@ -312,6 +312,22 @@ namespace UnityEngine
         {
         }
 
+        private static Texture2D s_WhiteTexture;
+
+        /// <summary>A 4x4 texture of white pixels.</summary>
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (s_WhiteTexture == null)
+                {
+                    s_WhiteTexture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
+                    Array.Fill(s_WhiteTexture.m_Pixels, Color.white);
+                }
+                return s_WhiteTexture;
+            }
+        }
+
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false)
         {
         }
