@@ -136,7 +136,7 @@ public class GalaxyMapPlanet : GalaxyMapPlanetBase
             int newMarkLevel = 0;
             bool newWasPlanetSelected = false;
 
-            if ( planet.IntelLevel != IntelLevel.Nothing )
+            if ( planet.IntelLevel != PlanetIntelLevel.Nothing )
             {
                 stage = 50;
                 newOwner = planet.GetControllingFaction();
@@ -266,7 +266,7 @@ public class GalaxyMapPlanet : GalaxyMapPlanetBase
             if ( hoverData != null)
             {
                 isDarkened = true;
-                if ( planet.IntelLevel != IntelLevel.Nothing )
+                if ( planet.IntelLevel != PlanetIntelLevel.Nothing )
                 {
                     planet.DoForEntities( hoverData, ( GameEntity_Squad squad ) =>
                     {
@@ -278,7 +278,7 @@ public class GalaxyMapPlanet : GalaxyMapPlanetBase
             else if ( hoveredEntity != null )
             {
                 isDarkened = true;
-                if ( planet.IntelLevel != IntelLevel.Nothing )
+                if ( planet.IntelLevel != PlanetIntelLevel.Nothing )
                 {
                     planet.DoForEntities( hoveredEntity.TypeData, ( GameEntity_Squad squad ) =>
                     {
@@ -304,7 +304,7 @@ public class GalaxyMapPlanet : GalaxyMapPlanetBase
                     else if ( Planet.CurrentlyAllUnexploredPlanetsHoveredOver )
                     {
                         isDarkened = false;
-                        if ( planet.IntelLevel != IntelLevel.Nothing )
+                        if ( planet.IntelLevel != PlanetIntelLevel.Nothing )
                             isDarkened = true;
                         
                         if ( !isDarkened )
@@ -359,7 +359,7 @@ public class GalaxyMapPlanet : GalaxyMapPlanetBase
                 {
                     PlanetMapIcon.RelatedEntityOrNull = null;
                     PlanetMapIcon.RelatedTypeData = iconType;
-                    PlanetMapIcon.UpdateValues( newOwner, newMarkLevel, planetIsSelected ? ZenmevelGalaxyMapIcon.SelectedDrawType.SelectedTypeNotEntity : ZenmevelGalaxyMapIcon.SelectedDrawType.NotSelected, isDarkened, newPlanetWasGrayed, commandStationOrNull == null ? null : commandStationOrNull.SpriteIconOverlayGalaxyMap, commandStationControlGroup, 0, this );
+                    PlanetMapIcon.UpdateValues( newOwner, newMarkLevel, planetIsSelected ? ZenmevelGalaxyMapIcon.SelectedDrawType.AsPlanet : ZenmevelGalaxyMapIcon.SelectedDrawType.NotSelected, isDarkened, newPlanetWasGrayed, commandStationOrNull == null ? null : commandStationOrNull.SpriteIconOverlayGalaxyMap, commandStationControlGroup, 0, this );
                 }
             }
 
@@ -451,7 +451,7 @@ public class GalaxyMapPlanet : GalaxyMapPlanetBase
                             icon.gameObject.SetActive( true );
                             icon.RelatedEntityOrNull = newGimbal;
                             icon.RelatedTypeData = newGimbal.TypeData;
-                            icon.UpdateValues( newGimbal.PlanetFaction.Faction, 0, isSelected ? ZenmevelGalaxyMapIcon.SelectedDrawType.SelectedTypeEntity : ZenmevelGalaxyMapIcon.SelectedDrawType.NotSelected, isDarkened, false, null, controlGroupNumber, stackCount, this );
+                            icon.UpdateValues( newGimbal.PlanetFaction.Faction, 0, isSelected ? ZenmevelGalaxyMapIcon.SelectedDrawType.AsNormal : ZenmevelGalaxyMapIcon.SelectedDrawType.NotSelected, isDarkened, false, null, controlGroupNumber, stackCount, this );
                         }
                     }
                 }

@@ -827,7 +827,7 @@ public class ZenmevelPlacementGimbal : MonoBehaviour
 
         this.Icon.DrawFlair = false;
 
-        if (!ExternalVisualConstants.Instance.SuppressMarkLevelIcons || !GameSettings_AIW2.Current.GetBool(ZenmevelBoolSetting_AIW2.IncludeMarkLevels))
+        if (!ExternalVisualConstants.Instance.SuppressMarkLevelIcons || !GameSettings_AIW2.Current.GetBool(ZenmevelBoolSetting_AIW2.ShowMarkLevelsOnShipIcons))
         {
             this.Icon.DrawMarkLevel = false;
         }
