@@ -1153,7 +1153,7 @@ namespace LanriMex
                 // System names are prefixed with the entity's internal name, so the same system
                 // name on different entities maps to separate rows.
                 systemName = InternalName + "_" + systemName;
-                EntitySystemTypeData systemType = EntitySystemTypeDataTable.Instance.GetRowByName(systemName, false, null);
+                EntitySystemTypeData systemType = EntitySystemTypeDataTable.Instance.RowsByName[systemName];
                 if (systemType != null)
                 {
                     // An existing system row is read as a partial update. The ReadingPartialRecord

@@ -489,6 +489,106 @@ namespace IxsaTia
                 yield return Routine.Current;
             }
         }
+
+        /// <summary>
+        /// The program's loading routine, run as a coroutine by the start-up component once it has
+        /// set GameSpecificEngine with the game's presentation layer and front end. The version
+        /// table loads before the first yield, so the version is known by the first frame. Ends in
+        /// the main menu state.
+        /// </summary>
+        public static IEnumerator LoadEverything()
+        {
+            RememberCurrentThreadAsMainThread();
+            ZenmevelAssetBundleManager.BundleDirectoryGlobal = CurrentGameDataDirectory + "AssetBundles/";
+            ZenmevelAssetBundleManager.BundleDirectoryPerPlatform = CurrentGameDataDirectory + "AssetBundles/" + GetApplicationPlatform() + "/";
+
+            WriteNextInitStage( "Versions" );
+            // Expansions and mods are not known yet, so these three read the base game only.
+            GameVersionTable.Instance.Initialize( XmlLoadType.LoadBaseOnly );
+            yield return WriteNextInitStage( "Name Swaps" );
+            LookupSwapTable.Instance.Initialize( XmlLoadType.LoadBaseOnly );
+            yield return WriteNextInitStage( "Expansions" );
+            ExpansionTable.Instance.Initialize( XmlLoadType.LoadBaseOnly );
+            yield return WriteNextInitStage( "Mods" );
+            XmlModTable.Instance.Initialize( XmlLoadType.LoadBaseOnly );
+
+            yield return WriteNextInitStage( "Settings" );
+            ZenmevelSettingTable.Instance.Initialize( XmlLoadType.Directory );
+            GameSettings.LoadFromDisk();
+
+            yield return WriteNextInitStage( "Input" );
+            InputActionTypeDataTable.Instance.Initialize( XmlLoadType.Directory );
+            yield return WriteNextInitStage( "Achievements" );
+            AchievementTable.Instance.Initialize( XmlLoadType.Directory );
+            yield return WriteNextInitStage( "Music" );
+            MusicTypeData.Initialize();
+            yield return WriteNextInitStage( "Interface" );
+            ZenmevelUIPrefabTable.Instance.Initialize( XmlLoadType.Directory );
+            ZenmevelUI_WindowTable.Instance.Initialize( XmlLoadType.Directory );
+            yield return WriteNextInitStage( "Icons" );
+            ExternalIconDictionaryTable.Instance.Initialize( XmlLoadType.Directory );
+            yield return WriteNextInitStage( "Core Constants" );
+            ExternalCoreConstants.Instance.LoadFromDisk();
+
+            yield return SafelyWrappedStartCoroutine( GameSpecificEngine.LoadExternalDataEarly() );
+
+            // The sound root is built with the early visual constants, and the buses need it.
+            yield return WriteNextInitStage( "Sounds" );
+            SFXBusTable.Instance.Initialize( XmlLoadType.Directory );
+            SFXItemTable.Instance.Initialize( XmlLoadType.Directory );
+            yield return SafelyWrappedStartCoroutine( SFXItemTable.Instance.LoadFinalSFXStuff() );
+
+            yield return SafelyWrappedStartCoroutine( GameSpecificEngine.LoadExternalDataLate() );
+
+            yield return WriteNextInitStage( "Profile" );
+            // The profile used last time, or a new one on the first start. The game's part of a
+            // profile refers to the game's tables, so this waits for them.
+            PlayerProfile profile = null;
+            if ( !ZenmevelStrings.IsEmpty( GameSettings.Current.LastProfileNameSelected ) )
+                profile = PlayerProfile.LoadFromDisk( GameSettings.Current.LastProfileNameSelected, false );
+            if ( profile == null )
+            {
+                profile = PlayerProfile.CreateBrandNew( "Player" );
+                profile.SaveToDisk();
+            }
+            PlayerProfile.Local = profile;
+
+            // The display settings loaded above take effect once the framerate types exist.
+            GameSettings.Current.RefreshGraphicsSettings();
+
+            yield return WriteNextInitStage( "World" );
+            World.ClearAllState();
+            GameSpecificEngine.OnApplicationInitialization();
+            HasFinishedInitialization = true;
+            SetRunStatus( RunStatus.OnMainMenu );
+        }
+        #endregion
+
+        #region Frame
+        /// <summary>
+        /// The start-up component calls this every frame. Until loading has finished only the
+        /// clock runs.
+        /// </summary>
+        public static void DoPerFrameUpdate()
+        {
+            GameDeltaTime = Time.deltaTime;
+            SmoothDeltaTime = Time.smoothDeltaTime;
+            ZenmevelTime.Update( GameDeltaTime );
+            if ( !HasFinishedInitialization )
+                return;
+            WorkThreadWasInUseAtBeginningOfThisCycle = WorkThreadIsRunning;
+
+            // The interface takes its clicks before the game's input handlers see the mouse.
+            ZenmevelUI.Instance.DoPerFrameUpdate();
+            ZenmevelInput.CheckInput();
+            ZenmevelMixerAndBuses.UpdateVolumesIfNeeded();
+            GameSpecificEngine.OnUpdate_GameSpecificEngine();
+            GameSpecificEngine.UpdateStreaming();
+            bool stalledWaitingOnConnections;
+            GameSpecificEngine.ProcessSimStep( out stalledWaitingOnConnections );
+            if ( World.Instance.IsLoaded )
+                GameSpecificEngine.UpdateAllVisuals();
+        }
         #endregion
 
         #region Game

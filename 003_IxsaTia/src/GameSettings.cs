@@ -150,8 +150,8 @@ namespace IxsaTia
                         Buffer.Add(Setting.InternalName, this._DoNotReferenceDirectly_FloatSettings[Setting]);
                         break;
                     case ZenmevelSettingType.FIntHidden:
-                        // FInt is written as its raw value rather than as a formatted number.
-                        Buffer.Add(Setting.InternalName, this._DoNotReferenceDirectly_FIntSettings[Setting].RawValue);
+                        // FInt is written as the decimal number that DeserializeFrom reads back.
+                        Buffer.Add(Setting.InternalName, this._DoNotReferenceDirectly_FIntSettings[Setting].ReadableString);
                         break;
                     case ZenmevelSettingType.StringHidden:
                         Buffer.Add(Setting.InternalName, this._DoNotReferenceDirectly_StringSettings[Setting]);

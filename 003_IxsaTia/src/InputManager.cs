@@ -243,6 +243,8 @@ namespace IxsaTia
                                     break;
                             }
                         }
+                        // A double press right after a double press that was let go is a triple.
+                        lCurrData.IsTriplePressed = lCurrData.IsDoublePressed && lPrevData.IsDoubleReleased;
                         lCurrData.TimePressed = Time.time;
                     }
                 }

@@ -41,6 +41,8 @@ namespace IxsaTia
                     string dirName = Path.GetFileName(modDirs[i]);
                     // Creates the row if it does not exist yet.
                     XmlMod mod = GetRowByName(dirName, true);
+                    // The folder is all the data a mod row has, so it is not reported as missing.
+                    mod.HasReadData = true;
                     mod.SortOrder = sortOrder++;
                 }
             }

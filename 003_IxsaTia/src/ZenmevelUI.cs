@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using TMPro;
 
 namespace IxsaTia
@@ -107,6 +108,100 @@ namespace IxsaTia
             Instance = this;
             CaptureCurrentTime();
         }
+
+        #region Per frame
+        /// <summary>
+        /// The interface's work for one frame, which the engine's frame routine calls once loading
+        /// has finished: a new update cycle and clock, the pointer routed to the element under it,
+        /// then every window's update (which shows or hides it and updates the elements of a shown
+        /// one).
+        /// </summary>
+        public void DoPerFrameUpdate()
+        {
+            UpdateCycle++;
+            CaptureCurrentTime();
+            RouteMouse();
+
+            List<ZenmevelUI_Window> windows = ZenmevelUI_WindowTable.Instance.Rows;
+            for ( int i = 0; i < windows.Count; i++ )
+            {
+                ZenmevelUI_Window window = windows[i];
+                // The controllers write their data first, so the elements show it in the same
+                // frame.
+                window.OnUpdateVolatileDataFromMainThread();
+                window.OnUpdateWindow( Time.deltaTime );
+                if ( GetIsShown( window ) )
+                    window.OnMainThreadUpdate();
+            }
+        }
+
+        /// <summary>
+        /// True while the window's controller is in one of the shown-window lists, as its last
+        /// update left it.
+        /// </summary>
+        private static bool GetIsShown( ZenmevelUI_Window Window )
+        {
+            return CurrentlyShownWindows_ThatAllowNormalNormalInputHandlers.Contains( Window.Controller ) ||
+                CurrentlyShownWindowsWith_PreventsNormalInputHandlers.Contains( Window.Controller );
+        }
+
+        /// <summary>
+        /// The element the pointer was over at the last routing; it gets the exit when the pointer
+        /// leaves it.
+        /// </summary>
+        private ZenmevelUI_Element elementUnderMouse;
+
+        /// <summary>
+        /// Does the engine's event system's part for the interface: the element under the pointer
+        /// gets the enter and exit events, and a release of the left button over it is its click,
+        /// which a clickable element hands to its controller as a MouseHandlingInput.
+        /// </summary>
+        private void RouteMouse()
+        {
+            PointerEventData eventData = new PointerEventData( EventSystem.current );
+            eventData.position = Input.mousePosition;
+            ZenmevelUI_Element found = FindElementAt( eventData.position );
+            if ( found != elementUnderMouse )
+            {
+                if ( elementUnderMouse )
+                    elementUnderMouse.OnPointerExit( eventData );
+                elementUnderMouse = found;
+                if ( found )
+                    found.OnPointerEnter( eventData );
+            }
+            if ( found && Input.GetKeyUp( KeyCode.Mouse0 ) && found is IPointerClickHandler clickHandler )
+                clickHandler.OnPointerClick( eventData );
+        }
+
+        /// <summary>
+        /// The shown element whose box holds the screen position, or null. Interface space starts
+        /// at the top left of the screen with Y growing downward, one unit a pixel; an element's
+        /// box is offset by its window's position.
+        /// </summary>
+        private static ZenmevelUI_Element FindElementAt( Vector2 ScreenPosition )
+        {
+            float x = ScreenPosition.x;
+            float y = Screen.height - ScreenPosition.y;
+            List<ZenmevelUI_Window> windows = ZenmevelUI_WindowTable.Instance.Rows;
+            for ( int i = 0; i < windows.Count; i++ )
+            {
+                ZenmevelUI_Window window = windows[i];
+                if ( !GetIsShown( window ) )
+                    continue;
+                for ( int j = 0; j < window.Elements.Count; j++ )
+                {
+                    ZenmevelUI_Element element = window.Elements[j];
+                    if ( !element.IsConsideredActive || !element.IsConsideredInitialized )
+                        continue;
+                    float left = window.UISpaceX + element.UISpaceX;
+                    float top = window.UISpaceY + element.UISpaceY;
+                    if ( x >= left && x < left + element.UISpaceWidth && y >= top && y < top + element.UISpaceHeight )
+                        return element;
+                }
+            }
+            return null;
+        }
+        #endregion
 
         /// <summary>
         /// The height the text needs at this width: its line count times its font size. Lines are

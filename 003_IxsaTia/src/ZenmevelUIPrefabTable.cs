@@ -39,7 +39,7 @@ namespace IxsaTia {
                                             Verbosity.ShowAsError );
             } else if (!TypeDataObject.IsUnusualPrefab) {
                 //Force the main RectTransform to be at zero zero so unity doesn't get upset about it
-                RectTransform t = TypeDataObject.PrefabObject.GetComponentInChildren<RectTransform>();
+                RectTransform t = TypeDataObject.PrefabObject.GetComponentInChildren<RectTransform>( true );
                 // This runs only on prefabs not flagged unusual, which are left with their
                 // positions as authored.
                 t.position = Mat.V3_Zero;

@@ -42,6 +42,13 @@ namespace UnityEngine.Audio
             return true;
         }
 
-        public bool GetFloat(string name, out float value) { return parameters.TryGetValue(name, out value); }
+        /// <summary>
+        /// The mixer asset is a blank placeholder, so every parameter is exposed and starts at 0 dB.
+        /// </summary>
+        public bool GetFloat(string name, out float value)
+        {
+            parameters.TryGetValue(name, out value);
+            return true;
+        }
     }
 }

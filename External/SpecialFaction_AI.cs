@@ -1,0 +1,30 @@
+using LanriMex;
+
+namespace Zenmevel.AIW2.External
+{
+    /// <summary>
+    /// An AI faction: at war with the players and allied with the other AI factions.
+    /// </summary>
+    public class SpecialFaction_AI : SpecialFaction_NaturalObject
+    {
+        public override void SetStartingFactionRelationships( Faction faction )
+        {
+            for ( int i = 0; i < World_AIW2.Instance.Factions.Count; i++ )
+            {
+                Faction other = World_AIW2.Instance.Factions[i];
+                if ( other == faction )
+                    continue;
+                if ( other.Type == FactionType.Player )
+                    faction.FactionIndicesIAmHostileTo.Add( other.FactionIndex );
+                else if ( other.Type == FactionType.AI )
+                    faction.FactionIndicesIAmAlliedWith.Add( other.FactionIndex );
+            }
+            faction.UpdateHostileToAndAlliedWithArrays();
+        }
+
+        public override string GetSpecialFactionName()
+        {
+            return "AI";
+        }
+    }
+}

@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using IxsaTia;
+using LanriMex;
+
+namespace Zenmevel.AIW2.External
+{
+    /// <summary>
+    /// The faction that owns wormholes and other natural objects: it is at peace with everyone
+    /// and does nothing of its own. The player and AI factions build on it.
+    /// </summary>
+    public class SpecialFaction_NaturalObject : ISpecialFactionImplementation
+    {
+        public virtual void SetStartingFactionRelationships( Faction faction )
+        {
+            faction.UpdateHostileToAndAlliedWithArrays();
+        }
+
+        public bool GetShouldAttackNormallyExcludedTarget( Faction faction, GameEntity_Squad Target )
+        {
+            return false;
+        }
+
+        public void SeedStartingEntities_EarlyMajorFactionClaimsOnly( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
+        {
+            // Starting entities: the new-game job (issue 7).
+        }
+
+        public void SeedStartingEntities_LaterEverythingElse( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
+        {
+            // Starting entities: the new-game job (issue 7).
+        }
+
+        public bool GetNeedsToRunLongRangePlanning( Faction faction, FInt SecondsSinceLastRun, ZenmevelSimContext Context )
+        {
+            return false;
+        }
+
+        public void DoLongRangePlanning_OnBackgroundNonSimThread( Faction faction, ILongRangePlanningContext Context )
+        {
+            // Long-range planning: the simulation job (issue 8).
+        }
+
+        public void DoPerSimStepLogic_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        {
+            // Per-step faction logic: the simulation job (issue 8).
+        }
+
+        public void DoPerSecondLogic_Stage1Clearing_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        {
+            // Per-second faction logic: the simulation job (issue 8).
+        }
+
+        public void DoPerSecondLogic_Stage2Aggregating_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        {
+            // Per-second faction logic: the simulation job (issue 8).
+        }
+
+        public void DoPerSecondLogic_Stage3Main_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        {
+            // Per-second faction logic: the simulation job (issue 8).
+        }
+
+        public void DoPerSecondNonSimUpdate_OnBackgroundNonSimThread_NonBlocking( Faction faction, ZenmevelSimContext Context )
+        {
+            // Per-second faction logic: the simulation job (issue 8).
+        }
+
+        public void ProcessFactionConfigCustomFields( Faction faction, ConfigurationForFaction FactionConfig )
+        {
+            // These factions define no custom fields.
+        }
+
+        public int GetRaidDesirability( Faction Faction, Planet planet )
+        {
+            // Raid planning: the simulation job (issue 8). Until then no planet draws raids.
+            return 0;
+        }
+
+        public int GetRaidTraversalDifficulty( Faction Faction, Planet planet )
+        {
+            // Raid planning: the simulation job (issue 8).
+            return 0;
+        }
+
+        public AIDefensePlacer GetAIDefensePlacerForPlanet( Faction faction, Planet planet, ZenmevelSimContext Context )
+        {
+            return AIDefensePlacerTable.Instance.DefaultRow;
+        }
+
+        public void AssignDefenseValuesTo( Faction faction, List<Planet> planets, ZenmevelSimContext Context )
+        {
+            // Planet defence values: the new-game job (issue 7).
+        }
+
+        public List<Planet> FindPath( Faction faction, Planet origin, Planet destination, ZenmevelSimContext Context )
+        {
+            // No pathing of its own: Faction.FindPath then takes the shortest path by links.
+            return null;
+        }
+
+        public void DoOnFirstDeathLogic( GameEntity_Squad entity, EntitySystem FiringSystemOrNull, ZenmevelSimContext Context )
+        {
+            // Death reactions: the simulation job (issue 8).
+        }
+
+        public void DoOnAnyDeathLogic( GameEntity_Squad entity, EntitySystem FiringSystemOrNull, ZenmevelSimContext Context )
+        {
+            // Death reactions: the simulation job (issue 8).
+        }
+
+        public void DoOnAnyDeathLogic_FromCentralLoop_NotJustMyOwnShips( ref int debugStage, GameEntity_Squad entity, EntitySystem FiringSystemOrNull, Faction factionThatKilledEntity, Faction entityOwningFaction, int numExtraStacksKilled, ZenmevelSimContext Context )
+        {
+            // Death reactions: the simulation job (issue 8).
+        }
+
+        public void MinorFactionAIPEquivalentIncrease( FInt AIPEquivalent )
+        {
+            // Not a minor faction, so AI progress does not scale it.
+        }
+
+        public virtual string GetSpecialFactionName()
+        {
+            return "Natural Objects";
+        }
+
+        public void WriteTextToSecondLineOfLeftSidebarInLobby( ConfigurationForFaction FactionConfig, ZenmevelDoubleCharacterBuffer buffer )
+        {
+            // Lobby text: the interface job (issue 13).
+        }
+
+        public void DoOnSpawnsOnDeath( GameEntity_Squad dyingEntity, GameEntity_Squad oneOfTheSpawningEntities, ZenmevelSimContext Context )
+        {
+            // Death reactions: the simulation job (issue 8).
+        }
+
+        public FInt GetHackingTimeModifier( Faction faction )
+        {
+            return FInt.One;
+        }
+
+        public bool IsAudioCueSuppressed( GameEntity_Squad squad )
+        {
+            return false;
+        }
+
+        public void ModdableGameCommandExecution( string ModdableCommandCode, string RelatedString, List<int> RelatedIntegers, Faction Faction, ZenmevelSimContext Context )
+        {
+            // These factions take no mod commands.
+        }
+    }
+}

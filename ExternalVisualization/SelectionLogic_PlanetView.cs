@@ -1,0 +1,60 @@
+using IxsaTia;
+using LanriMex;
+using UnityEngine;
+
+namespace Zenmevel.AIW2.External
+{
+    /// <summary>
+    /// Dragging with the left mouse button draws the selection box; on release the player's squads
+    /// inside it on the viewed planet are selected, replacing the selection unless Shift is held.
+    /// </summary>
+    public class SelectionLogic_PlanetView : IUpdateCycler
+    {
+        private SelectionManager manager;
+
+        public void Init( IUpdateSource Source )
+        {
+            manager = (SelectionManager)Source;
+        }
+
+        public void RunUpdate()
+        {
+            Camera camera = ZenmevelMainGameVisuals.MainViewCamera;
+            if ( !camera || Engine_AIW2.Instance.CurrentGameViewMode != GameViewMode.MainGameView )
+                return;
+            if ( Input.GetKeyDown( KeyCode.Mouse0 ) )
+            {
+                manager.isSelecting = true;
+                manager.mousePosition = Input.mousePosition;
+            }
+            if ( !manager.isSelecting )
+                return;
+            // Screen points in pixels become viewport points from 0 to 1; depth spans the clip range.
+            Vector3 start = new Vector3( manager.mousePosition.x / camera.pixelWidth, manager.mousePosition.y / camera.pixelHeight, camera.nearClipPlane );
+            Vector3 end = new Vector3( Input.mousePosition.x / camera.pixelWidth, Input.mousePosition.y / camera.pixelHeight, camera.farClipPlane );
+            Vector3 min = Vector3.Min( start, end );
+            Vector3 max = Vector3.Max( start, end );
+            manager.selectionViewportBounds.SetMinMax( min, max );
+            if ( Input.GetKey( KeyCode.Mouse0 ) )
+                return;
+
+            manager.isSelecting = false;
+            Planet planet = Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed();
+            if ( planet == null )
+                return;
+            if ( !Input.GetKey( KeyCode.LeftShift ) && !Input.GetKey( KeyCode.RightShift ) )
+                Engine_AIW2.Instance.ClearSelection( SelectionCommandScope.CurrentPlanet, true, false );
+            planet.DoForEntities( delegate( GameEntity_Squad entity )
+            {
+                if ( entity.GetMayBeSelected() && manager.IsWithinSelectionBounds( entity.WorldLocation.ToVisualMainGameCoordinates_Numerics() ) )
+                    entity.Select( false );
+                return DelReturn.Continue;
+            } );
+        }
+
+        public void ClearWhenNotInThisMode()
+        {
+            manager.isSelecting = false;
+        }
+    }
+}

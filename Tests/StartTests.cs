@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using IxsaTia;
+using LanriMex;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer( "Tests.StartTests+RunFirst", "Tests" )]
+
+namespace Tests
+{
+    /// <summary>
+    /// Starts the program as Host does (the same scene and start-up code, GameData from the build
+    /// output, a temporary player-data folder) and checks the start, the console and the plug-ins.
+    /// </summary>
+    /// <summary>
+    /// Every test that needs the running program is in this collection and shares one start.
+    /// </summary>
+    [CollectionDefinition( "Started game" )]
+    public class StartedGameCollection : ICollectionFixture<StartTests.StartedGame>
+    {
+    }
+
+    [Collection( "Started game" )]
+    public class StartTests
+    {
+        /// <summary>
+        /// The program, started once for these tests: the engine keeps its tables in static
+        /// state, so it starts once a process, as Host does. Quits when the tests are done.
+        /// </summary>
+        public class StartedGame : IDisposable
+        {
+            public readonly string PlayerDataDirectory = Path.Combine( Path.GetTempPath(), "start_" + Path.GetRandomFileName() ) + "/";
+            public readonly string ErrorTextAtStart;
+            public readonly List<Exception> ExceptionsAtStart;
+
+            public StartedGame()
+            {
+                PlayerLoop.Reset();
+                Engine_Universal.CurrentBaseDirectory = AppContext.BaseDirectory;
+                Engine_Universal.CurrentGameDataDirectory = AppContext.BaseDirectory + "GameData/";
+                Engine_Universal.CurrentPlayerDataDirectory = PlayerDataDirectory;
+                Engine_Universal.LastErrorText = string.Empty;
+                GameScene.Build();
+                for ( int frame = 0; frame < 1000 && !Engine_Universal.HasFinishedInitialization; frame++ )
+                    PlayerLoop.RunFrame( 0.016f );
+                // Some frames at the main menu as well.
+                for ( int frame = 0; frame < 30; frame++ )
+                    PlayerLoop.RunFrame( 0.016f );
+                ErrorTextAtStart = Engine_Universal.LastErrorText;
+                ExceptionsAtStart = PlayerLoop.Exceptions.ToList();
+            }
+
+            public void Dispose()
+            {
+                PlayerLoop.Quit();
+                PlayerLoop.Reset();
+            }
+        }
+
+        /// <summary>
+        /// Runs these tests before the others, whose own test tables the start's checks across
+        /// all loaded tables would otherwise see.
+        /// </summary>
+        public class RunFirst : ITestCollectionOrderer
+        {
+            public IEnumerable<ITestCollection> OrderTestCollections( IEnumerable<ITestCollection> TestCollections )
+            {
+                return TestCollections.OrderBy( Collection => Collection.DisplayName == "Started game" ? 0 : 1 );
+            }
+        }
+
+        private readonly StartedGame game;
+
+        public StartTests( StartedGame Game )
+        {
+            game = Game;
+        }
+
+        [Fact]
+        public void StartLoadsEverythingWithNoErrorAndReachesTheMainMenu()
+        {
+            Assert.Equal( string.Empty, game.ErrorTextAtStart );
+            Assert.Empty( game.ExceptionsAtStart );
+            Assert.True( Engine_Universal.HasFinishedInitialization );
+            Assert.Equal( RunStatus.OnMainMenu, Engine_Universal.RunStatus );
+            Assert.Equal( GameViewMode.ModalMenu, Engine_AIW2.Instance.CurrentGameViewMode );
+            Assert.True( File.Exists( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" ) );
+        }
+
+        [Fact]
+        public void TypedCommandsRunAndAnUnknownOneIsAnswered()
+        {
+            Assert.Equal( "fullscreen = True", Uniterm.Execute( "fullscreen true" ) );
+            Assert.Equal( "fullscreen = True", Uniterm.Execute( "fullscreen" ) );
+            Assert.True( Screen.fullScreen );
+            Assert.Equal( "Screenshot saved to a.png", Uniterm.Execute( "screenshot a.png" ) );
+            Assert.Equal( "Unknown command: nosuchcommand", Uniterm.Execute( "nosuchcommand 1" ) );
+        }
+
+        [Fact]
+        public void APlugInClassNamedInXmlLoadsAndItsDllSetupRunsOnce()
+        {
+            Assert.True( ExternalCoreConstants.Instance.GameSaverClass.IsValidImplementation );
+            SimPlanner planner = SimPlanner.Instance;
+            Assert.NotNull( planner );
+            Assert.Equal( "External", planner.GetType().Assembly.GetName().Name );
+
+            // Loading from the same DLL again finds it loaded and does not run its setup again.
+            Engine_Universal.CurrentGameDataDirectory = AppContext.BaseDirectory + "GameData/";
+            IGameSaver saver = ExternalCoreConstants.Instance.GameSaverClass.CreateNewInstance();
+            Assert.Same( planner.GetType().Assembly, saver.GetType().Assembly );
+            Assert.Same( planner, SimPlanner.Instance );
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System.Linq;
+using IxsaTia;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The interface through the example window (GameData/Configuration/UIWindow): its elements,
+    /// made from the row's directives, follow their controllers each frame and pass clicks and
+    /// typed text to them. Each test shows the window and hides it again.
+    /// </summary>
+    [Collection( "Started game" )]
+    public class UiTests
+    {
+        private readonly ZenmevelUI_Window window = ZenmevelUI_WindowTable.Instance.GetRowByName( "ExampleWindow" );
+
+        private ZenmevelUI_Text Greeting { get { return window.Elements.OfType<ZenmevelUI_Text>().Single(); } }
+        private ZenmevelUI_Input NameInput { get { return window.Elements.OfType<ZenmevelUI_Input>().Single(); } }
+        private ZenmevelUI_Button CountButton { get { return window.Elements.OfType<ZenmevelUI_Button>().Single(); } }
+
+        private string GreetingText { get { return Greeting.ReferenceText.text; } }
+
+        private int ClicksShown()
+        {
+            return int.Parse( GreetingText.Substring( GreetingText.LastIndexOf( ' ' ) + 1 ) );
+        }
+
+        private static void RunFrames( int Count )
+        {
+            for ( int i = 0; i < Count; i++ )
+                PlayerLoop.RunFrame( 0.016f );
+        }
+
+        /// <summary>
+        /// Presses and releases the left button at a point in interface space (from the top left
+        /// of the screen, Y downward).
+        /// </summary>
+        private static void ClickAt( float X, float Y )
+        {
+            Input.mousePosition = new Vector3( X, Screen.height - Y, 0 );
+            Input.SetMouseButton( 0, true );
+            RunFrames( 1 );
+            Input.SetMouseButton( 0, false );
+            RunFrames( 1 );
+        }
+
+        private static void ClickOn( ZenmevelUI_Element Element )
+        {
+            ClickAt( Element.UISpaceX + Element.UISpaceWidth / 2, Element.UISpaceY + Element.UISpaceHeight / 2 );
+        }
+
+        private void SetShown( bool Shown )
+        {
+            if ( window.Canvas.enabled != Shown )
+                Uniterm.Execute( "examplewindow" );
+            RunFrames( 1 );
+        }
+
+        [Fact]
+        public void TheExampleWindowShowsItsControllersTextAndPassesClicksAndTypingToThem()
+        {
+            Assert.Equal( new[] { "bCount", "iName", "tGreeting" }, window.Elements.Select( Element => Element.Controller.GetType().Name ) );
+            Assert.Equal( new Rect( 230, 60, 90, 30 ), new Rect( CountButton.UISpaceX, CountButton.UISpaceY, CountButton.UISpaceWidth, CountButton.UISpaceHeight ) );
+            SetShown( true );
+            try
+            {
+                Assert.True( window.Canvas.enabled );
+                Assert.StartsWith( "Hello, ", GreetingText );
+                int clicks = ClicksShown();
+
+                ClickOn( CountButton );
+                NameInput.ReferenceInputField.SimulateTyping( "Ada" );
+                RunFrames( 2 );
+
+                Assert.Equal( "Hello, Ada. Clicks: " + ( clicks + 1 ), GreetingText );
+            }
+            finally
+            {
+                SetShown( false );
+            }
+        }
+
+        [Fact]
+        public void AHiddenWindowIsNotUpdatedNorClicked()
+        {
+            SetShown( true );
+            try
+            {
+                NameInput.ReferenceInputField.text = string.Empty;
+                NameInput.ReferenceInputField.SimulateTyping( "Bo" );
+                RunFrames( 2 );
+                int clicks = ClicksShown();
+                SetShown( false );
+                Assert.False( window.Canvas.enabled );
+
+                NameInput.ReferenceInputField.SimulateTyping( "b" );
+                ClickOn( CountButton );
+                RunFrames( 2 );
+                Assert.Equal( "Hello, Bo. Clicks: " + clicks, GreetingText );
+
+                // Shown again, it takes up what was typed meanwhile; the click made while hidden
+                // is lost.
+                SetShown( true );
+                RunFrames( 2 );
+                Assert.Equal( "Hello, Bob. Clicks: " + clicks, GreetingText );
+            }
+            finally
+            {
+                SetShown( false );
+            }
+        }
+
+        [Fact]
+        public void AClickBesideTheButtonIsNotRouted()
+        {
+            SetShown( true );
+            try
+            {
+                int clicks = ClicksShown();
+                ClickAt( CountButton.UISpaceX + CountButton.UISpaceWidth + 1, CountButton.UISpaceY + 1 );
+                RunFrames( 1 );
+                Assert.Equal( clicks, ClicksShown() );
+            }
+            finally
+            {
+                SetShown( false );
+            }
+        }
+    }
+}
