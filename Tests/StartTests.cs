@@ -89,7 +89,11 @@ namespace Tests
             Assert.True( Engine_Universal.HasFinishedInitialization );
             Assert.Equal( RunStatus.OnMainMenu, Engine_Universal.RunStatus );
             Assert.Equal( GameViewMode.ModalMenu, Engine_AIW2.Instance.CurrentGameViewMode );
-            Assert.True( File.Exists( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" ) );
+            Assert.Contains( "Init stage: World", File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" ) );
+            // The balance dump has its header and a line for each ship type.
+            string[] balance = File.ReadAllLines( game.PlayerDataDirectory + "GameEntityReferenceData.csv" );
+            Assert.StartsWith( "Title,", balance[0] );
+            Assert.Contains( balance, Line => Line.Contains( ",AI Command Station," ) );
         }
 
         [Fact]
