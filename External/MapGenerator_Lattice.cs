@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using IxsaTia;
 using LanriMex;
 
@@ -6,46 +8,55 @@ namespace Zenmevel.AIW2.External
     /// <summary>
     /// Lays the planets out on a grid and links each to its neighbours.
     /// </summary>
-    public class MapGenerator_Lattice : IMapGenerator
+    public class MapGenerator_Lattice : MapGenerator_Base
     {
-        public void Generate( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
+        /// <summary>
+        /// The planets fill a square grid row by row, centred on the galaxy, each moved off its
+        /// grid point by up to a third of the spacing. Each is linked to the planets left of and
+        /// above it; then about one link in four is dropped, unless dropping it would cut the
+        /// galaxy in two.
+        /// </summary>
+        public override void Generate( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
         {
-            // Map layout: the new-game job (issue 7).
-        }
+            int count = MapConfig.GetClampedNumberOfPlanetsForMapType( MapType );
+            int columns = (int)Math.Ceiling( Math.Sqrt( count ) );
+            int rows = ( count + columns - 1 ) / columns;
+            int jitter = PlanetSpacing / 3;
+            for ( int i = 0; i < count; i++ )
+            {
+                int column = i % columns;
+                int row = i / columns;
+                int x = ( column * 2 - columns + 1 ) * PlanetSpacing / 2 + Context.RandomToUse.NextInclus( -jitter, jitter );
+                int y = ( row * 2 - rows + 1 ) * PlanetSpacing / 2 + Context.RandomToUse.NextInclus( -jitter, jitter );
+                Planet planet = galaxy.AddPlanet( PlanetType.Normal, x, y, Context );
+                planet.Mapgen_WorkingGridX = column;
+                planet.Mapgen_WorkingGridY = row;
+                if ( column > 0 )
+                    planet.AddLinkTo( galaxy.Planets[i - 1] );
+                if ( row > 0 )
+                    planet.AddLinkTo( galaxy.Planets[i - columns] );
+            }
 
-        public void DetermineAiHomeworlds( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
-        {
-            // AI homeworlds: the new-game job (issue 7).
-        }
-
-        public void DetermineAiOwnership( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
-        {
-            // AI ownership: the new-game job (issue 7).
-        }
-
-        public void SetInitialPlayerVision( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
-        {
-            // Starting vision: the new-game job (issue 7).
-        }
-
-        public void SeedNormalEntities( Planet planet, ZenmevelSimContext Context, MapTypeData MapType, Tutorial.TutorialPlanetOwnershipAndSpawning TutorialDataOrNull )
-        {
-            // Planet contents: the new-game job (issue 7).
-        }
-
-        public void SeedSpecialEntities_EarlyPreMajorFactionClaims( Galaxy galaxy, ZenmevelSimContext Context, MapTypeData MapType )
-        {
-            // Special entities: the new-game job (issue 7).
-        }
-
-        public void SeedSpecialEntities_MiddlePostMajorFactionClaims( Galaxy galaxy, ZenmevelSimContext Context, MapTypeData MapType )
-        {
-            // Special entities: the new-game job (issue 7).
-        }
-
-        public void SeedSpecialEntities_LateAfterAllFactionSeeding( Galaxy galaxy, ZenmevelSimContext Context, MapTypeData MapType )
-        {
-            // Special entities: the new-game job (issue 7).
+            for ( int i = 0; i < count; i++ )
+            {
+                Planet planet = galaxy.Planets[i];
+                List<Planet> later = new List<Planet>();
+                planet.DoForLinkedNeighbors( delegate ( Planet neighbor )
+                {
+                    if ( neighbor.PlanetIndex > planet.PlanetIndex )
+                        later.Add( neighbor );
+                    return DelReturn.Continue;
+                } );
+                for ( int j = 0; j < later.Count; j++ )
+                {
+                    if ( Context.RandomToUse.Next( 0, 4 ) != 0 )
+                        continue;
+                    planet.RemoveLinkTo( later[j] );
+                    if ( !planet.MapGenOnly_GetIsConnectedByAnyLinksTo( later[j] ) )
+                        planet.AddLinkTo( later[j] );
+                }
+            }
+            LogPlanets( galaxy );
         }
     }
 }

@@ -6,46 +6,37 @@ namespace Zenmevel.AIW2.External
     /// <summary>
     /// Lays the planets out around a circle and links each to the next.
     /// </summary>
-    public class MapGenerator_Ring : IMapGenerator
+    public class MapGenerator_Ring : MapGenerator_Base
     {
-        public void Generate( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
+        /// <summary>
+        /// The planets go round a circle centred on the galaxy, sized so that neighbours are about
+        /// the planet spacing apart, each moved in or out and along the circle by a little. Each is
+        /// linked to the next, the last to the first; and about one planet in four also gets a
+        /// shortcut to the planet two further on.
+        /// </summary>
+        public override void Generate( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
         {
-            // Map layout: the new-game job (issue 7).
-        }
+            int count = MapConfig.GetClampedNumberOfPlanetsForMapType( MapType );
+            int radius = count * PlanetSpacing * 1000 / 6283;
+            int jitter = PlanetSpacing / 4;
+            for ( int i = 0; i < count; i++ )
+            {
+                float angle = ( i * 360f + Context.RandomToUse.NextInclus( -90, 90 ) ) / count;
+                int distance = radius + Context.RandomToUse.NextInclus( -jitter, jitter );
+                ZenmevelPoint point = Mat.GetPointFromCircleCenter( ZenmevelPoint.ZeroZeroPoint, distance, AngleDegrees.Create( angle ) );
+                Planet planet = galaxy.AddPlanet( PlanetType.Normal, point, Context );
+                if ( i > 0 )
+                    planet.AddLinkTo( galaxy.Planets[i - 1] );
+            }
+            galaxy.Planets[count - 1].AddLinkTo( galaxy.Planets[0] );
 
-        public void DetermineAiHomeworlds( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
-        {
-            // AI homeworlds: the new-game job (issue 7).
-        }
-
-        public void DetermineAiOwnership( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
-        {
-            // AI ownership: the new-game job (issue 7).
-        }
-
-        public void SetInitialPlayerVision( Galaxy galaxy, ZenmevelSimContext Context, MapConfiguration MapConfig, MapTypeData MapType )
-        {
-            // Starting vision: the new-game job (issue 7).
-        }
-
-        public void SeedNormalEntities( Planet planet, ZenmevelSimContext Context, MapTypeData MapType, Tutorial.TutorialPlanetOwnershipAndSpawning TutorialDataOrNull )
-        {
-            // Planet contents: the new-game job (issue 7).
-        }
-
-        public void SeedSpecialEntities_EarlyPreMajorFactionClaims( Galaxy galaxy, ZenmevelSimContext Context, MapTypeData MapType )
-        {
-            // Special entities: the new-game job (issue 7).
-        }
-
-        public void SeedSpecialEntities_MiddlePostMajorFactionClaims( Galaxy galaxy, ZenmevelSimContext Context, MapTypeData MapType )
-        {
-            // Special entities: the new-game job (issue 7).
-        }
-
-        public void SeedSpecialEntities_LateAfterAllFactionSeeding( Galaxy galaxy, ZenmevelSimContext Context, MapTypeData MapType )
-        {
-            // Special entities: the new-game job (issue 7).
+            for ( int i = 0; i < count; i++ )
+            {
+                if ( Context.RandomToUse.Next( 0, 4 ) != 0 )
+                    continue;
+                galaxy.Planets[i].AddLinkTo( galaxy.Planets[( i + 2 ) % count] );
+            }
+            LogPlanets( galaxy );
         }
     }
 }

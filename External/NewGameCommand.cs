@@ -1,4 +1,3 @@
-using IxsaTia;
 using IxsaTia.UnitermData;
 using LanriMex;
 
@@ -13,14 +12,14 @@ namespace Zenmevel.AIW2.External
         /// Sets the lobby's last setup as the lobby window would (map type, seed, planet count
         /// within the map type's range, the scenario's default factions with the asked number of
         /// AI factions) and starts the game from it. Map generation then runs on the work thread
-        /// while frames go on. An unknown map type is answered with the table's own error.
+        /// while frames go on. An unknown map type starts nothing; the table logs it as an error.
         /// </summary>
         [Command( "newgame", "Starts a new game from a map type, seed, planet count and number of AI factions", "maptype seed planets ais" )]
         public static string NewGame( string MapType, int Seed, int Planets, int AIs )
         {
             MapTypeData mapType = MapTypeDataTable.Instance.GetRowByName( MapType );
             if ( mapType == null )
-                return Engine_Universal.LastErrorText.Trim();
+                return "No map type named " + MapType;
             WorldSetup setup = GameSettings_AIW2.Current.LastSetup;
             setup.MapType = mapType;
             setup.Seed = Seed;
@@ -44,7 +43,8 @@ namespace Zenmevel.AIW2.External
             }
             setup.ShouldSeedDetailsYet = true;
             Engine_AIW2.Instance.InnerDoStartNewWorldOKLogic( setup.Scenario, null, false );
-            return "Generating " + mapType.InternalName + " map, seed " + setup.Seed + ", " + setup.MapConfig.NumberOfPlanetsRaw + " planets, " + AIs + " AI faction(s)";
+            WorldSetup started = World_AIW2.Instance.SetupStoredLongTerm;
+            return "Generating " + started.MapType.InternalName + " map, seed " + started.Seed + ", " + started.MapConfig.NumberOfPlanetsRaw + " planets, " + AIs + " AI faction(s)";
         }
     }
 }

@@ -1,9 +1,13 @@
+using System.Collections.Generic;
+using IxsaTia;
 using LanriMex;
 
 namespace Zenmevel.AIW2.External
 {
     /// <summary>
-    /// An AI faction: at war with the players and allied with the other AI factions.
+    /// An AI faction: at war with the players and allied with the other AI factions. It holds
+    /// each of its planets with a command station (a king on its homeworld) and guardians,
+    /// stronger the farther the planet lies from the humans.
     /// </summary>
     public class SpecialFaction_AI : SpecialFaction_NaturalObject
     {
@@ -25,6 +29,70 @@ namespace Zenmevel.AIW2.External
         public override string GetSpecialFactionName()
         {
             return "AI";
+        }
+
+        /// <summary>
+        /// Every planet gets an AI mark: the highest on AI homeworlds, otherwise one more for each
+        /// two hops from the nearest human homeworld, below the highest. The planets this faction
+        /// holds draw the ship groups their waves and guardians come from.
+        /// </summary>
+        public override void AssignDefenseValuesTo( Faction faction, List<Planet> planets, ZenmevelSimContext Context )
+        {
+            AIShipGroupCategory waves = AIShipGroupCategoryTable.Instance.GetRowByName( "Strikecraft" );
+            AIShipGroupCategory guardians = AIShipGroupCategoryTable.Instance.GetRowByName( "Guardians" );
+            int maxOrdinal = Balance_MarkLevelTable.MaxOrdinal;
+            for ( int i = 0; i < planets.Count; i++ )
+            {
+                Planet planet = planets[i];
+                int ordinal = 1 + planet.OriginalHopsToHumanHomeworld / 2;
+                if ( ordinal > maxOrdinal - 1 )
+                    ordinal = maxOrdinal - 1;
+                if ( planet.PopulationType == PlanetPopulationType.AIHomeworld )
+                    ordinal = maxOrdinal;
+                planet.MarkLevelForAIOnly = Balance_MarkLevelTable.RowsByOrdinal[ordinal];
+                if ( planet.InitialOwningAIFactionIndex != faction.FactionIndex )
+                    continue;
+                planet.ShipGroup_WavesFromHere_Normal = waves.DrawBag.PickRandomItemAndReplace( Context.RandomToUse );
+                planet.ShipGroup_WavesFromHere_Guardians = guardians.DrawBag.PickRandomItemAndReplace( Context.RandomToUse );
+            }
+        }
+
+        /// <summary>
+        /// A king command station on each of the faction's homeworlds and a command station on
+        /// each other planet it holds, at the centre of the gravity well.
+        /// </summary>
+        public override void SeedStartingEntities_EarlyMajorFactionClaimsOnly( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
+        {
+            for ( int i = 0; i < galaxy.Planets.Count; i++ )
+            {
+                Planet planet = galaxy.Planets[i];
+                if ( planet.InitialOwningAIFactionIndex != faction.FactionIndex )
+                    continue;
+                SpecialEntityType stationType = planet.PopulationType == PlanetPopulationType.AIHomeworld ? SpecialEntityType.AIKingCommandStation : SpecialEntityType.AICommandStationOriginal;
+                SpawnUnit( faction, planet, GameEntityTypeDataTable.Instance.GetRandomRowOfSpecialType( Context, stationType ), Engine_AIW2.Instance.CombatCenter,
+                    planet.GetPlanetFactionForFaction( faction ).FleetUsedAtPlanet, 0, Context );
+            }
+        }
+
+        /// <summary>
+        /// As many guardians as the planet's mark, drawn from its guardian group, round each of
+        /// the faction's planets.
+        /// </summary>
+        public override void SeedStartingEntities_LaterEverythingElse( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
+        {
+            int gravwell = ExternalConstants.Instance.DistanceScale_GravwellRadius;
+            for ( int i = 0; i < galaxy.Planets.Count; i++ )
+            {
+                Planet planet = galaxy.Planets[i];
+                if ( planet.InitialOwningAIFactionIndex != faction.FactionIndex || planet.ShipGroup_WavesFromHere_Guardians == null )
+                    continue;
+                for ( int j = 0; j < planet.MarkLevelForAIOnly.Ordinal; j++ )
+                {
+                    ZenmevelPoint location = Engine_AIW2.Instance.GetRandomPointWithinCircleAndAlsoWithinGravWell( Engine_AIW2.Instance.CombatCenter, gravwell / 10, gravwell / 2, Context.RandomToUse );
+                    SpawnUnit( faction, planet, planet.ShipGroup_WavesFromHere_Guardians.DrawBag.PickRandomItemAndReplace( Context.RandomToUse ), location,
+                        planet.GetPlanetFactionForFaction( faction ).FleetUsedAtPlanet, 0, Context );
+                }
+            }
         }
     }
 }

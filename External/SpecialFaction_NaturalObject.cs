@@ -20,14 +20,14 @@ namespace Zenmevel.AIW2.External
             return false;
         }
 
-        public void SeedStartingEntities_EarlyMajorFactionClaimsOnly( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
+        // Natural objects seed nothing of their own: the map generator places the wormholes
+        // they hold.
+        public virtual void SeedStartingEntities_EarlyMajorFactionClaimsOnly( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
         {
-            // Starting entities: the new-game job (issue 7).
         }
 
-        public void SeedStartingEntities_LaterEverythingElse( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
+        public virtual void SeedStartingEntities_LaterEverythingElse( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
         {
-            // Starting entities: the new-game job (issue 7).
         }
 
         public bool GetNeedsToRunLongRangePlanning( Faction faction, FInt SecondsSinceLastRun, ZenmevelSimContext Context )
@@ -87,9 +87,11 @@ namespace Zenmevel.AIW2.External
             return AIDefensePlacerTable.Instance.DefaultRow;
         }
 
-        public void AssignDefenseValuesTo( Faction faction, List<Planet> planets, ZenmevelSimContext Context )
+        /// <summary>
+        /// Only the AI gives planets defence values.
+        /// </summary>
+        public virtual void AssignDefenseValuesTo( Faction faction, List<Planet> planets, ZenmevelSimContext Context )
         {
-            // Planet defence values: the new-game job (issue 7).
         }
 
         public List<Planet> FindPath( Faction faction, Planet origin, Planet destination, ZenmevelSimContext Context )
@@ -121,6 +123,19 @@ namespace Zenmevel.AIW2.External
         public virtual string GetSpecialFactionName()
         {
             return "Natural Objects";
+        }
+
+        /// <summary>
+        /// Spawns a unit of the type at the planet for the faction, at the unit's starting mark
+        /// there and with its own starting behaviour, in the given fleet or none. Returns null
+        /// when no type is given.
+        /// </summary>
+        protected static GameEntity_Squad SpawnUnit( Faction faction, Planet planet, GameEntityTypeData TypeData, ZenmevelPoint Location, Fleet FleetOrNull, int UniqueTypeDataDifferentiator, ZenmevelSimContext Context )
+        {
+            if ( TypeData == null )
+                return null;
+            return faction.SpawnNewUnit( Context, planet, Location, TypeData, TypeData.MarkFor( planet.GetPlanetFactionForFaction( faction ) ), FleetOrNull,
+                UniqueTypeDataDifferentiator, TypeData.StartingBehavior, -1, null );
         }
 
         public void WriteTextToSecondLineOfLeftSidebarInLobby( ConfigurationForFaction FactionConfig, ZenmevelDoubleCharacterBuffer buffer )

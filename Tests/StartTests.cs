@@ -37,6 +37,8 @@ namespace Tests
             public readonly string PlayerDataDirectory = Path.Combine( Path.GetTempPath(), "start_" + Path.GetRandomFileName() ) + "/";
             public readonly string ErrorTextAtStart;
             public readonly List<Exception> ExceptionsAtStart;
+            public readonly RunStatus RunStatusAtStart;
+            public readonly GameViewMode ViewModeAtStart;
 
             public StartedGame()
             {
@@ -53,6 +55,8 @@ namespace Tests
                     PlayerLoop.RunFrame( 0.016f );
                 ErrorTextAtStart = Engine_Universal.LastErrorText;
                 ExceptionsAtStart = PlayerLoop.Exceptions.ToList();
+                RunStatusAtStart = Engine_Universal.RunStatus;
+                ViewModeAtStart = Engine_AIW2.Instance.CurrentGameViewMode;
             }
 
             public void Dispose()
@@ -87,8 +91,8 @@ namespace Tests
             Assert.Equal( string.Empty, game.ErrorTextAtStart );
             Assert.Empty( game.ExceptionsAtStart );
             Assert.True( Engine_Universal.HasFinishedInitialization );
-            Assert.Equal( RunStatus.OnMainMenu, Engine_Universal.RunStatus );
-            Assert.Equal( GameViewMode.ModalMenu, Engine_AIW2.Instance.CurrentGameViewMode );
+            Assert.Equal( RunStatus.OnMainMenu, game.RunStatusAtStart );
+            Assert.Equal( GameViewMode.ModalMenu, game.ViewModeAtStart );
             Assert.Contains( "Init stage: World", File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" ) );
             // The balance dump has its header and a line for each ship type.
             string[] balance = File.ReadAllLines( game.PlayerDataDirectory + "GameEntityReferenceData.csv" );
