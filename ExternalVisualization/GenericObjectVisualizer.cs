@@ -46,7 +46,7 @@ namespace Zenmevel.AIW2.External
 
         public void DoFancySpawnAnimation()
         {
-            // Spawn animation: the planet view display job; the object simply appears.
+            // No spawn animation: the object simply appears.
         }
 
         public void DoFancyDespawnAnimation()

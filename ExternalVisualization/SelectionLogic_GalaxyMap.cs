@@ -1,14 +1,22 @@
+using IxsaTia;
 using LanriMex;
 using UnityEngine;
 
 namespace Zenmevel.AIW2.External
 {
     /// <summary>
-    /// Dragging with the left mouse button draws the selection box on the galaxy map and keeps its
-    /// viewport bounds up to date.
+    /// Dragging with the left mouse button draws the selection box on the galaxy map; on release the
+    /// player's squads whose icons are inside it are selected, replacing the selection unless Shift
+    /// is held. A release where the button went down is a click: the squad whose icon is under the
+    /// cursor is selected.
     /// </summary>
     public class SelectionLogic_GalaxyMap : IUpdateCycler
     {
+        /// <summary>
+        /// How far, in pixels, the cursor may move between press and release for a click.
+        /// </summary>
+        private const float ClickTolerance = 4f;
+
         private GalaxyMapSelectionManager manager;
 
         public void Init( IUpdateSource Source )
@@ -34,9 +42,40 @@ namespace Zenmevel.AIW2.External
             Vector3 min = Vector3.Min( start, end );
             Vector3 max = Vector3.Max( start, end );
             manager.selectionViewportBounds.SetMinMax( min, max );
-            // What a box on the galaxy map selects: the selection job.
-            if ( !Input.GetKey( KeyCode.Mouse0 ) )
-                manager.isSelecting = false;
+            if ( Input.GetKey( KeyCode.Mouse0 ) )
+                return;
+
+            manager.isSelecting = false;
+            if ( !Input.GetKey( KeyCode.LeftShift ) && !Input.GetKey( KeyCode.RightShift ) )
+                Engine_AIW2.Instance.ClearSelection( SelectionCommandScope.AllPlanets, true, false );
+            if ( Vector3.Distance( manager.mousePosition, Input.mousePosition ) <= ClickTolerance )
+            {
+                // Links lie on their own layer, under the icons.
+                if ( manager.SimpleRaycast( Physics.DefaultRaycastLayers & ~( 1 << (int)CollisionLayers.BinaryGalaxyPlanetLink ) ) )
+                    SelectIfMayBe( manager.raycastHit.collider.GetComponent<ZenmevelGalaxyMapIcon>() );
+                return;
+            }
+            Galaxy galaxy = Engine_AIW2.Instance.NonSim_GetGalaxyBeingCurrentlyViewed();
+            for ( int i = 0; i < galaxy.Planets.Count; i++ )
+            {
+                GalaxyMapPlanet visual = galaxy.Planets[i].GalaxyMapVisualObject as GalaxyMapPlanet;
+                if ( !visual )
+                    continue;
+                for ( int j = 0; j < visual.OtherMapIcons.Length; j++ )
+                {
+                    if ( manager.IsWithinSelectionBounds( visual.OtherMapIcons[j].gameObject ) )
+                        SelectIfMayBe( visual.OtherMapIcons[j] );
+                }
+            }
+        }
+
+        /// <summary>
+        /// An icon with no squad (a planet's, or an empty slot) selects nothing.
+        /// </summary>
+        private static void SelectIfMayBe( ZenmevelGalaxyMapIcon Icon )
+        {
+            if ( Icon && Icon.RelatedEntityOrNull != null && Icon.RelatedEntityOrNull.GetMayBeSelected() )
+                Icon.RelatedEntityOrNull.Select( false );
         }
 
         public void ClearWhenNotInThisMode()

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using IxsaTia;
 using IxsaTia.Sprites;
 using LanriMex;
+using TMPro;
 using UnityEngine;
 
 /// <summary>
@@ -10,6 +12,13 @@ using UnityEngine;
 /// </summary>
 public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
 {
+    private readonly Dictionary<SquadDisplayType, InstancedRendererBase> squadRenderers = new Dictionary<SquadDisplayType, InstancedRendererBase>();
+    /// <summary>
+    /// Keyed by PathInBundle, as the organizer's pools are.
+    /// </summary>
+    private readonly Dictionary<string, InstancedRendererBase> prefabRenderers = new Dictionary<string, InstancedRendererBase>();
+    private IVisualObject shownPlanetObject;
+
     #region Start and frames
     public void OnApplicationInitialization()
     {
@@ -40,12 +49,14 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     }
 
     /// <summary>
-    /// Readies the sprite manager for this frame's sprites.
+    /// Readies the sprite manager for this frame's sprites, and moves the planet view's ships and
+    /// shots to their entities.
     /// </summary>
     public void OnUpdate()
     {
         ZenmevelSpriteManager.Instance.ResetForNextFrame();
         ZenmevelSpriteManager.Instance.SetSizesFromSpriteCamera();
+        ZenmevelInstancedRenderer.UpdateItemsShown(ZenmevelMainGameVisuals.Instance.MainCameraPos, Time.deltaTime);
     }
 
     public void OnPreQuit()
@@ -110,14 +121,70 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     #endregion
 
     #region Galaxy map and planet view
+    /// <summary>
+    /// Removes every planet and link visual of the galaxy map.
+    /// </summary>
     public void OnClearEntireGalaxyMap()
     {
-        // Galaxy map visuals: the galaxy map display job (12).
+        Transform parent = ZenmevelVisualOrganizer.Instance.GalaxyMapPlanetParent;
+        for (int i = 0; i < parent.childCount; i++)
+            GameObject.Destroy(parent.GetChild(i).gameObject);
     }
 
+    /// <summary>
+    /// Gives each planet its visual at the planet's galaxy location, and each link one visual, in
+    /// the lists of both its planets.
+    /// </summary>
     public void PopulateEntireGalaxyMap(Galaxy galaxy)
     {
-        // Galaxy map visuals: the galaxy map display job (12).
+        for (int i = 0; i < galaxy.Planets.Count; i++)
+            CreateGalaxyMapPlanet(galaxy.Planets[i]);
+        for (int i = 0; i < galaxy.Planets.Count; i++)
+        {
+            Planet planet = galaxy.Planets[i];
+            planet.DoForLinkedNeighbors(delegate (Planet neighbor)
+            {
+                // Each link is made once, from its lower-indexed planet.
+                if (neighbor.PlanetIndex < planet.PlanetIndex)
+                    return DelReturn.Continue;
+                GalaxyMapPlanetLink link = new GalaxyMapPlanetLink();
+                link.PlanetOne = planet;
+                link.PlanetTwo = neighbor;
+                link.Position1 = planet.GalaxyMapVisualObject.transform.position;
+                link.Position2 = neighbor.GalaxyMapVisualObject.transform.position;
+                planet.GalaxyMapVisualObject.GalaxyMapLines.Add(link);
+                neighbor.GalaxyMapVisualObject.GalaxyMapLines.Add(link);
+                return DelReturn.Continue;
+            });
+        }
+    }
+
+    /// <summary>
+    /// A copy of the planet holder prefab. Its GalaxyMapPlanet is added here and wired to the
+    /// copy's texts and icons (the first icon is the planet's), since the stand-in's copies of one
+    /// prefab component would all share that component's list of links.
+    /// </summary>
+    private static void CreateGalaxyMapPlanet(Planet planet)
+    {
+        ZenmevelVisualOrganizer organizer = ZenmevelVisualOrganizer.Instance;
+        GameObject holder = GameObject.Instantiate(organizer.PlanetHolderPrefab, organizer.GalaxyMapPlanetParent);
+        holder.name = planet.Name;
+        holder.transform.position = planet.GalaxyLocation.ToVisualGalaxyMapPlanetCoordinates_Unity();
+        GalaxyMapPlanet visual = holder.AddComponent<GalaxyMapPlanet>();
+        visual.PlanetNameTextMesh = holder.transform.Find("PlanetName").GetComponent<TextMeshPro>();
+        visual.LeftTextMesh = holder.transform.Find("LeftText").GetComponent<TextMeshPro>();
+        visual.RightTextMesh = holder.transform.Find("RightText").GetComponent<TextMeshPro>();
+        ZenmevelGalaxyMapIcon[] icons = holder.GetComponentsInChildren<ZenmevelGalaxyMapIcon>(true);
+        visual.PlanetMapIcon = icons[0];
+        visual.OtherMapIcons = new ZenmevelGalaxyMapIcon[icons.Length - 1];
+        for (int i = 1; i < icons.Length; i++)
+        {
+            // The other icons stand in a row beside the planet's, so that each can be clicked.
+            icons[i].transform.localPosition = new Vector3(i, 0f, 0f);
+            visual.OtherMapIcons[i - 1] = icons[i];
+        }
+        visual.RelatedPlanet = planet;
+        planet.GalaxyMapVisualObject = visual;
     }
 
     public void CenterGalaxyViewOnPlanet(Planet planet, bool DoImmediately)
@@ -132,19 +199,34 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
         ZenmevelVisualOrganizer.Instance.MainViewCameraWrapper.SetCameraToLocation(location.x, location.z, DoImmediately);
     }
 
+    /// <summary>
+    /// Shows the planet's own object (from its PlanetDefinition's pool) at the center of the
+    /// planet view, in place of the one shown before. The entities' visuals come with the frames.
+    /// </summary>
     public void ReactToEnteringPlanetView(Planet planet)
     {
-        // Planet view visuals: the planet view display job (13).
+        ReactToLeavingPlanetView(planet);
+        ZenmevelVisualOrganizer.Instance.MainGamePlanetDefinition = planet.PlanetDefinition;
+        if (planet.PlanetDefinition != null && planet.PlanetDefinition.OneWayPool_PlanetObject != null)
+            shownPlanetObject = planet.PlanetDefinition.OneWayPool_PlanetObject.GetAndActivateIVisualObject(null, null, null);
     }
 
+    /// <summary>
+    /// Returns the shown planet object to its pool; the entities' visuals are cleared by the frames
+    /// that follow, which no longer show this planet.
+    /// </summary>
     public void ReactToLeavingPlanetView(Planet planet)
     {
-        // Planet view visuals: the planet view display job (13).
+        if (shownPlanetObject == null)
+            return;
+        shownPlanetObject.DeactivateAndReturnToPool();
+        shownPlanetObject = null;
     }
 
     public void ClaimPlanet(Planet planet, ZenmevelSimContext Context)
     {
-        // Owner change on the map: the galaxy map display job (12).
+        // The planet's map visual shows its new owner at its next update on the main thread
+        // (GalaxyMapPlanet.UpdateEntitiesShownAtPlanetDirectly); the claim may come from the sim.
     }
     #endregion
 
@@ -186,18 +268,29 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     }
 
     /// <summary>
-    /// Null until instanced renderers exist; the callers then mark the type as having no visual.
+    /// One renderer for each display type, which draws each squad with its own prefab's renderer.
     /// </summary>
     public InstancedRendererBase GetOrCreateNewInstancedRenderer(SquadDisplayType DisplayType)
     {
-        // Instanced ship renderers: the planet view display job (13).
-        return null;
+        InstancedRendererBase renderer;
+        if (!squadRenderers.TryGetValue(DisplayType, out renderer))
+            renderer = squadRenderers[DisplayType] = new ZenmevelInstancedRenderer(null);
+        return renderer;
     }
 
+    /// <summary>
+    /// One renderer for each ship or shot prefab, pooling copies of its prototype (ships under the
+    /// ship parent, shots under the object parent). Later calls with the same path return it.
+    /// </summary>
     public InstancedRendererBase GetOrCreateNewInstancedRenderer(GameEntityTypeData TypeData, ZenmevelAssetBundlePath Filename, IZenmevelGameObjectResourcePoolable PrototypePoolable)
     {
-        // Instanced ship and shot renderers: the planet view display job (13).
-        return null;
+        InstancedRendererBase renderer;
+        if (!prefabRenderers.TryGetValue(Filename.PathInBundle, out renderer))
+        {
+            ZenmevelGameObjectResourcePool.ParentType parent = TypeData.Category == GameEntityCategory.Shot ? ZenmevelGameObjectResourcePool.ParentType.Shot : ZenmevelGameObjectResourcePool.ParentType.Ship;
+            renderer = prefabRenderers[Filename.PathInBundle] = new ZenmevelInstancedRenderer(new ZenmevelGameObjectResourcePool(PrototypePoolable.GetGameObject(), parent, TypeData, 1, null));
+        }
+        return renderer;
     }
 
     public IVisualObject RequestIVisualObject(ZenmevelGameObjectResourcePool FromPool, GameEntity_Base RelatedTo, EntityTypeFactionVisualData FactionVisualData)
