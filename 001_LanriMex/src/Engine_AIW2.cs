@@ -714,8 +714,9 @@ namespace LanriMex
         }
 
         /// <summary>
-        /// The order matters. The old game is cleared first, forced setup rules go on before the
-        /// stored setup is copied, the seed is fixed before MapRandomSeed reads it, and the local
+        /// The order matters. The old game is cleared first, forced setup rules go on after the
+        /// player's last setup is copied into the lobby (so they win there) but before it is copied
+        /// into the stored setup, the seed is fixed before MapRandomSeed reads it, and the local
         /// account exists before GenerateMap runs.
         /// </summary>
         public void InnerDoStartNewWorldOKLogic(ScenarioData Scenario, Tutorial TutorialOrNull, bool WeAreStartingTheLobby)
@@ -725,13 +726,14 @@ namespace LanriMex
 
             World_AIW2.Instance.TutorialOrNull = TutorialOrNull;
 
+            if (WeAreStartingTheLobby)
+                GameSettings_AIW2.Current.LastSetup.CopyTo(World_AIW2.Instance.SetupWorkingForLobbyOnly);
             Scenario.ApplyForcedSetupRules();
             if (TutorialOrNull != null)
                 TutorialOrNull.ApplyForcedSetupRules();
             
             if (WeAreStartingTheLobby)
             {
-                GameSettings_AIW2.Current.LastSetup.CopyTo(World_AIW2.Instance.SetupWorkingForLobbyOnly);
                 // The seed must be positive; 0 or less is replaced with a random value in [1,
                 // 1073741822], because the upper bound of Next is exclusive.
                 if (World_AIW2.Instance.SetupWorkingForLobbyOnly.Seed <= 0)
@@ -771,10 +773,9 @@ namespace LanriMex
                 try
                 {
                     String dir = Engine_Universal.CurrentPlayerDataDirectory + "Save/";
-                    // With a campaign name, "/" is added after "Save/" and no separator follows
-                    // the name, so the name and the file run together.
+                    // A campaign's saves are in its own folder under Save/.
                     if (World.Instance.CampaignName.Length > 0)
-                        dir += "/" + World.Instance.CampaignName;
+                        dir += World.Instance.CampaignName + "/";
                     String start = "Ironman_";
                     int i = 1;
                     while (true)

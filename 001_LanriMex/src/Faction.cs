@@ -284,7 +284,8 @@ namespace LanriMex
         #region Sim logic
         /// <summary>
         /// Each sim step banks this step's share of the per-second income counted by
-        /// DoPerSecondSimUpdate. Metal storage caps what income adds, not metal already held.
+        /// DoPerSecondSimUpdate. A faction's metal storage, when it has any, caps what income adds,
+        /// not metal already held.
         /// </summary>
         public void DoFactionStepLogic( ZenmevelSimContext Context )
         {
@@ -297,7 +298,9 @@ namespace LanriMex
             this.StoredMetal -= this.LastFrame_MetalSpent;
             if ( this.StoredMetal < FInt.Zero )
                 this.StoredMetal = FInt.Zero;
-            if ( this.StoredMetal < this.MetalStorage )
+            if ( this.MetalStorage <= 0 )
+                this.StoredMetal += this.LastFrame_MetalProduced;
+            else if ( this.StoredMetal < this.MetalStorage )
             {
                 this.StoredMetal += this.LastFrame_MetalProduced;
                 if ( this.StoredMetal > this.MetalStorage )

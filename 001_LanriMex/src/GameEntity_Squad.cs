@@ -576,28 +576,53 @@ namespace LanriMex
 
         #region Sim logic
         /// <summary>
-        /// Moves toward the first valid order's point, squad or wormhole at CalculatedSpeed,
-        /// stopping on arrival.
+        /// Steps each system (weapons cool down and fire), then moves toward the first valid
+        /// order's point, squad or wormhole at CalculatedSpeed, stopping on arrival. An attack
+        /// stops once the first weapon's kiting distance from the target is reached; a ship that
+        /// reaches its wormhole waits there to go through at the end of the frame. A squad at zero
+        /// hull (dead, or a crippled fleet leader) does neither.
         /// </summary>
         public void DoEntityStepLogic_Ship( FInt LocalDeltaTime, ZenmevelSimContext Context )
         {
             this.CalculatedCurrentShieldRadius = this.GetCurrentShieldPoints() > 0 ? this.DataForMark.ShieldRadius : 0;
             this.CalculatedSpeed = this.CalculateSpeed();
             this.MovedLastFrame = false;
+            if ( this.GetCurrentHullPoints() <= 0 )
+                return;
+            for ( int i = 0; i < this.Systems.Count; i++ )
+                EntitySimLogic.Instance.DoSystemStep( LocalDeltaTime, Context, this.Systems[i] );
             EntityOrder order = this.RemoveInvalidatedOrdersAndReturnFirstValid_IncludingDecollision();
             if ( order == null || this.CalculatedSpeed <= 0 )
                 return;
 
             ZenmevelPoint destination = order.RelatedPoint;
+            int stopShortBy = 0;
             GameEntity_Squad relatedSquad = order.RelatedSquad.GetSquad();
             if ( relatedSquad != null )
+            {
                 destination = relatedSquad.WorldLocation;
+                for ( int i = 0; i < this.Systems.Count && order.TypeData.Type == EntityOrderType.Attack; i++ )
+                {
+                    if ( this.Systems[i].TypeData.Category != EntitySystemCategory.Weapon )
+                        continue;
+                    stopShortBy = this.Systems[i].GetKitingDistance( relatedSquad );
+                    break;
+                }
+            }
             else if ( order.TypeData.Type == EntityOrderType.Wormhole )
                 destination = order.GetWormholeToOtherPlanet( this ).WorldLocation;
 
             int distance = this.WorldLocation.GetDistanceTo( destination, false );
             int moveDistance = ( LocalDeltaTime * this.CalculatedSpeed ).IntValue;
-            if ( distance <= 0 || moveDistance <= 0 )
+            if ( moveDistance <= 0 )
+                return;
+            if ( moveDistance >= distance - stopShortBy )
+            {
+                moveDistance = distance - stopShortBy;
+                if ( order.TypeData.Type == EntityOrderType.Wormhole && !this.Planet.ShipsReadyForWormholeTraversalAtEndOfThisFrame.Contains( this ) )
+                    this.Planet.ShipsReadyForWormholeTraversalAtEndOfThisFrame.Add( this );
+            }
+            if ( moveDistance <= 0 )
                 return;
             this.SetWorldLocation( moveDistance >= distance ? destination : this.WorldLocation.GetPointTowardsOther( destination, moveDistance, distance ) );
             this.MovedLastFrame = true;

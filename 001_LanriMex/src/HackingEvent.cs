@@ -66,6 +66,68 @@ namespace LanriMex
       return result;
     }
     /// <summary>
+    /// Run once a game second by the world: each hacker with a hack under way pays the hack's
+    /// per-second cost, and a hack that has lasted its duration completes.
+    /// </summary>
+    public static void ProcessSecond( ZenmevelSimContext Context )
+    {
+      World_AIW2.Instance.DoForEntities( EntityRollupType.Hackers, delegate ( GameEntity_Squad Hacker )
+      {
+        if ( Hacker.ActiveHack != null )
+          Hacker.ActiveHack.DoHackSecond( Hacker, Context );
+        return DelReturn.Continue;
+      } );
+    }
+    /// <summary>
+    /// A faction that can no longer pay the per-second cost loses the hack: it is cancelled and the
+    /// scenario is told of the failure. On completion the hacking faction gets the hack's science,
+    /// and the target is hacked and destroyed by the world's rule for its kind (a unit that grants
+    /// ships to command stations, or one that raises ship caps), or else destroyed if the hack type
+    /// says so. Either way the hacker is free again and the event goes to the message log.
+    /// </summary>
+    private void DoHackSecond( GameEntity_Squad Hacker, ZenmevelSimContext Context )
+    {
+      Faction faction = Hacker.PlanetFaction.Faction;
+      if ( faction.StoredHacking < this.HackType.HackingCostPerSecond )
+      {
+        this.WasCancelled = true;
+        this.Finish( Hacker, faction, Context );
+        World_AIW2.Instance.SetupStoredLongTerm.Scenario.Implementation.DoOnFailedHack( Hacker, Context );
+        return;
+      }
+      faction.StoredHacking -= this.HackType.HackingCostPerSecond;
+      this.HackingPointsSpent += this.HackType.HackingCostPerSecond;
+      if ( World_AIW2.Instance.GameSecond - this.HackStartTime < this.HackType.GetEffectiveHackDuration() )
+        return;
+      this.ScienceGained = this.HackType.ScienceToGrantOnCompletion;
+      faction.StoredScience += this.ScienceGained;
+      GameEntity_Squad target = null;
+      Faction hackedFaction = World_AIW2.Instance.GetFactionByIndex( this.HackedFactionIndex );
+      if ( this.HackedEntityTypeData != null && hackedFaction != null )
+        World_AIW2.Instance.GetPlanetByIndex( this.PlanetIndex ).GetPlanetFactionForFaction( hackedFaction ).Entities.DoForEntities( this.HackedEntityTypeData, delegate ( GameEntity_Squad Entity )
+        {
+          target = Entity;
+          return DelReturn.Break;
+        } );
+      if ( target != null )
+      {
+        if ( target.TypeData.RollupLookup[EntityRollupType.GrantsAddedToCommandStation] )
+          World_AIW2.Instance.HackAndDestroyGlobalCommandAugmenter( target, this, Context );
+        else if ( target.TypeData.RollupLookup[EntityRollupType.ShipCapMultipier] )
+          World_AIW2.Instance.HackAndDestroyIntraGalacticCoordinator( target, this, Context );
+        else if ( this.HackType.DestroyHackTargetAtCompletion )
+          target.Despawn( Context, true, InstancedRendererDeactivationReason.WasHackedFully );
+      }
+      this.Finish( Hacker, faction, Context );
+    }
+    private void Finish( GameEntity_Squad Hacker, Faction HackingFaction, ZenmevelSimContext Context )
+    {
+      this.HackEndTime = World_AIW2.Instance.GameSecond;
+      this.HackingPointsLeftAfterHack = HackingFaction.StoredHacking;
+      Hacker.ActiveHack = null;
+      World_AIW2.Instance.QueueLogMessageCommand( this.ToString(), Context );
+    }
+    /// <summary>
     /// The write order here is the save format; DeserializeFrom reads the same fields in the same
     /// order, so any change must be made in both.
     /// </summary>

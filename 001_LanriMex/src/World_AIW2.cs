@@ -797,6 +797,10 @@ namespace LanriMex
             // are in place.
             for (int i = 0; i < this.Fleets.Count; i++)
                 this.Fleets[i].FixUpShipCapsThatAreNotExplicitlySaved();
+            // So are the factions' income, energy and storage totals, which each game second
+            // otherwise recounts.
+            for (int i = 0; i < this.Factions.Count; i++)
+                this.Factions[i].DoPerSecondSimUpdate(context);
 
             // Disk loads authorize execution up to the current frame plus the command delay.
             // Network loads keep the value sent by the server.
@@ -1549,6 +1553,8 @@ namespace LanriMex
             {
                 HackingTypeTable.Instance.UpdateDifficultyEstimates();
             }
+            HackingEvent.ProcessSecond( Context );
+            ObjectiveGeneratorTable.Instance.RegenerateAllObjectives( Context );
         }
         #endregion
 

@@ -1,0 +1,28 @@
+using IxsaTia;
+using LanriMex;
+
+namespace Zenmevel.AIW2.External
+{
+    /// <summary>
+    /// Sends each related squad to the first related point on its planet, after its other orders
+    /// when the command is to be queued, else instead of them.
+    /// </summary>
+    public class GameCommand_MoveToPoint : IGameCommandTypeImplementation
+    {
+        public void LoadCustomData( GameCommandType TypeData )
+        {
+            // This command reads no data of its own.
+        }
+
+        public void Execute( GameCommand Command, ZenmevelSimContext Context )
+        {
+            Command.DoForRelatedEntities( delegate ( GameEntity_Squad squad )
+            {
+                if ( !Command.ToBeQueued )
+                    squad.Orders.ClearOrders( ClearBehavior.DoNotClearBehaviors, ClearDecollisionOnParent.YesClear_AndAlsoClearDecollisionMoveOrders, ClearSource.YesClearAnyOrders_IncludingFromHumans );
+                squad.Orders.QueueOrder( squad, EntityOrder.Create_Move_Normal( squad, Command.RelatedPoints[0], true, OrderSource.HumanPlayer ) );
+                return DelReturn.Continue;
+            } );
+        }
+    }
+}

@@ -1,0 +1,74 @@
+using IxsaTia;
+using LanriMex;
+
+namespace Zenmevel.AIW2.External
+{
+    /// <summary>
+    /// The network layer of a game played on this machine alone, which is both its server and its
+    /// one client (connection 0). Batches go straight across, but sync data goes through the same
+    /// network buffer a connection would carry, and the client's snapshot of a frame is taken when
+    /// its batch is sent: a change made to the world outside the sim after the server recorded that
+    /// frame shows as a desync.
+    /// </summary>
+    public class Networking_Local : IAIWar2Networking
+    {
+        private const int LocalConnectionIndex = 0;
+
+        public void ConnectionCheckFromClient()
+        {
+            // The local client cannot lose its connection to itself.
+        }
+
+        /// <summary>
+        /// The client's queued commands go to the server, with the client's snapshot of the frame
+        /// it last executed when a sync is due for that frame.
+        /// </summary>
+        public void OnClient_SendClientBatchToServer()
+        {
+            World_AIW2 world = World_AIW2.Instance;
+            world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients.AddRange( world.OnClient_GameCommandsThatHaveNotYetBeenSentToServer );
+            world.OnClient_GameCommandsThatHaveNotYetBeenSentToServer.Clear();
+
+            if ( world.CurrentFrameNumber <= 0 || world.CurrentFrameNumber < world.FrameToSendNextSync )
+                return;
+            world.FrameToSendNextSync = world.CurrentFrameNumber + world.SimulationProfile.SyncMessageFromClientToServerInterval_Frames;
+            world.PostExecution_LastFrameSyncInfo = SyncInformation.Create();
+            ZenmevelSerializationBuffer buffer = new ZenmevelSerializationBuffer( ZenmevelSerializationMode.CharArray, true, true );
+            world.PostExecution_LastFrameSyncInfo.SerializeTo( buffer );
+            ZenmevelDeserializationBuffer received = new ZenmevelDeserializationBuffer( buffer.ToString(), ZenmevelSerializationMode.CharArray, true, true, null );
+            SyncInformation syncInfo = SyncInformation.DeserializeFrom( received );
+            syncInfo.FromConnectionIndex = LocalConnectionIndex;
+            world.OnServer_ProcessSyncInfoFromClient( syncInfo );
+        }
+
+        /// <summary>
+        /// Every batch interval the server sends the commands it holds, each stamped for a frame the
+        /// client has not run yet, and authorizes the frames up to the end of the next interval.
+        /// </summary>
+        public void OnServer_CheckForSendingServerBatchMessageToClients()
+        {
+            World_AIW2 world = World_AIW2.Instance;
+            if ( world.OnServer_FramesStoredUpForNextBatch < world.SimulationProfile.BatchMessageFromServerToClientInterval_Frames
+                && world.CurrentFrameNumber < world.AuthorizedToExecuteThroughFrameNumber )
+                return;
+            world.OnServer_FramesStoredUpForNextBatch = 0;
+            for ( int i = 0; i < world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients.Count; i++ )
+            {
+                GameCommand command = world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients[i];
+                if ( command.ExecuteOnFrameNumber <= world.CurrentFrameNumber )
+                    command.ExecuteOnFrameNumber = world.CurrentFrameNumber + 1;
+                world.OnClient_GameCommandsThatHaveBeenReceivedFromServerButNotYetExecuted.Add( command );
+            }
+            world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients.Clear();
+            world.AuthorizedToExecuteThroughFrameNumber = world.CurrentFrameNumber + world.SimulationProfile.BatchMessageFromServerToClientInterval_Frames;
+        }
+
+        /// <summary>
+        /// The server's record of a frame waits for the one client to compare against it.
+        /// </summary>
+        public void SyncInformationCreateServerPart( SyncInformation Info )
+        {
+            Info.ServerOnly_RemainingComparisonsExpected.Add( LocalConnectionIndex );
+        }
+    }
+}
