@@ -81,6 +81,37 @@ namespace LanriMex
         {
         }
 
+        /// <summary>
+        /// Builds the notifications to show from the world's message log, newest entry first, in
+        /// Engine_AIW2.NonSimNotificationList_Building, then swaps the two lists so that one is
+        /// displayed and the old display list is built next time. Each shows its entry's message;
+        /// a click on one whose entry names a planet views that planet.
+        /// </summary>
+        public static void BuildListsForDisplay()
+        {
+            IxsaTia.BasicPool<NotificationNonSim> building = Engine_AIW2.NonSimNotificationList_Building;
+            building.Clear();
+            System.Collections.Generic.List<IxsaTia.MessageLogEntry> entries = IxsaTia.World.Instance.MessageLog.Entries;
+            for (int i = entries.Count - 1; i >= 0; i--)
+            {
+                IxsaTia.MessageLogEntry entry = entries[i];
+                MessageLogEntryGameSpecificData data = (MessageLogEntryGameSpecificData)entry.GameSpecificData;
+                building.GetOrAddEntry().Assign(delegate ()
+                {
+                    if (data.RelatedPlanetIndex >= 0)
+                        World_AIW2.Instance.SwitchViewToPlanet(World_AIW2.Instance.GetPlanetByIndex(data.RelatedPlanetIndex));
+                    return MouseHandlingResult.None;
+                }, delegate (IxsaTia.ZenmevelUIWrapperedUnityImage Image, IxsaTia.ZenmevelUI_Image.SubImageGroup SubImages, IxsaTia.SubTextGroup SubTexts)
+                {
+                    SubTexts[0].Text.StartWritingToBuffer().Add(entry.Message);
+                    SubTexts[0].Text.FinishWritingToBuffer();
+                    return true;
+                }, null, entry.Message, data.GameSecond, "MessageLog " + entry.Index);
+            }
+            Engine_AIW2.NonSimNotificationList_Building = Engine_AIW2.NonSimNotificationList_Display;
+            Engine_AIW2.NonSimNotificationList_Display = building;
+        }
+
         public delegate MouseHandlingResult ClickHandler();
         public delegate bool NoteContentGetter(IxsaTia.ZenmevelUIWrapperedUnityImage Image, IxsaTia.ZenmevelUI_Image.SubImageGroup SubImages, IxsaTia.SubTextGroup SubTexts);
         public delegate bool NoteMouseoverHandler();

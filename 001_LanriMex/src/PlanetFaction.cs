@@ -184,13 +184,13 @@ namespace LanriMex
                 }
             }
             {
-                //shot types
-                int max = Entities.Entities_Shot.UsedCapacity;
-                GameEntity_Shot entity;
+                //squad types, before the shots: a shot finds the squad that fired it when it is read
+                int max = Entities.Entities_Squad.UsedCapacity;
+                GameEntity_Squad entity;
                 pass = 0;
                 while (pass < max)
                 {
-                    entity = Entities.Entities_Shot.Items[pass];
+                    entity = Entities.Entities_Squad.Items[pass];
                     if (entity == null) { pass++; continue; }
                     if (entity.HasBeenRemovedFromSim) { pass++; continue; }
                     entity.SerializeTo(Buffer);
@@ -199,13 +199,13 @@ namespace LanriMex
                 }
             }
             {
-                //squad types
-                int max = Entities.Entities_Squad.UsedCapacity;
-                GameEntity_Squad entity;
+                //shot types
+                int max = Entities.Entities_Shot.UsedCapacity;
+                GameEntity_Shot entity;
                 pass = 0;
                 while (pass < max)
                 {
-                    entity = Entities.Entities_Squad.Items[pass];
+                    entity = Entities.Entities_Shot.Items[pass];
                     if (entity == null) { pass++; continue; }
                     if (entity.HasBeenRemovedFromSim) { pass++; continue; }
                     entity.SerializeTo(Buffer);

@@ -806,6 +806,10 @@ namespace LanriMex
             // Network loads keep the value sent by the server.
             if (!Buffer.IsNetworkInsteadOfDisk)
                 this.AuthorizedToExecuteThroughFrameNumber = this.CurrentFrameNumber + this.SimulationProfile.CommandDelay_Frames;
+            // The loaded frame itself has no server record to check a client's sync against, so
+            // syncs start with the first frame run after a disk load.
+            if (!Buffer.IsNetworkInsteadOfDisk)
+                this.FrameToSendNextSync = this.CurrentFrameNumber + 1;
 
             // Template player control is rebuilt from scratch: everything is cleared, then each
             // account is matched to a player faction.
@@ -1262,22 +1266,34 @@ namespace LanriMex
             #region Suffix
             Engine_Universal.NewTimingsBeingBuilt.GetOrAddTiming(IxsaTia.FramePartTimings.TimingType.Simulation, "World_Suffix").StartRememberFrame();
             Engine_Universal.BeginStopwatchSegment(PerformanceSegment.GlobalSuffixWork);
-            // Victory is checked only while the campaign is undecided, outside setup, and outside
-            // test chambers.
+            // Victory and loss are checked only while the campaign is undecided, outside setup, and
+            // outside test chambers.
             if (IxsaTia.World.Instance.ConclusionType == CampaignConclusionType.None && !this.InSetupPhase && !Engine_AIW2.Instance.IsTestChamber)
             {
                 bool foundAnyAIKingUnits = false;
-                // One surviving king unit that the player must destroy is enough to stop the
-                // search.
+                bool foundAnyPlayerKingUnits = false;
+                bool anyPlayerKingUnitDied = false;
                 this.DoForEntities(EntityRollupType.KingUnitsOnly, delegate (GameEntity_Squad entity)
                 {
-                    if (!entity.TypeData.PlayerWinsIfAllAreDestroyed)
+                    if (entity.TypeData.PlayerWinsIfAllAreDestroyed)
+                        foundAnyAIKingUnits = true;
+                    if (!entity.TypeData.PlayerLosesIfAnyDie)
                         return DelReturn.Continue;
-                    foundAnyAIKingUnits = true;
-                    return DelReturn.Break;
+                    foundAnyPlayerKingUnits = true;
+                    // The home command station is a fleet leader, which at zero hull is crippled
+                    // rather than removed; for the player that is its death.
+                    if (entity.GetCurrentHullPoints() <= 0)
+                        anyPlayerKingUnitDied = true;
+                    return DelReturn.Continue;
                 });
+                // The player loses when a king unit that it loses with dies, or none is left.
+                if ( anyPlayerKingUnitDied || !foundAnyPlayerKingUnits )
+                {
+                    this.QueueLogMessageCommand("You have lost!", "", Context);
+                    this.DoConclusionOfGame( CampaignConclusionType.PlayerLoss);
+                }
                 // Tutorials never trigger victory, even when no such king units remain.
-                if ( !foundAnyAIKingUnits && !this.SetupStoredLongTerm.Scenario.Implementation.IsTutorial() )
+                else if ( !foundAnyAIKingUnits && !this.SetupStoredLongTerm.Scenario.Implementation.IsTutorial() )
                 {
                     this.SetupStoredLongTerm.Scenario.Implementation.DoOnPlayerVictory(Context);
                     this.QueueLogMessageCommand("You have won!", "", Context);
@@ -1553,6 +1569,7 @@ namespace LanriMex
             {
                 HackingTypeTable.Instance.UpdateDifficultyEstimates();
             }
+            StatisticSet.RecordSecondPlayed( 1 );
             HackingEvent.ProcessSecond( Context );
             ObjectiveGeneratorTable.Instance.RegenerateAllObjectives( Context );
         }
@@ -1561,13 +1578,18 @@ namespace LanriMex
 
         public void DoConclusionOfGame( CampaignConclusionType ConclusionType)
         {
+            // The stages of the victory or loss music each play their tracks once from here on.
             if ( ConclusionType == CampaignConclusionType.PlayerVictory )
             {
                 IxsaTia.World.Instance.ConclusionType = CampaignConclusionType.PlayerVictory;
+                MusicTypeData.Lookup[(int)MusicType.Victory1].FillWorkingList(null);
+                MusicTypeData.Lookup[(int)MusicType.Victory2].FillWorkingList(null);
+                AchievementTable.CheckUpon_GameWin(this.Galaxies[0].Planets.Count);
             }
             else if ( ConclusionType == CampaignConclusionType.PlayerLoss )
             {
                 IxsaTia.World.Instance.ConclusionType = CampaignConclusionType.PlayerLoss;
+                MusicTypeData.Lookup[(int)MusicType.Loss1].FillWorkingList(null);
             }
         }
 

@@ -245,9 +245,58 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
             Item.TryToPlayRandom(Location.ToVisualMainGameCoordinates_Unity(), Time.time);
     }
 
+    /// <summary>
+    /// Each type plays the organizer's sound of that name (the adviser's warnings, the AI's taunts),
+    /// at the listener, since it has no place of its own; a type with no sound plays nothing.
+    /// </summary>
     public void PlaySoundByType(SFXItemType_NonPositional Type)
     {
-        // Which sound each type plays: the music and sound job (15).
+        ZenmevelSFXItemBase item = null;
+        switch (Type)
+        {
+            case SFXItemType_NonPositional.AnyEnemiesAlarm: item = ZenmevelSFXOrganizer.AnyEnemiesAlarm; break;
+            case SFXItemType_NonPositional.AnyArkDestroyed: item = ZenmevelSFXOrganizer.ArkDestroyed; break;
+            case SFXItemType_NonPositional.PlanetLost: item = ZenmevelSFXOrganizer.PlanetLost; break;
+            case SFXItemType_NonPositional.HackingStarted: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_HackingStart; break;
+            case SFXItemType_NonPositional.HackingFinished:
+            case SFXItemType_NonPositional.HackingSucceeded: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_HackingDone; break;
+            case SFXItemType_NonPositional.HackingFailed: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_HackingFail; break;
+            case SFXItemType_NonPositional.ScienceExhaustedAtAPlanet: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_ScienceExhausted; break;
+            case SFXItemType_NonPositional.LowOnEnergy:
+            case SFXItemType_NonPositional.LowOnPower: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_PowerLow; break;
+            case SFXItemType_NonPositional.LowOnMetal: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_FuelLow; break;
+            case SFXItemType_NonPositional.OurShipsAreBeingDamagedInEnemyTerritory: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_UnderAttack_EnemyTerritory; break;
+            case SFXItemType_NonPositional.OurShipsAreBeingDamagedInNeutralTerritory: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_UnderAttack_NeutralTerritory; break;
+            case SFXItemType_NonPositional.OurShipsAreBeingDamagedOnABorderWorld: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_UnderAttack_BorderTerritory; break;
+            case SFXItemType_NonPositional.MyArkShieldsAreDown:
+            case SFXItemType_NonPositional.MyArkShieldsakingDamage: item = ZenmevelSFXOrganizer.ArkTakingDamage; break;
+            case SFXItemType_NonPositional.MyArkHullTakingDamage: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_ArkHullDamage; break;
+            case SFXItemType_NonPositional.HomeCommandStationTakingDamage: item = ZenmevelSFXOrganizer.AITaunt_PlayerHomeCommandStationUnderAttack; break;
+            case SFXItemType_NonPositional.MajorEnemyForceInOurTerritory: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_LargeEnemiesInAlliedTerritory; break;
+            case SFXItemType_NonPositional.EnemyWaveArrived: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_WaveArrival; break;
+            case SFXItemType_NonPositional.CrossPlanetAttackStarted: item = ZenmevelSFXOrganizer.ArkChiefOfStaff_CPADetected; break;
+            case SFXItemType_NonPositional.MinorShipInSquadLostOnOtherPlanet: item = ZenmevelSFXOrganizer.ShipInSquadOnOtherPlanet_Explosion; break;
+            case SFXItemType_NonPositional.PlayerGolemDestroyed: item = ZenmevelSFXOrganizer.AITaunt_AIDestroysPlayerGolem; break;
+            case SFXItemType_NonPositional.PlayerClaimsGolem: item = ZenmevelSFXOrganizer.AITaunt_PlayerClaimsGolem; break;
+            case SFXItemType_NonPositional.PlayerClaimsFlagship: item = ZenmevelSFXOrganizer.AITaunt_PlayerClaimsFlagship; break;
+            case SFXItemType_NonPositional.PlayerDestroysAIControllerHard: item = ZenmevelSFXOrganizer.AITaunt_PlayerDestroysAICommandStationHard; break;
+            case SFXItemType_NonPositional.PlayerDestroysAIControllerNormal: item = ZenmevelSFXOrganizer.AITaunt_PlayerDestroysAICommandStationNormal; break;
+            case SFXItemType_NonPositional.PlayerStationaryConstructorDestroyed: item = ZenmevelSFXOrganizer.AITaunt_PlayerStationaryConstructorDestroyed; break;
+            case SFXItemType_NonPositional.PlayerFortressDestroyed: item = ZenmevelSFXOrganizer.AITaunt_PlayerFortressDestroyed; break;
+            case SFXItemType_NonPositional.PlayerFailsAtSomething: item = ZenmevelSFXOrganizer.AITaunt_PlayerTriesAndFailsToDoSomethingBig; break;
+            case SFXItemType_NonPositional.PlayerControllerDestroyed: item = ZenmevelSFXOrganizer.AITaunt_AIDestroysPlayerCommandStation; break;
+            case SFXItemType_NonPositional.AICapturesPlanetFromPlayer: item = ZenmevelSFXOrganizer.AITaunt_AIRecapturesPlanet; break;
+            case SFXItemType_NonPositional.PlayerGetsIntelOnAIOverlord: item = ZenmevelSFXOrganizer.AITaunt_PlayerFindsAIOverlord; break;
+            case SFXItemType_NonPositional.WardenFleetArrives: item = ZenmevelSFXOrganizer.AITaunt_WardenFleetArrives; break;
+            case SFXItemType_NonPositional.WardenFleetRetreats: item = ZenmevelSFXOrganizer.AITaunt_WardenFleetRetreats; break;
+            case SFXItemType_NonPositional.AIOverlordTransforms: item = ZenmevelSFXOrganizer.AITaunt_OverlordTransforms; break;
+            case SFXItemType_NonPositional.WaveSpawnsAgainstLocalPlayer: item = ZenmevelSFXOrganizer.AITaunt_AISendsWave; break;
+            case SFXItemType_NonPositional.HunterFleetAttacks: item = ZenmevelSFXOrganizer.AITaunt_HunterFleetArrives; break;
+            case SFXItemType_NonPositional.DysonLiberatedFromAI: item = ZenmevelSFXOrganizer.AITaunt_DysonSphereLiberatedFromAI; break;
+            case SFXItemType_NonPositional.CannotDoThatThing: item = ZenmevelSFXOrganizer.CannotDoThatThing; break;
+        }
+        if (item != null)
+            item.TryToPlayRandom(ZenmevelSFXItemBase.MainCameraPos, Time.time);
     }
     #endregion
 

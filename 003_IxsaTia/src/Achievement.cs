@@ -165,8 +165,18 @@ namespace IxsaTia
 			}
 			return DelReturn.Continue;
         }
-        public static void CheckUpon_GameWin()
+        /// <summary>
+        /// Marks each victory achievement whose condition the won game met (a galaxy of at most
+        /// its number of planets), then saves the settings, which hold the achievements.
+        /// </summary>
+        public static void CheckUpon_GameWin(Int32 NumberOfPlanetsInGalaxy)
         {
+            for (int i = 0; i < Instance.Rows.Count; i++)
+            {
+                Achievement row = Instance.Rows[i];
+                if (row.IsValid && row.IsNumberOfPlanetsBasedVictoryAchievement && NumberOfPlanetsInGalaxy <= row.NumberOfPlanetsInGalaxy)
+                    row.ImmediatelyMarkComplete();
+            }
             GameSettings.SaveToDisk();
         }
     }

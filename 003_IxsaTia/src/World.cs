@@ -55,6 +55,11 @@ namespace IxsaTia
         /// ZenmevelTime.TimeSinceStartF when play began.
         /// </summary>
         public float StartedPlayingAt = 0f;
+
+        /// <summary>
+        /// Game events as the players are told of them; saved with the world.
+        /// </summary>
+        public readonly MessageLog MessageLog = new MessageLog();
         #endregion
 
         /// <summary>
@@ -95,6 +100,71 @@ namespace IxsaTia
             GlobalLastPlayerPrimaryKeyID++;
             return GlobalLastPlayerPrimaryKeyID;
         }
+
+        #region Serialization
+        /// <summary>
+        /// Write order must match DeserializeFrom exactly: the engine's own fields, the player
+        /// accounts (each with its external data), the game-specific world, then the message log.
+        /// IsLoaded and StartedPlayingAt belong to this run of the program and are not written.
+        /// </summary>
+        public void SerializeTo( ZenmevelSerializationBuffer Buffer )
+        {
+            Buffer.AddItem( UniqueGameIdentifier );
+            Buffer.AddItem( CampaignName );
+            Buffer.AddItem( AutosaveIronmanName );
+            Buffer.AddItem( IsIronman );
+            Buffer.AddItem( AllowOtherPlayersToConnect );
+            Buffer.AddItem( CampaignStartTime.ToBinary() );
+            Buffer.AddItem( (int)ConclusionType );
+            Buffer.AddItem( MapRandomSeed );
+            Buffer.AddItem( EnabledExpansions.Count );
+            for ( int i = 0; i < EnabledExpansions.Count; i++ )
+                ExpansionTable.Instance.SerializeByInternalName( EnabledExpansions[i], Buffer );
+            InGameStatistics.SerializeTo( Buffer );
+            Buffer.AddItem( AllPlayerAccounts.Count );
+            for ( int i = 0; i < AllPlayerAccounts.Count; i++ )
+                AllPlayerAccounts[i].SerializeTo( Buffer );
+            GameSpecificSubObject.SerializeTo( Buffer );
+            MessageLog.SerializeTo( Buffer );
+        }
+
+        /// <summary>
+        /// Reads what SerializeTo wrote into this world, fresh from ClearAllState. A world from
+        /// disk then has the game-specific part's load repairs and post-load logic run; one from
+        /// disk or network is then announced as loaded to it. Expansions no longer known are
+        /// dropped.
+        /// </summary>
+        public void DeserializeFrom( ZenmevelDeserializationBuffer Buffer, bool LoadAsTemplate )
+        {
+            UniqueGameIdentifier = Buffer.ReadString();
+            CampaignName = Buffer.ReadString();
+            AutosaveIronmanName = Buffer.ReadString();
+            IsIronman = Buffer.ReadBool();
+            AllowOtherPlayersToConnect = Buffer.ReadBool();
+            CampaignStartTime = DateTime.FromBinary( Buffer.ReadInt64() );
+            ConclusionType = (CampaignConclusionType)Buffer.ReadInt32();
+            MapRandomSeed = Buffer.ReadInt32();
+            int expansionCount = Buffer.ReadInt32();
+            for ( int i = 0; i < expansionCount; i++ )
+            {
+                Expansion expansion = ExpansionTable.Instance.DeserializeByInternalName( Buffer, "WorldDeser" );
+                if ( expansion != null )
+                    EnabledExpansions.Add( expansion );
+            }
+            InGameStatistics = StatisticSet.DeserializeFrom( StatisticsSetType.PerWorld, Buffer, "WorldDeser" );
+            int accountCount = Buffer.ReadInt32();
+            for ( int i = 0; i < accountCount; i++ )
+                AllPlayerAccounts.Add( PlayerAccount.DeserializeFrom( Buffer ) );
+            GameSpecificSubObject.DeserializeFrom( Buffer, LoadAsTemplate );
+            MessageLog.DeserializeFrom( Buffer );
+
+            if ( !Buffer.IsNetworkInsteadOfDisk )
+                GameSpecificSubObject.OnWorldLoadedFromDiskOnly( Buffer.FromGameVersion, LoadAsTemplate );
+            GameSpecificSubObject.OnWorldLoadedFromDiskOrNetwork();
+            if ( !Buffer.IsNetworkInsteadOfDisk )
+                GameSpecificSubObject.HandlePostSavegameLoadLogic();
+        }
+        #endregion
 
         /// <summary>
         /// Called once the world has been made or loaded here and play can start; the game-specific
