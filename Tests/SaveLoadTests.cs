@@ -108,8 +108,10 @@ namespace Tests
         [Fact]
         public void ASavedBattleLoadsAsTheSameWorldWithItsLogAndPlaysOnTheSame()
         {
+            string errorAtStart = Engine_Universal.LastErrorText;
             StartGame();
             // AI attackers at the player's home make a battle, and the event goes into the log.
+            // They are placed from outside the sim, which the sync check reports as a desync.
             Planet home = World_AIW2.Instance.Galaxies[0].GetFirstPlanetOf( PlanetPopulationType.HumanHomeworld );
             Faction ai = World_AIW2.Instance.AIFactions[0];
             ZenmevelPoint station = home.GetCommandStationOrNull().WorldLocation;
@@ -143,6 +145,7 @@ namespace Tests
             Assert.True( World.Instance.IsPaused );
             Assert.Equal( next, PlayOnFromThePause() );
             Assert.Equal( errorBefore, Engine_Universal.LastErrorText );
+            Engine_Universal.LastErrorText = errorAtStart;
         }
 
         [Fact]

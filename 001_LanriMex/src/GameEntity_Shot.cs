@@ -62,6 +62,8 @@ namespace LanriMex
       this.ClearVisualObjIfExists( true, true, InstancedRendererDeactivationReason.GoingBackToPool );
       this.BaseClearForReturningToPool();
 
+      this.Origin = null;
+      this.Target = new SquadWrapper();
       this.ExpectedDamageIWillDoToTarget = 0;
       // The wrapper is a value type, so its key and reference are zeroed in place.
       this.FramePlan_Protection_IsShotThatHasEnteredAShieldProtectingTheTarget.PrimaryKeyID = 0;
