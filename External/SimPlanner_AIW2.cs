@@ -177,7 +177,7 @@ namespace Zenmevel.AIW2.External
                 data.RelatedEntityID = RelatedEntity.PrimaryKeyID;
             }
             NotificationNonSim.BuildListsForDisplay();
-            // Its sound: the sound job (issue 11).
+            SFXItemTable.TryPlayItemByName_GUIOnly( SFXItemInternalName );
             ZenmevelDebugging.ZenmevelDebugLogSingleLine( Message, Verbosity.DoNotShow );
             Engine_Universal.AddLocalMessage( Message, ColorMath.White );
         }

@@ -94,5 +94,56 @@ namespace Zenmevel.AIW2.External
                 }
             }
         }
+
+        /// <summary>
+        /// How many idle attacking ships must gather on one of the faction's planets before they
+        /// set out together.
+        /// </summary>
+        private const int ShipsNeededToAttack = 5;
+
+        /// <summary>
+        /// Once a second, after every faction has aggregated: the idle mobile attackers (not the
+        /// guardians or stations) on each planet the faction holds, once there are enough of them,
+        /// take the faction's path to the nearest planet held by a faction it is hostile to and may
+        /// send waves against. On arrival their attacker behaviour takes them into the fight.
+        /// </summary>
+        public override void DoPerSecondLogic_Stage3Main_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        {
+            List<Planet> planets = World_AIW2.Instance.Galaxies[0].Planets;
+            List<GameEntity_Squad> attackers = new List<GameEntity_Squad>();
+            for ( int i = 0; i < planets.Count; i++ )
+            {
+                Planet planet = planets[i];
+                if ( planet.GetControllingFaction() != faction )
+                    continue;
+                attackers.Clear();
+                int ships = 0;
+                planet.GetPlanetFactionForFaction( faction ).Entities.DoForEntities( delegate ( GameEntity_Squad squad )
+                {
+                    if ( !squad.TypeData.IsMobile || !squad.Orders.Behavior.GetIsAttackerType_Full() || squad.Orders.QueuedOrders.Count > 0 )
+                        return DelReturn.Continue;
+                    attackers.Add( squad );
+                    ships += 1 + squad.ExtraStackedSquadsInThis;
+                    return DelReturn.Continue;
+                } );
+                if ( ships < ShipsNeededToAttack )
+                    continue;
+                Planet target = null;
+                planet.DoForPlanetsWithinXHops( Context, -1, delegate ( Planet other, int Distance )
+                {
+                    Faction owner = other.GetControllingFaction();
+                    if ( owner == null || !faction.GetIsHostileTowards( owner ) || !owner.SpecialFactionData.AICanSendWavesAgainstThis )
+                        return DelReturn.Continue;
+                    target = other;
+                    return DelReturn.Break;
+                } );
+                if ( target == null )
+                    continue;
+                List<Planet> path = faction.FindPath( planet, target, Context );
+                for ( int j = 0; j < attackers.Count; j++ )
+                    for ( int k = 0; k < path.Count; k++ )
+                        attackers[j].Orders.QueueOrder( attackers[j], EntityOrder.Create_Wormhole( attackers[j], path[k].PlanetIndex, true, false, OrderSource.Other ) );
+            }
+        }
     }
 }

@@ -37,32 +37,32 @@ namespace Zenmevel.AIW2.External
 
         public void DoLongRangePlanning_OnBackgroundNonSimThread( Faction faction, ILongRangePlanningContext Context )
         {
-            // Long-range planning: the simulation job (issue 8).
+            // Never asked for: GetNeedsToRunLongRangePlanning says no.
         }
 
-        public void DoPerSimStepLogic_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        public virtual void DoPerSimStepLogic_OnMainThread( Faction faction, ZenmevelSimContext Context )
         {
-            // Per-step faction logic: the simulation job (issue 8).
+            // Natural objects do nothing of their own each step.
         }
 
-        public void DoPerSecondLogic_Stage1Clearing_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        public virtual void DoPerSecondLogic_Stage1Clearing_OnMainThread( Faction faction, ZenmevelSimContext Context )
         {
-            // Per-second faction logic: the simulation job (issue 8).
+            // Natural objects do nothing of their own each second.
         }
 
-        public void DoPerSecondLogic_Stage2Aggregating_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        public virtual void DoPerSecondLogic_Stage2Aggregating_OnMainThread( Faction faction, ZenmevelSimContext Context )
         {
-            // Per-second faction logic: the simulation job (issue 8).
+            // Natural objects do nothing of their own each second.
         }
 
-        public void DoPerSecondLogic_Stage3Main_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        public virtual void DoPerSecondLogic_Stage3Main_OnMainThread( Faction faction, ZenmevelSimContext Context )
         {
-            // Per-second faction logic: the simulation job (issue 8).
+            // Natural objects do nothing of their own each second.
         }
 
         public void DoPerSecondNonSimUpdate_OnBackgroundNonSimThread_NonBlocking( Faction faction, ZenmevelSimContext Context )
         {
-            // Per-second faction logic: the simulation job (issue 8).
+            // Natural objects do nothing of their own each second.
         }
 
         public void ProcessFactionConfigCustomFields( Faction faction, ConfigurationForFaction FactionConfig )
@@ -72,13 +72,13 @@ namespace Zenmevel.AIW2.External
 
         public int GetRaidDesirability( Faction Faction, Planet planet )
         {
-            // Raid planning: the simulation job (issue 8). Until then no planet draws raids.
+            // No faction here raids, so no planet draws raids.
             return 0;
         }
 
         public int GetRaidTraversalDifficulty( Faction Faction, Planet planet )
         {
-            // Raid planning: the simulation job (issue 8).
+            // No faction here raids.
             return 0;
         }
 
@@ -102,17 +102,17 @@ namespace Zenmevel.AIW2.External
 
         public void DoOnFirstDeathLogic( GameEntity_Squad entity, EntitySystem FiringSystemOrNull, ZenmevelSimContext Context )
         {
-            // Death reactions: the simulation job (issue 8).
+            // Natural objects do not react to deaths.
         }
 
         public void DoOnAnyDeathLogic( GameEntity_Squad entity, EntitySystem FiringSystemOrNull, ZenmevelSimContext Context )
         {
-            // Death reactions: the simulation job (issue 8).
+            // Natural objects do not react to deaths.
         }
 
         public void DoOnAnyDeathLogic_FromCentralLoop_NotJustMyOwnShips( ref int debugStage, GameEntity_Squad entity, EntitySystem FiringSystemOrNull, Faction factionThatKilledEntity, Faction entityOwningFaction, int numExtraStacksKilled, ZenmevelSimContext Context )
         {
-            // Death reactions: the simulation job (issue 8).
+            // Natural objects do not react to deaths.
         }
 
         public void MinorFactionAIPEquivalentIncrease( FInt AIPEquivalent )
@@ -140,12 +140,12 @@ namespace Zenmevel.AIW2.External
 
         public void WriteTextToSecondLineOfLeftSidebarInLobby( ConfigurationForFaction FactionConfig, ZenmevelDoubleCharacterBuffer buffer )
         {
-            // Lobby text: the interface job (issue 13).
+            // No lobby window shows this text.
         }
 
         public void DoOnSpawnsOnDeath( GameEntity_Squad dyingEntity, GameEntity_Squad oneOfTheSpawningEntities, ZenmevelSimContext Context )
         {
-            // Death reactions: the simulation job (issue 8).
+            // Natural objects do not react to deaths.
         }
 
         public FInt GetHackingTimeModifier( Faction faction )

@@ -233,7 +233,7 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     #region Sound
     public void ReactToOrderJustIssued(GameCommand Command)
     {
-        // Order acknowledgements: the music and sound job (15).
+        // A command type's audio cue would pick the ships' spoken answer; every cue is None.
     }
 
     /// <summary>
