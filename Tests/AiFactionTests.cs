@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using IxsaTia;
 using LanriMex;
 using UnityEngine;
@@ -33,12 +32,7 @@ namespace Tests
         [Fact]
         public void IdleAttackersOnAnAIPlanetWaitUntilThereAreEnoughThenHeadForTheNearestPlayerPlanet()
         {
-            Uniterm.Execute( "newgame Lattice 5 12 1" );
-            for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning ); frame++ )
-            {
-                PlayerLoop.RunFrame( 0.016f );
-                Thread.Sleep( 5 );
-            }
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", false );
             Uniterm.Execute( "sim step 1" );
             string errorBefore = Engine_Universal.LastErrorText;
             Planet home = World_AIW2.Instance.Galaxies[0].GetFirstPlanetOf( PlanetPopulationType.HumanHomeworld );

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using IxsaTia;
 using LanriMex;
 using UnityEngine;
@@ -45,12 +44,7 @@ namespace Tests
         /// </summary>
         private static void StartAndUnpauseGame()
         {
-            Uniterm.Execute( "newgame Lattice 5 12 1" );
-            for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning ); frame++ )
-            {
-                PlayerLoop.RunFrame( 0.016f );
-                Thread.Sleep( 5 );
-            }
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", false );
             Uniterm.Execute( "sim unpause" );
             RunFrames( 10 );
         }

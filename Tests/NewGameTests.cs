@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Threading;
 using IxsaTia;
 using LanriMex;
 using UnityEngine;
@@ -27,20 +26,6 @@ namespace Tests
         public void Dispose()
         {
             Engine_AIW2.Instance.QuitGameAndGoBackToMainMenu();
-        }
-
-        /// <summary>
-        /// Types the line and runs frames until the work thread has finished the map.
-        /// </summary>
-        private static string StartGame( string Line )
-        {
-            string answer = Uniterm.Execute( Line );
-            for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning ); frame++ )
-            {
-                PlayerLoop.RunFrame( 0.016f );
-                Thread.Sleep( 5 );
-            }
-            return answer;
         }
 
         /// <summary>
@@ -73,7 +58,7 @@ namespace Tests
             File.Delete( game.PlayerDataDirectory + "MapGen.txt" );
             string errorBefore = Engine_Universal.LastErrorText;
             int popupsBefore = Engine_Universal.CurrentPopups.Count;
-            Assert.Equal( "Generating Lattice map, seed 5, 20 planets, 1 AI faction(s)", StartGame( "newgame Lattice 5 20 1" ) );
+            Assert.Equal( "Generating Lattice map, seed 5, 20 planets, 1 AI faction(s)", StartTests.StartedGame.StartGame( "newgame Lattice 5 20 1", false ) );
 
             Assert.False( Engine_Universal.WorkThreadIsRunning );
             Assert.Equal( RunStatus.Running, Engine_Universal.RunStatus );
@@ -92,11 +77,11 @@ namespace Tests
             Assert.Contains( "Planet 19 ", File.ReadAllText( game.PlayerDataDirectory + "MapGen.txt" ) );
             string galaxyDescription = DescribeGalaxy();
 
-            StartGame( "newgame Lattice 6 20 1" );
+            StartTests.StartedGame.StartGame( "newgame Lattice 6 20 1", false );
             Assert.NotEqual( galaxyDescription, DescribeGalaxy() );
-            StartGame( "newgame Ring 5 20 1" );
+            StartTests.StartedGame.StartGame( "newgame Ring 5 20 1", false );
             Assert.NotEqual( galaxyDescription, DescribeGalaxy() );
-            StartGame( "newgame Lattice 5 20 1" );
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 20 1", false );
             Assert.Equal( galaxyDescription, DescribeGalaxy() );
             Uniterm.Execute( "setting Debug_WriteMapgenLog false" );
         }
@@ -104,7 +89,7 @@ namespace Tests
         [Fact]
         public void AnUnknownMapTypeIsLoggedByTheTableAndStartsNothing()
         {
-            StartGame( "newgame Lattice 5 20 1" );
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 20 1", false );
             Galaxy galaxy = World_AIW2.Instance.Galaxies[0];
             string errorBefore = Engine_Universal.LastErrorText;
 
@@ -117,7 +102,7 @@ namespace Tests
         [Fact]
         public void TooFewPlanetsForTheFactionsIsAMapGenerationErrorAndAPlanetCountBelowTheMinimumIsRaised()
         {
-            Assert.Equal( "Generating Ring map, seed 5, 10 planets, 10 AI faction(s)", StartGame( "newgame Ring 5 3 10" ) );
+            Assert.Equal( "Generating Ring map, seed 5, 10 planets, 10 AI faction(s)", StartTests.StartedGame.StartGame( "newgame Ring 5 3 10", false ) );
             ModalPopupData popup = Engine_Universal.CurrentPopups[Engine_Universal.CurrentPopups.Count - 1];
             Engine_Universal.CurrentPopups.Remove( popup );
             Assert.Equal( "Errors During Map Generation!", popup.HeaderText );

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
-using System.Threading;
 using IxsaTia;
 using LanriMex;
 using UnityEngine;
@@ -37,12 +36,7 @@ namespace Tests
         /// </summary>
         private static void StartGame()
         {
-            Uniterm.Execute( "newgame Lattice 5 12 1" );
-            for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning || World.Instance.IsPaused ); frame++ )
-            {
-                PlayerLoop.RunFrame( 0.016f );
-                Thread.Sleep( 5 );
-            }
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", true );
         }
 
         private static void RunToFrame( int FrameNumber )

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Host;
 using IxsaTia;
 using LanriMex;
@@ -57,6 +58,21 @@ namespace Tests
                 ExceptionsAtStart = PlayerLoop.Exceptions.ToList();
                 RunStatusAtStart = Engine_Universal.RunStatus;
                 ViewModeAtStart = Engine_AIW2.Instance.CurrentGameViewMode;
+            }
+
+            /// <summary>
+            /// Types the line and runs frames until the work thread has finished the map (and, if
+            /// asked, until the game's first automatic unpause); gives the console's answer.
+            /// </summary>
+            public static string StartGame( string Line, bool UntilUnpaused )
+            {
+                string answer = Uniterm.Execute( Line );
+                for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning || ( UntilUnpaused && World.Instance.IsPaused ) ); frame++ )
+                {
+                    PlayerLoop.RunFrame( 0.016f );
+                    Thread.Sleep( 5 );
+                }
+                return answer;
             }
 
             public void Dispose()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using IxsaTia;
 using LanriMex;
 using UnityEngine;
@@ -32,12 +31,7 @@ namespace Tests
         /// </summary>
         private static string StartGame( string Line )
         {
-            string answer = Uniterm.Execute( Line );
-            for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning ); frame++ )
-            {
-                PlayerLoop.RunFrame( 0.016f );
-                Thread.Sleep( 5 );
-            }
+            string answer = StartTests.StartedGame.StartGame( Line, false );
             Uniterm.Execute( "sim step 1" );
             return answer;
         }

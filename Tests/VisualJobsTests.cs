@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using System.Xml;
 using IxsaTia;
 using IxsaTia.Sprites;
@@ -26,12 +25,7 @@ namespace Tests
 
         public VisualJobsTests()
         {
-            Uniterm.Execute( "newgame Lattice 5 12 1" );
-            for ( int frame = 0; frame < 1000 && ( frame < 5 || Engine_Universal.WorkThreadIsRunning ); frame++ )
-            {
-                PlayerLoop.RunFrame( 0.016f );
-                Thread.Sleep( 5 );
-            }
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", false );
             galaxy = World_AIW2.Instance.Galaxies[0];
             foreach ( Planet planet in galaxy.Planets )
                 planet.CheckForOwnershipChange( Engine_AIW2.Instance.MainThreadContext );
