@@ -38,12 +38,13 @@ namespace Host
             while (!quit && !Application.QuitRequested)
             {
                 PlayerLoop.RunFrame(FrameMilliseconds / 1000f);
-                // Typed lines wait until the game has started, or until a script has failed.
-                if (Engine_Universal.HasFinishedInitialization || PlayerLoop.Exceptions.Count > 0)
+                // Typed lines wait until the game has started, or until a script has failed, and
+                // while a map is being generated; one line runs a frame.
+                if ((Engine_Universal.HasFinishedInitialization || PlayerLoop.Exceptions.Count > 0) && !Engine_Universal.WorkThreadIsRunning)
                 {
                     bool allLinesRead = Volatile.Read(ref inputEnded);
                     string line;
-                    while (!quit && typedLines.TryDequeue(out line))
+                    if (typedLines.TryDequeue(out line))
                     {
                         if (line.Trim() == "quit")
                             quit = true;
