@@ -6,12 +6,10 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
         WindowsEditor = 7,
-        LinuxPlayer = 13,
-        LinuxEditor = 16
+        LinuxPlayer = 13
     }
 
     public static class Application
@@ -86,19 +84,17 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return values.ContainsKey(key); }
         public static void DeleteKey(string key) { values.Remove(key); }
-        public static void SetInt(string key, int value) { values[key] = value; }
-        public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out int v) ? v : defaultValue; }
 
         public static void Save()
         {
         }
     }
 
-    /// <summary>Renders nothing and writes no file: it records the file names asked for.</summary>
+    /// <summary>Renders nothing and writes no file.</summary>
     public static class ScreenCapture
     {
-        public static readonly List<string> CapturedFilenames = new List<string>();
-
-        public static void CaptureScreenshot(string filename) { CapturedFilenames.Add(filename); }
+        public static void CaptureScreenshot(string filename)
+        {
+        }
     }
 }

@@ -4,9 +4,7 @@ namespace UnityEngine
     public enum CameraClearFlags
     {
         Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
+        SolidColor = 2
     }
 
     /// <summary>
@@ -24,25 +22,20 @@ namespace UnityEngine
         public int pixelHeight { get { return Screen.height; } }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
-        /// <summary>The first enabled camera of an active object tagged "MainCamera", else the first enabled camera.</summary>
+        /// <summary>The first enabled camera of an active object (no object is tagged "MainCamera" here).</summary>
         public static Camera main
         {
             get
             {
-                Camera first = null;
                 foreach (GameObject go in GameObject.Scene)
                 {
                     if (!go.activeInHierarchy)
                         continue;
                     Camera cam = go.GetComponent<Camera>();
-                    if (cam == null || !cam.enabled)
-                        continue;
-                    if (go.tag == "MainCamera")
+                    if (cam != null && cam.enabled)
                         return cam;
-                    if (first == null)
-                        first = cam;
                 }
-                return first;
+                return null;
             }
         }
 

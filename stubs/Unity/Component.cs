@@ -99,19 +99,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.Stop();
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine co in PlayerLoop.Coroutines)
-                if (co.Owner == this)
-                    co.Stop();
-        }
-
         internal override void OnCloned()
         {
             m_Awoken = false;

@@ -42,16 +42,13 @@ namespace UnityEngine.EventSystems
 
     /// <summary>
     /// The latest enabled EventSystem is current. Nothing is drawn, so no pointer is ever over
-    /// the UI: IsPointerOverGameObject is false and RaycastAll finds nothing. The selected object
-    /// (the UI focus) is whatever SetSelectedGameObject set.
+    /// the UI: IsPointerOverGameObject is false and RaycastAll finds nothing; nothing is selected.
     /// </summary>
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
-        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
+        public GameObject currentSelectedGameObject { get; }
 
         public bool IsPointerOverGameObject() { return false; }
 

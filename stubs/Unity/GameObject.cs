@@ -41,7 +41,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_Transform; } }
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
         public bool isStatic { get; set; }
         public bool activeSelf { get { return m_ActiveSelf; } }
         public bool activeInHierarchy { get { return m_InScene && ActiveChain; } }
@@ -175,7 +174,6 @@ namespace UnityEngine
             var copy = new GameObject(source.name, t)
             {
                 layer = source.layer,
-                tag = source.tag,
                 isStatic = source.isStatic,
                 hideFlags = source.hideFlags,
                 m_ActiveSelf = source.m_ActiveSelf

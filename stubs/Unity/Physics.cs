@@ -58,7 +58,7 @@ namespace UnityEngine
                     if (c is Collider col && col.enabled && col.RayTest(ray, out float t) && t <= maxDistance && (!found || t < hitInfo.distance))
                     {
                         found = true;
-                        hitInfo = new RaycastHit { collider = col, distance = t, point = ray.GetPoint(t) };
+                        hitInfo = new RaycastHit { collider = col, distance = t };
                     }
                 }
             }

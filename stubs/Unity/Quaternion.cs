@@ -57,8 +57,6 @@ namespace UnityEngine
             return FromBasis(r, Vector3.Cross(f, r), f);
         }
 
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
-
         /// <summary>The rotation whose matrix has the columns r, u, f.</summary>
         internal static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
         {
@@ -93,38 +91,6 @@ namespace UnityEngine
             return m < 1E-10f ? identity : new Quaternion(x / m, y / m, z / m, w / m);
         }
 
-        /// <summary>Degrees in 0..360, in the order Euler takes them.</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Vector3 r = this * Vector3.right;
-                Vector3 u = this * Vector3.up;
-                Vector3 f = this * Vector3.forward;
-                float ex, ey, ez;
-                if (Mathf.Abs(f.y) < 0.99999f)
-                {
-                    ex = (float)Math.Asin(-f.y);
-                    ey = Mathf.Atan2(f.x, f.z);
-                    ez = Mathf.Atan2(r.y, u.y);
-                }
-                else
-                {
-                    ex = f.y < 0f ? Mathf.PI * 0.5f : -Mathf.PI * 0.5f;
-                    ey = Mathf.Atan2(-r.z, r.x);
-                    ez = 0f;
-                }
-                return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-            }
-            set { this = Euler(value); }
-        }
-
-        private static float Wrap(float degrees)
-        {
-            degrees %= 360f;
-            return (degrees < 0f ? degrees + 360f : degrees) + 0f;
-        }
-
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
@@ -144,9 +110,6 @@ namespace UnityEngine
                 2f * (xy + wz) * v.x + (1f - 2f * (xx + zz)) * v.y + 2f * (yz - wx) * v.z,
                 2f * (xz - wy) * v.x + 2f * (yz + wx) * v.y + (1f - 2f * (xx + yy)) * v.z);
         }
-
-        public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-        public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
         public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
         public override bool Equals(object other) { return other is Quaternion q && Equals(q); }

@@ -26,12 +26,6 @@ namespace UnityEngine
         public float xMax { get { return x + width; } set { width = value - x; } }
         public float yMax { get { return y + height; } set { height = value - y; } }
 
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= Math.Min(x, x + width) && point.x < Math.Max(x, x + width)
-                && point.y >= Math.Min(y, y + height) && point.y < Math.Max(y, y + height);
-        }
-
         public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }
 

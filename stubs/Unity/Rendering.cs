@@ -35,16 +35,13 @@ namespace UnityEngine
 
     public enum MeshTopology
     {
-        Triangles = 0,
-        Lines = 3,
-        Points = 5
+        Triangles = 0
     }
 
     public enum FilterMode
     {
         Point,
-        Bilinear,
-        Trilinear
+        Bilinear
     }
 
     public enum TextureWrapMode
@@ -55,11 +52,7 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        ARGB32 = 5,
-        RGBA32 = 4,
-        RGB24 = 3,
-        DXT1 = 10,
-        DXT5 = 12
+        ARGB32 = 5
     }
 
     public sealed class Shader : Object
@@ -111,14 +104,10 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { table.Values[nameID] = value; }
-        public float GetFloat(string name) { return table.Get(Shader.PropertyToID(name), 0f); }
         public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
         public void SetColor(int nameID, Color value) { table.Values[nameID] = value; }
-        public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
         public Color GetColor(int nameID) { return table.Get(nameID, Color.white); }
-        public void SetVector(string name, Vector4 value) { SetVector(Shader.PropertyToID(name), value); }
         public void SetVector(int nameID, Vector4 value) { table.Values[nameID] = value; }
-        public Vector4 GetVector(string name) { return GetVector(Shader.PropertyToID(name)); }
         public Vector4 GetVector(int nameID) { return table.Get(nameID, Vector4.zero); }
 
         internal override Object CloneAsset() { return new Material(this); }
@@ -128,23 +117,17 @@ namespace UnityEngine
     {
         internal PropertyTable table = new PropertyTable();
 
-        public bool isEmpty { get { return table.Values.Count == 0; } }
-
         public void Clear() { table.Values.Clear(); }
         public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
         public void SetFloat(int nameID, float value) { table.Values[nameID] = value; }
-        public float GetFloat(string name) { return table.Get(Shader.PropertyToID(name), 0f); }
         public void SetColor(string name, Color value) { table.Values[Shader.PropertyToID(name)] = value; }
-        public Color GetColor(string name) { return table.Get(Shader.PropertyToID(name), Color.white); }
         public void SetVector(string name, Vector4 value) { table.Values[Shader.PropertyToID(name)] = value; }
-        public Vector4 GetVector(string name) { return table.Get(Shader.PropertyToID(name), Vector4.zero); }
     }
 
     public class Renderer : Component
     {
         private Material[] m_Materials = new Material[0];
         private bool m_Instanced;
-        private PropertyTable m_Block;
 
         public bool enabled { get; set; } = true;
         public bool receiveShadows { get; set; } = true;
@@ -198,11 +181,8 @@ namespace UnityEngine
             }
         }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties) { m_Block = properties?.table.Copy(); }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
+        public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            dest.table = m_Block != null ? m_Block.Copy() : new PropertyTable();
         }
 
         internal override void OnCloned()
@@ -255,8 +235,6 @@ namespace UnityEngine
 
     public sealed class Mesh : Object
     {
-        private int[] m_Indices = new int[0];
-
         public Vector3[] vertices { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Color[] colors { get; set; } = new Color[0];
@@ -264,10 +242,7 @@ namespace UnityEngine
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {
-            m_Indices = (int[])indices.Clone();
         }
-
-        public int[] GetIndices(int submesh) { return (int[])m_Indices.Clone(); }
 
         public void MarkDynamic()
         {
@@ -303,27 +278,22 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
     }
 
-    /// <summary>Keeps its size and pixels; LoadImage reads the size of PNG and JPEG data.</summary>
+    /// <summary>Keeps its size; LoadImage reads the size of PNG and JPEG data.</summary>
     public sealed class Texture2D : Texture
     {
-        private Color[] m_Pixels = new Color[0];
-
         private Texture2D()
         {
         }
 
         private static Texture2D s_WhiteTexture;
 
-        /// <summary>A 4x4 texture of white pixels.</summary>
+        /// <summary>A 4x4 texture, white in the engine.</summary>
         public static Texture2D whiteTexture
         {
             get
             {
                 if (s_WhiteTexture == null)
-                {
                     s_WhiteTexture = new Texture2D(4, 4, TextureFormat.ARGB32, false);
-                    Array.Fill(s_WhiteTexture.m_Pixels, Color.white);
-                }
                 return s_WhiteTexture;
             }
         }
@@ -336,17 +306,17 @@ namespace UnityEngine
         {
             this.width = width;
             this.height = height;
-            m_Pixels = new Color[width * height];
         }
 
-        public void SetPixels(Color[] colors) { m_Pixels = (Color[])colors.Clone(); }
-        public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
+        public void SetPixels(Color[] colors)
+        {
+        }
 
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable)
         {
         }
 
-        /// <summary>True for PNG or JPEG data, whose size the texture takes; its pixels are left blank.</summary>
+        /// <summary>True for PNG or JPEG data, whose size the texture takes.</summary>
         public bool LoadImage(byte[] data)
         {
             int w = 0, h = 0;
@@ -376,7 +346,6 @@ namespace UnityEngine
                 return false;
             width = w;
             height = h;
-            m_Pixels = new Color[w * h];
             return true;
         }
     }

@@ -8,14 +8,7 @@ namespace TMPro
     public enum TextAlignmentOptions
     {
         TopLeft = 257,
-        Top = 258,
-        TopRight = 260,
-        Left = 513,
-        Center = 514,
-        Right = 516,
-        BottomLeft = 1025,
-        Bottom = 1026,
-        BottomRight = 1028
+        Left = 513
     }
 
     /// <summary>Keeps its text and style; lays out nothing.</summary>
@@ -37,8 +30,8 @@ namespace TMPro
     }
 
     /// <summary>
-    /// Keeps its text. Nothing is typed into it by the engine; SimulateTyping and SimulateSubmit
-    /// let the host or a test act as the player (each character passes through onValidateInput,
+    /// Keeps its text. Nothing is typed into it by the engine; SimulateTyping lets the host or a
+    /// test act as the player (each character passes through onValidateInput,
     /// and a '\0' answer drops it).
     /// </summary>
     public class TMP_InputField : Selectable
@@ -62,7 +55,5 @@ namespace TMPro
                     text += added;
             }
         }
-
-        public void SimulateSubmit() { onSubmit?.Invoke(text); }
     }
 }

@@ -44,18 +44,6 @@ namespace UnityEngine
             set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
@@ -79,7 +67,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-        public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -162,7 +149,5 @@ namespace UnityEngine
             if (forward.sqrMagnitude > 1E-10f)
                 rotation = Quaternion.LookRotation(forward, worldUp);
         }
-
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
     }
 }
