@@ -15,13 +15,6 @@ namespace Tests
     [Collection( "Started game" )]
     public class AudioAndConclusionTests : IDisposable
     {
-        private readonly StartTests.StartedGame game;
-
-        public AudioAndConclusionTests( StartTests.StartedGame Game )
-        {
-            game = Game;
-        }
-
         public void Dispose()
         {
             Engine_AIW2.Instance.QuitGameAndGoBackToMainMenu();
@@ -33,12 +26,6 @@ namespace Tests
             return ZenmevelMusicPlayer.Instance.GetCurrentlyPlayingMusicTrack();
         }
 
-        private static void RunFrames( int Count )
-        {
-            for ( int frame = 0; frame < Count; frame++ )
-                PlayerLoop.RunFrame( 0.016f );
-        }
-
         /// <summary>
         /// Starts a new game, waits for its map and unpauses it, as a player would.
         /// </summary>
@@ -46,7 +33,7 @@ namespace Tests
         {
             StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", false );
             Uniterm.Execute( "sim unpause" );
-            RunFrames( 10 );
+            StartTests.StartedGame.RunFrames( 10 );
         }
 
         /// <summary>
@@ -58,7 +45,7 @@ namespace Tests
             GameEntity_Squad station = World_AIW2.Instance.Galaxies[0].GetFirstPlanetOf( Homeworld ).GetCommandStationOrNull();
             station.HullPointsLost += station.GetCurrentHullPoints();
             Uniterm.Execute( "sim step 3" );
-            RunFrames( 3 );
+            StartTests.StartedGame.RunFrames( 3 );
         }
 
         [Fact]
@@ -69,7 +56,7 @@ namespace Tests
             Engine_Universal.StoreReportsGameIsOwned = true;
             try
             {
-                RunFrames( 1 );
+                StartTests.StartedGame.RunFrames( 1 );
                 Assert.Equal( "TitleScreen1", PlayingTrack() );
                 StartAndUnpauseGame();
                 Assert.Equal( "InGame1", PlayingTrack() );
@@ -90,7 +77,7 @@ namespace Tests
 
                 // Once the player goes on from the victory scene, the game's own music comes back.
                 ZenmevelVisualOrganizer.Instance.ClickContinueAfterLossOrVictory();
-                RunFrames( 2 );
+                StartTests.StartedGame.RunFrames( 2 );
                 Assert.False( Engine_AIW2.Instance.PresentationLayer.GetIsVictorySceneShowing() );
                 Assert.Equal( "InGame1", PlayingTrack() );
             }
@@ -127,7 +114,7 @@ namespace Tests
         private static float MusicDecibelsAfterSetting( int Volume )
         {
             Uniterm.Execute( "setting MusicVolume " + Volume );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             float decibels;
             ZenmevelMixerAndBuses.Root.Mixer.GetFloat( "MusicVolume", out decibels );
             return decibels;

@@ -60,6 +60,12 @@ namespace Tests
                 ViewModeAtStart = Engine_AIW2.Instance.CurrentGameViewMode;
             }
 
+            public static void RunFrames( int Count )
+            {
+                for ( int frame = 0; frame < Count; frame++ )
+                    PlayerLoop.RunFrame( 0.016f );
+            }
+
             /// <summary>
             /// Types the line and runs frames until the work thread has finished the map (and, if
             /// asked, until the game's first automatic unpause); gives the console's answer.

@@ -16,10 +16,6 @@ namespace Tests
     [Collection( "Started game" )]
     public class TutorialHackingTests : IDisposable
     {
-        public TutorialHackingTests( StartTests.StartedGame Game )
-        {
-        }
-
         public void Dispose()
         {
             Engine_AIW2.Instance.QuitGameAndGoBackToMainMenu();

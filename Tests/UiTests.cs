@@ -26,12 +26,6 @@ namespace Tests
             return int.Parse( GreetingText.Substring( GreetingText.LastIndexOf( ' ' ) + 1 ) );
         }
 
-        private static void RunFrames( int Count )
-        {
-            for ( int i = 0; i < Count; i++ )
-                PlayerLoop.RunFrame( 0.016f );
-        }
-
         /// <summary>
         /// Presses and releases the left button at a point in interface space (from the top left
         /// of the screen, Y downward).
@@ -40,9 +34,9 @@ namespace Tests
         {
             Input.mousePosition = new Vector3( X, Screen.height - Y, 0 );
             Input.SetMouseButton( 0, true );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             Input.SetMouseButton( 0, false );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
         }
 
         private static void ClickOn( ZenmevelUI_Element Element )
@@ -54,7 +48,7 @@ namespace Tests
         {
             if ( window.Canvas.enabled != Shown )
                 Uniterm.Execute( "examplewindow" );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
         }
 
         [Fact]
@@ -71,7 +65,7 @@ namespace Tests
 
                 ClickOn( CountButton );
                 NameInput.ReferenceInputField.SimulateTyping( "Ada" );
-                RunFrames( 2 );
+                StartTests.StartedGame.RunFrames( 2 );
 
                 Assert.Equal( "Hello, Ada. Clicks: " + ( clicks + 1 ), GreetingText );
             }
@@ -89,20 +83,20 @@ namespace Tests
             {
                 NameInput.ReferenceInputField.text = string.Empty;
                 NameInput.ReferenceInputField.SimulateTyping( "Bo" );
-                RunFrames( 2 );
+                StartTests.StartedGame.RunFrames( 2 );
                 int clicks = ClicksShown();
                 SetShown( false );
                 Assert.False( window.Canvas.enabled );
 
                 NameInput.ReferenceInputField.SimulateTyping( "b" );
                 ClickOn( CountButton );
-                RunFrames( 2 );
+                StartTests.StartedGame.RunFrames( 2 );
                 Assert.Equal( "Hello, Bo. Clicks: " + clicks, GreetingText );
 
                 // Shown again, it takes up what was typed meanwhile; the click made while hidden
                 // is lost.
                 SetShown( true );
-                RunFrames( 2 );
+                StartTests.StartedGame.RunFrames( 2 );
                 Assert.Equal( "Hello, Bob. Clicks: " + clicks, GreetingText );
             }
             finally
@@ -119,7 +113,7 @@ namespace Tests
             {
                 int clicks = ClicksShown();
                 ClickAt( CountButton.UISpaceX + CountButton.UISpaceWidth + 1, CountButton.UISpaceY + 1 );
-                RunFrames( 1 );
+                StartTests.StartedGame.RunFrames( 1 );
                 Assert.Equal( clicks, ClicksShown() );
             }
             finally

@@ -31,7 +31,7 @@ namespace Tests
                 planet.CheckForOwnershipChange( Engine_AIW2.Instance.MainThreadContext );
             World_AIW2.Instance.DoLogicAfterUnpauseFromGameSetup( Engine_AIW2.Instance.MainThreadContext );
             home = Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed();
-            RunFrames( 3 );
+            StartTests.StartedGame.RunFrames( 3 );
         }
 
         public void Dispose()
@@ -39,21 +39,15 @@ namespace Tests
             Input.mousePosition = Vector3.zero;
             Input.SetAxis( "Horizontal", 0f );
             Engine_AIW2.Instance.QuitGameAndGoBackToMainMenu();
-            RunFrames( 1 );
-        }
-
-        private static void RunFrames( int Count )
-        {
-            for ( int i = 0; i < Count; i++ )
-                PlayerLoop.RunFrame( 0.016f );
+            StartTests.StartedGame.RunFrames( 1 );
         }
 
         private static void PressKey( KeyCode Key )
         {
             Input.SetKey( Key, true );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             Input.SetKey( Key, false );
-            RunFrames( 2 );
+            StartTests.StartedGame.RunFrames( 2 );
         }
 
         /// <summary>
@@ -63,11 +57,11 @@ namespace Tests
         {
             Input.mousePosition = From;
             Input.SetMouseButton( 0, true );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             Input.mousePosition = To;
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             Input.SetMouseButton( 0, false );
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
         }
 
         private static ZenmevelInstancedRendererItem ItemOf( GameEntity_Base Entity )
@@ -183,20 +177,20 @@ namespace Tests
             GameEntity_Squad fighter = squads.First( Squad => Squad.TypeData.InternalName == "Fighter" );
             GameObject fighterObject = ItemOf( fighter ).ShownObject;
             fighter.SetWorldLocation( fighter.WorldLocation + ZenmevelPoint.Create( 3000, -1000 ) );
-            RunFrames( 2 );
+            StartTests.StartedGame.RunFrames( 2 );
             Assert.Equal( fighter.WorldLocation.ToVisualMainGameCoordinates_Unity(), fighterObject.transform.position );
 
             // A sim step's outgoing line runs from the ship to its target until the next step's.
             GameEntity_Squad station = home.GetCommandStationOrNull();
             fighter.Visual_NextOutgoingLines.Add( new EntityLine { ToEntity = station, TypeData = EntityLineTypeTable.Instance.RowsByHardcodedType[EntityLineHardcodedType.Tractor] } );
             Engine_AIW2.Instance.CurrentSimFrameVisualOnly++;
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             LineRenderer line = ZenmevelGameObjectResourcePool.ParentForObjects.GetComponentsInChildren<ZenmevelShipToShipLine>().Single().Line;
             Assert.Equal( fighterObject.transform.position, line.GetPosition( 0 ) );
             Assert.Equal( station.WorldLocation.ToVisualMainGameCoordinates_Unity(), line.GetPosition( 1 ) );
             Assert.Empty( fighter.Visual_NextOutgoingLines );
             Engine_AIW2.Instance.CurrentSimFrameVisualOnly++;
-            RunFrames( 1 );
+            StartTests.StartedGame.RunFrames( 1 );
             Assert.Empty( ZenmevelGameObjectResourcePool.ParentForObjects.GetComponentsInChildren<ZenmevelShipToShipLine>() );
 
             fighter.Despawn( null, true, InstancedRendererDeactivationReason.WasInEntitiesToRemoveFromSimList );
@@ -222,12 +216,12 @@ namespace Tests
             CameraLogicWrapper camera = ZenmevelVisualOrganizer.Instance.MainViewCameraWrapper;
 
             camera.SetCameraToLocation( 5000, 0, true );
-            RunFrames( 2 );
+            StartTests.StartedGame.RunFrames( 2 );
             Assert.Equal( 1, ship.LastLODShown );
             Assert.False( renderer.enabled );
 
             camera.SetCameraToLocation( 0, 0, true );
-            RunFrames( 2 );
+            StartTests.StartedGame.RunFrames( 2 );
             Assert.Equal( 0, ship.LastLODShown );
             Assert.True( renderer.enabled );
             Assert.Same( ship.MeshesPerLOD[0], ship.GetComponent<MeshFilter>().sharedMesh );
@@ -239,7 +233,7 @@ namespace Tests
             Transform camera = ZenmevelVisualOrganizer.Instance.MainViewCameraWrapper.transform;
             Vector3 before = camera.position;
             Input.SetAxis( "Horizontal", 1f );
-            RunFrames( 30 );
+            StartTests.StartedGame.RunFrames( 30 );
             Assert.True( camera.position.x > before.x + 1f );
             Assert.Equal( before.z, camera.position.z, 3 );
         }
