@@ -240,7 +240,7 @@ namespace LanriMex
             SerializeTypeCounts( this.AIReinforcementPointContents, Buffer );
             Buffer.AddItem( this.TechsGranted.Count );
             for ( int i = 0; i < this.TechsGranted.Count; i++ )
-                Buffer.AddItem( this.TechsGranted[i].InternalName );
+                TechUpgradeTable.Instance.SerializeByInternalName( this.TechsGranted[i], Buffer );
             SerializeDeathEffects( this.DeathEffectDamageLastDoneByFactionIndex, Buffer );
             SerializeDeathEffects( this.DeathEffectCausingDamageReceivedToEntity, Buffer );
         }
@@ -311,7 +311,7 @@ namespace LanriMex
             int techCount = Buffer.ReadInt32();
             for ( int i = 0; i < techCount; i++ )
             {
-                TechUpgrade tech = TechUpgradeTable.Instance.GetRowByName( Buffer.ReadString() );
+                TechUpgrade tech = TechUpgradeTable.Instance.DeserializeByInternalName( Buffer, "SquadDeser" );
                 if ( tech != null )
                     entity.TechsGranted.Add( tech );
             }
