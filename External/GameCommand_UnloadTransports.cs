@@ -15,11 +15,8 @@ namespace Zenmevel.AIW2.External
 
         public void Execute( GameCommand Command, ZenmevelSimContext Context )
         {
-            for ( int i = 0; i < Command.RelatedEntityIDs.Count; i++ )
+            Command.DoForRelatedEntities( delegate ( GameEntity_Squad transport )
             {
-                GameEntity_Squad transport = World_AIW2.Instance.GetEntityByID_Squad( Command.RelatedEntityIDs[i] );
-                if ( transport == null )
-                    continue;
                 Fleet fleet = transport.FleetMembership.Fleet;
                 for ( int j = 0; j < fleet.MemberGroups.Count; j++ )
                 {
@@ -28,7 +25,8 @@ namespace Zenmevel.AIW2.External
                         membership.TransportContents[k].CreateGameEntity_SquadFromMe( transport, membership, Context );
                     membership.TransportContents.Clear();
                 }
-            }
+                return DelReturn.Continue;
+            } );
         }
     }
 }

@@ -22,16 +22,11 @@ namespace Zenmevel.AIW2.External
             for ( int i = 0; i < instructions.Count; i++ )
             {
                 TestChamberInstruction instruction = instructions[i];
-                Faction faction = null;
-                for ( int j = 0; j < World_AIW2.Instance.Factions.Count && faction == null; j++ )
-                {
-                    if ( World_AIW2.Instance.Factions[j].Type == instruction.FactionType )
-                        faction = World_AIW2.Instance.Factions[j];
-                }
-                if ( faction == null )
+                PlanetFaction planetFaction = planet.GetFirstFactionOfType( instruction.FactionType );
+                if ( planetFaction == null )
                     continue;
                 ZenmevelPoint location = Engine_AIW2.Instance.CombatCenter + ZenmevelPoint.Create( instruction.SpawnXOffset, instruction.SpawnYOffset );
-                faction.SpawnNewUnit( Context, planet, location, instruction.EntityType, instruction.MarkLevel, planet.GetPlanetFactionForFaction( faction ).FleetUsedAtPlanet,
+                planetFaction.Faction.SpawnNewUnit( Context, planet, location, instruction.EntityType, instruction.MarkLevel, planetFaction.FleetUsedAtPlanet,
                     0, instruction.EntityType.StartingBehavior, -1, null );
             }
             LogPlanets( galaxy );

@@ -13,17 +13,7 @@ namespace Zenmevel.AIW2.External
     {
         public override void SetStartingFactionRelationships( Faction faction )
         {
-            for ( int i = 0; i < World_AIW2.Instance.Factions.Count; i++ )
-            {
-                Faction other = World_AIW2.Instance.Factions[i];
-                if ( other == faction )
-                    continue;
-                if ( other.Type == FactionType.Player )
-                    faction.FactionIndicesIAmHostileTo.Add( other.FactionIndex );
-                else if ( other.Type == FactionType.AI )
-                    faction.FactionIndicesIAmAlliedWith.Add( other.FactionIndex );
-            }
-            faction.UpdateHostileToAndAlliedWithArrays();
+            SetStartingFactionRelationships( faction, FactionType.Player, FactionType.AI );
         }
 
         public override string GetSpecialFactionName()

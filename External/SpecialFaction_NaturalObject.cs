@@ -15,6 +15,24 @@ namespace Zenmevel.AIW2.External
             faction.UpdateHostileToAndAlliedWithArrays();
         }
 
+        /// <summary>
+        /// Hostile to every other faction of the one type, allied with every other of the other.
+        /// </summary>
+        protected static void SetStartingFactionRelationships( Faction faction, FactionType HostileTo, FactionType AlliedWith )
+        {
+            for ( int i = 0; i < World_AIW2.Instance.Factions.Count; i++ )
+            {
+                Faction other = World_AIW2.Instance.Factions[i];
+                if ( other == faction )
+                    continue;
+                if ( other.Type == HostileTo )
+                    faction.FactionIndicesIAmHostileTo.Add( other.FactionIndex );
+                else if ( other.Type == AlliedWith )
+                    faction.FactionIndicesIAmAlliedWith.Add( other.FactionIndex );
+            }
+            faction.UpdateHostileToAndAlliedWithArrays();
+        }
+
         public bool GetShouldAttackNormallyExcludedTarget( Faction faction, GameEntity_Squad Target )
         {
             return false;

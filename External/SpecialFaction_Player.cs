@@ -12,17 +12,7 @@ namespace Zenmevel.AIW2.External
     {
         public override void SetStartingFactionRelationships( Faction faction )
         {
-            for ( int i = 0; i < World_AIW2.Instance.Factions.Count; i++ )
-            {
-                Faction other = World_AIW2.Instance.Factions[i];
-                if ( other == faction )
-                    continue;
-                if ( other.Type == FactionType.AI )
-                    faction.FactionIndicesIAmHostileTo.Add( other.FactionIndex );
-                else if ( other.Type == FactionType.Player )
-                    faction.FactionIndicesIAmAlliedWith.Add( other.FactionIndex );
-            }
-            faction.UpdateHostileToAndAlliedWithArrays();
+            SetStartingFactionRelationships( faction, FactionType.AI, FactionType.Player );
         }
 
         public override string GetSpecialFactionName()

@@ -36,12 +36,7 @@ namespace Zenmevel.AIW2.External
             }
             if ( !manager.isSelecting )
                 return;
-            // Screen points in pixels become viewport points from 0 to 1; depth spans the clip range.
-            Vector3 start = new Vector3( manager.mousePosition.x / camera.pixelWidth, manager.mousePosition.y / camera.pixelHeight, camera.nearClipPlane );
-            Vector3 end = new Vector3( Input.mousePosition.x / camera.pixelWidth, Input.mousePosition.y / camera.pixelHeight, camera.farClipPlane );
-            Vector3 min = Vector3.Min( start, end );
-            Vector3 max = Vector3.Max( start, end );
-            manager.selectionViewportBounds.SetMinMax( min, max );
+            manager.selectionViewportBounds = Utils.GetViewportBounds( camera, manager.mousePosition, Input.mousePosition );
             if ( Input.GetKey( KeyCode.Mouse0 ) )
                 return;
 

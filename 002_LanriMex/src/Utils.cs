@@ -1,10 +1,24 @@
 using UnityEngine;
 
 /// <summary>
-/// Screen-space drawing of the drag-selection box, for the selection managers' OnGUI.
+/// The drag-selection box: its screen-space drawing, for the selection managers' OnGUI, and its
+/// viewport bounds, for the selection logic.
 /// </summary>
 public static class Utils
 {
+    /// <summary>
+    /// The box spanned by two screen points, whichever corners they are. Screen points in pixels
+    /// become viewport points from 0 to 1; depth spans the camera's clip range.
+    /// </summary>
+    public static Bounds GetViewportBounds(Camera Camera, Vector3 ScreenPosition1, Vector3 ScreenPosition2)
+    {
+        Vector3 start = new Vector3(ScreenPosition1.x / Camera.pixelWidth, ScreenPosition1.y / Camera.pixelHeight, Camera.nearClipPlane);
+        Vector3 end = new Vector3(ScreenPosition2.x / Camera.pixelWidth, ScreenPosition2.y / Camera.pixelHeight, Camera.farClipPlane);
+        Bounds bounds = new Bounds();
+        bounds.SetMinMax(Vector3.Min(start, end), Vector3.Max(start, end));
+        return bounds;
+    }
+
     /// <summary>
     /// The rect spanned by two screen points, whichever corners they are. Screen points count y up
     /// from the bottom and GUI rects count it down from the top, so y is flipped.
