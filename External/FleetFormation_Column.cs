@@ -1,3 +1,4 @@
+using IxsaTia;
 using LanriMex;
 
 namespace Zenmevel.AIW2.External
@@ -12,6 +13,14 @@ namespace Zenmevel.AIW2.External
         public void LoadCustomData( FleetFormationTypeData TypeData )
         {
             Spacing = TypeData.GetCustomData_Slow( "formation" ).GetInt_Slow( "Spacing" );
+        }
+
+        /// <summary>
+        /// The first ship at the point, each next one Spacing behind the one before.
+        /// </summary>
+        public ZenmevelPoint GetShipLocation( ZenmevelPoint FleetLocation, int Place )
+        {
+            return ZenmevelPoint.Create( FleetLocation.X, FleetLocation.Y - Place * Spacing );
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IxsaTia;
 using LanriMex;
 
@@ -5,7 +6,8 @@ namespace Zenmevel.AIW2.External
 {
     /// <summary>
     /// Records which planet a player account is viewing: the account's ID is the first related
-    /// integer, the planet's index the first of the second list.
+    /// integer, the planet's index the first of the second list. The planet lists the account
+    /// among its viewers, and the planet it left no longer does.
     /// </summary>
     public class GameCommand_SetPlanetViewedByPlayerAccount : IGameCommandTypeImplementation
     {
@@ -21,6 +23,13 @@ namespace Zenmevel.AIW2.External
                 PlayerAccount account = World.Instance.AllPlayerAccounts[i];
                 if ( account.PlayerPrimaryKeyID == Command.RelatedIntegers[0] )
                     ( (PlayerAccount_AIW2)account.GameSpecificSubObject ).ViewingPlanetIndex = Command.RelatedIntegers2[0];
+            }
+            List<Planet> planets = World_AIW2.Instance.Galaxies[0].Planets;
+            for ( int i = 0; i < planets.Count; i++ )
+            {
+                planets[i].ViewedByPlayerAccounts_DuringGame.Remove( Command.RelatedIntegers[0] );
+                if ( i == Command.RelatedIntegers2[0] )
+                    planets[i].ViewedByPlayerAccounts_DuringGame.Add( Command.RelatedIntegers[0] );
             }
         }
     }

@@ -50,11 +50,15 @@ namespace Zenmevel.AIW2.External
 
         /// <summary>
         /// The console's stand-in for the hacking window: queues the command for a hack of the
-        /// given type by one unit on another, named by their ids.
+        /// given type by one unit on another, named by their ids. Outside a game, or for an id no
+        /// squad has, it is answered and nothing is queued.
         /// </summary>
         [Command( "hack", "Starts a hack of the given type by one unit on another, by their ids", "type hackerid targetid" )]
         public static string StartHack( string HackType, int HackerID, int TargetID )
         {
+            string mistake = Engine_Universal.RunStatus != RunStatus.Running ? "No game is running" : SimCommand.CheckSquadIDs( HackerID + "," + TargetID );
+            if ( mistake != null )
+                return mistake;
             GameCommand command = GameCommand.Create( GameCommandTypeTable.Instance.GetRowByName( "StartHack" ), GameCommandSource.IsLiterallyFromDirectClickOfLocalPlayer );
             command.RelatedEntityIDs.Add( HackerID );
             command.RelatedEntityIDs.Add( TargetID );

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IxsaTia;
 using LanriMex;
 
@@ -5,10 +6,10 @@ namespace Zenmevel.AIW2.External
 {
     /// <summary>
     /// The network layer of a game played on this machine alone, which is both its server and its
-    /// one client (connection 0). Batches go straight across, but sync data goes through the same
-    /// network buffer a connection would carry, and the client's snapshot of a frame is taken when
-    /// its batch is sent: a change made to the world outside the sim after the server recorded that
-    /// frame shows as a desync.
+    /// one client (connection 0). Command batches and sync data go through the same network buffer
+    /// a connection would carry, and the client's snapshot of a frame is taken when its batch is
+    /// sent: a change made to the world outside the sim after the server recorded that frame shows
+    /// as a desync.
     /// </summary>
     public class Networking_Local : IAIWar2Networking
     {
@@ -26,8 +27,7 @@ namespace Zenmevel.AIW2.External
         public void OnClient_SendClientBatchToServer()
         {
             World_AIW2 world = World_AIW2.Instance;
-            world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients.AddRange( world.OnClient_GameCommandsThatHaveNotYetBeenSentToServer );
-            world.OnClient_GameCommandsThatHaveNotYetBeenSentToServer.Clear();
+            SendBatch( world.OnClient_GameCommandsThatHaveNotYetBeenSentToServer, world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients );
 
             if ( world.CurrentFrameNumber <= 0 || world.CurrentFrameNumber < world.FrameToSendNextSync )
                 return;
@@ -57,10 +57,28 @@ namespace Zenmevel.AIW2.External
                 GameCommand command = world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients[i];
                 if ( command.ExecuteOnFrameNumber <= world.CurrentFrameNumber )
                     command.ExecuteOnFrameNumber = world.CurrentFrameNumber + 1;
-                world.OnClient_GameCommandsThatHaveBeenReceivedFromServerButNotYetExecuted.Add( command );
             }
-            world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients.Clear();
+            SendBatch( world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients, world.OnClient_GameCommandsThatHaveBeenReceivedFromServerButNotYetExecuted );
             world.AuthorizedToExecuteThroughFrameNumber = world.CurrentFrameNumber + world.SimulationProfile.BatchMessageFromServerToClientInterval_Frames;
+        }
+
+        /// <summary>
+        /// The batch's commands are written to a network buffer and go back to their pools; the
+        /// other end reads them as commands of its own, up to the closing "no more commands".
+        /// </summary>
+        private static void SendBatch( List<GameCommand> Outbox, List<GameCommand> Inbox )
+        {
+            ZenmevelSerializationBuffer buffer = new ZenmevelSerializationBuffer( ZenmevelSerializationMode.CharArray, true, true );
+            for ( int i = 0; i < Outbox.Count; i++ )
+            {
+                Outbox[i].SerializeTo_AlwaysForNetworkNeverDisk( buffer );
+                Outbox[i].ReturnToPool();
+            }
+            Outbox.Clear();
+            buffer.AddItem( false );
+            ZenmevelDeserializationBuffer received = new ZenmevelDeserializationBuffer( buffer.ToString(), ZenmevelSerializationMode.CharArray, true, true, null );
+            for ( GameCommand command = GameCommand.DeserializeFrom_AlwaysForNetworkNeverDisk( received ); command != null; command = GameCommand.DeserializeFrom_AlwaysForNetworkNeverDisk( received ) )
+                Inbox.Add( command );
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using IxsaTia.UnitermData;
 using LanriMex;
 
@@ -13,6 +14,7 @@ namespace Zenmevel.AIW2.External
         /// within the map type's range, the scenario's default factions with the asked number of
         /// AI factions) and starts the game from it. Map generation then runs on the work thread
         /// while frames go on. An unknown map type starts nothing; the table logs it as an error.
+        /// A game needs an AI faction, as the lobby would ask, or nothing starts.
         /// </summary>
         [Command( "newgame", "Starts a new game from a map type, seed, planet count and number of AI factions", "maptype seed planets ais" )]
         public static string NewGame( string MapType, int Seed, int Planets, int AIs )
@@ -20,13 +22,15 @@ namespace Zenmevel.AIW2.External
             MapTypeData mapType = MapTypeDataTable.Instance.GetRowByName( MapType );
             if ( mapType == null )
                 return "No map type named " + MapType;
+            if ( AIs < 1 )
+                return "A game needs at least one AI faction";
             WorldSetup setup = GameSettings_AIW2.Current.LastSetup;
             setup.MapType = mapType;
             setup.Seed = Seed;
             setup.MapConfig.SetClampedNumberOfPlanetsForMapType( mapType, Planets );
             setup.Scenario = ScenarioDataTable.Instance.DefaultRow;
             setup.SetUpDefaultFactionConfigurations( false );
-            // The scenario's defaults hold one AI faction; it is dropped or joined by more.
+            // The scenario's defaults hold one AI faction; it is joined by more.
             int aiIndex = -1;
             for ( int i = 0; i < setup.FactionConfigurations.Count && aiIndex < 0; i++ )
             {
@@ -36,15 +40,15 @@ namespace Zenmevel.AIW2.External
             if ( aiIndex >= 0 )
             {
                 SpecialFactionData aiData = setup.FactionConfigurations[aiIndex].FactionData;
-                if ( AIs <= 0 )
-                    setup.FactionConfigurations.RemoveAt( aiIndex );
                 for ( int i = 1; i < AIs; i++ )
                     setup.FactionConfigurations.Insert( aiIndex + i, ConfigurationForFaction.Create( "AI" + ( i + 1 ), aiData ) );
             }
             setup.ShouldSeedDetailsYet = true;
             Engine_AIW2.Instance.InnerDoStartNewWorldOKLogic( setup.Scenario, null, false );
             WorldSetup started = World_AIW2.Instance.SetupStoredLongTerm;
-            return "Generating " + started.MapType.InternalName + " map, seed " + started.Seed + ", " + started.MapConfig.NumberOfPlanetsRaw + " planets, " + AIs + " AI faction(s)";
+            // The row's own max_planets says how many planets a map type that makes fewer than
+            // the lobby's range (the test chamber's one) really has.
+            return "Generating " + started.MapType.InternalName + " map, seed " + started.Seed + ", " + Math.Min( started.MapConfig.NumberOfPlanetsRaw, mapType.MaxPlanetsBase ) + " planets, " + AIs + " AI faction(s)";
         }
     }
 }

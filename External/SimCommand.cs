@@ -47,6 +47,20 @@ namespace Zenmevel.AIW2.External
                 case "science": typeName = "ScienceUpgradeFleet"; break;
                 default: return "Unknown order: " + Verb;
             }
+            // Read and checked before a command is taken from the pool, so a mistake is answered
+            // and nothing is queued.
+            int needed = Verb == "pause" || Verb == "unpause" ? 0 : Verb == "stop" || Verb == "science" ? 1 : 2;
+            if ( words.Length < needed )
+                return "sim " + Verb + " needs " + needed + " argument(s)";
+            if ( Verb == "science" && world.GetFleetByID( int.Parse( words[0], CultureInfo.InvariantCulture ) ) == null )
+                return "No fleet with ID " + words[0];
+            if ( Verb == "goto" && world.GetPlanetByIndex( int.Parse( words[1], CultureInfo.InvariantCulture ) ) == null )
+                return "No planet with index " + words[1];
+            if ( Verb == "move" && Array.ConvertAll( words[1].Split( ',' ), Word => int.Parse( Word, CultureInfo.InvariantCulture ) ).Length != 2 )
+                return "A point is X,Y: " + words[1];
+            string mistake = needed > 0 && Verb != "science" ? CheckSquadIDs( Verb == "attack" ? words[0] + "," + words[1] : words[0] ) : null;
+            if ( mistake != null )
+                return mistake;
             GameCommand command = GameCommand.Create( GameCommandTypeTable.Instance.GetRowByName( typeName ), GameCommandSource.IsLiterallyFromDirectClickOfLocalPlayer );
             if ( Verb == "science" )
                 command.RelatedIntegers.Add( int.Parse( words[0], CultureInfo.InvariantCulture ) );
@@ -64,6 +78,19 @@ namespace Zenmevel.AIW2.External
             }
             world.QueueGameCommand( command, true );
             return "Queued " + typeName + " for frame " + command.ExecuteOnFrameNumber;
+        }
+
+        /// <summary>
+        /// The answer for the first of the comma-separated IDs that no squad has, or null.
+        /// </summary>
+        public static string CheckSquadIDs( string IDs )
+        {
+            foreach ( string id in IDs.Split( ',' ) )
+            {
+                if ( World_AIW2.Instance.GetEntityByID_Squad( int.Parse( id, CultureInfo.InvariantCulture ) ) == null )
+                    return "No squad with ID " + id;
+            }
+            return null;
         }
     }
 }

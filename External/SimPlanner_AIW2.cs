@@ -67,9 +67,11 @@ namespace Zenmevel.AIW2.External
             world.DoWorldStepLogic_FromSimBGThread( context );
             this.DoShortTermPlanning();
 
-            // The server's own record of the frame, which the client's next batch is checked against.
+            // The server's own record of the frame, which the client's next batch is checked
+            // against, as are the client's snapshots that came before the server had one.
             if ( world.CurrentFrameNumber >= world.FrameToSendNextSync )
                 world.OnServer_MySyncInfo.Add( SyncInformation.Create() );
+            world.OnServer_CheckBackloggedSyncInfo();
             Engine_AIW2.Instance.CurrentSimFrameVisualOnly++;
             mayUpdateVisuals = true;
         }

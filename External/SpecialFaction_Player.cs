@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IxsaTia;
 using LanriMex;
 
@@ -35,15 +36,33 @@ namespace Zenmevel.AIW2.External
         }
 
         /// <summary>
-        /// The home command station claims the homeworld, at the centre of its gravity well.
+        /// The home command station claims the homeworld, at the centre of its gravity well, and
+        /// is the centerpiece of the planet's command fleet, as a loaded game links it.
         /// </summary>
         public override void SeedStartingEntities_EarlyMajorFactionClaimsOnly( Faction faction, Galaxy galaxy, ZenmevelSimContext Context, MapTypeData mapType )
         {
             Planet home = GetHomeworld( faction, galaxy );
             if ( home == null )
                 return;
-            SpawnUnit( faction, home, GameEntityTypeDataTable.Instance.GetRandomRowOfSpecialType( Context, SpecialEntityType.HumanHomeCommand ), Engine_AIW2.Instance.CombatCenter,
-                home.GetPlanetFactionForFaction( faction ).FleetUsedAtPlanet, 0, Context );
+            Fleet fleet = home.GetPlanetFactionForFaction( faction ).FleetUsedAtPlanet;
+            fleet.Centerpiece = SquadWrapper.Create( SpawnUnit( faction, home, GameEntityTypeDataTable.Instance.GetRandomRowOfSpecialType( Context, SpecialEntityType.HumanHomeCommand ),
+                Engine_AIW2.Instance.CombatCenter, fleet, 0, Context ) );
+        }
+
+        /// <summary>
+        /// Each second the faction sees the planets where it has units: that second is their last
+        /// vision, and they are watched (and so explored, the first time).
+        /// </summary>
+        public override void DoPerSecondLogic_Stage2Aggregating_OnMainThread( Faction faction, ZenmevelSimContext Context )
+        {
+            List<Planet> planets = World_AIW2.Instance.Galaxies[0].Planets;
+            for ( int i = 0; i < planets.Count; i++ )
+            {
+                if ( planets[i].GetPlanetFactionForFaction( faction ).Entities.Count == 0 )
+                    continue;
+                planets[i].GameSecondLastHadVisionBase = World_AIW2.Instance.GameSecond;
+                planets[i].GrantIntel( PlanetIntelLevel.CurrentlyWatched, Context );
+            }
         }
 
         /// <summary>

@@ -75,7 +75,8 @@ namespace Tests
             foreach ( Faction faction in world.Factions )
                 builder.Append( faction.SpecialFactionData.InternalName ).Append( " metal " ).Append( faction.StoredMetal ).Append( " science " ).Append( faction.StoredScience ).Append( '\n' );
             foreach ( Fleet fleet in world.Fleets )
-                builder.Append( "fleet " ).Append( fleet.FleetID ).Append( ' ' ).Append( fleet.Category ).Append( ' ' ).Append( fleet.MemberGroups.Count ).Append( '\n' );
+                builder.Append( "fleet " ).Append( fleet.FleetID ).Append( ' ' ).Append( fleet.Category ).Append( ' ' ).Append( fleet.MemberGroups.Count ).Append( ' ' ).Append( fleet.HasBeenSetUp )
+                    .Append( ' ' ).Append( fleet.Centerpiece.PrimaryKeyID ).Append( '\n' );
             foreach ( Planet planet in world.Galaxies[0].Planets )
             {
                 builder.Append( planet.Name ).Append( planet.GalaxyLocation ).Append( " owner " ).Append( planet.GetControllingFaction().FactionIndex ).Append( '\n' );

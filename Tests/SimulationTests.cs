@@ -129,6 +129,8 @@ namespace Tests
             if ( CheckOnTheWay )
             {
                 Assert.Same( aiPlanet, flagship.Planet );
+                Assert.Equal( PlanetIntelLevel.CurrentlyWatched, aiPlanet.IntelLevel );
+                Assert.True( aiPlanet.GetDoHumansHaveVision() );
                 Assert.True( aiUnit.HullPointsLost > 0 );
                 Assert.True( World_AIW2.Instance.GetLocalPlayerFaction().Entities.DoForEntities( delegate ( GameEntity_Squad squad )
                 {
@@ -180,6 +182,9 @@ namespace Tests
             Uniterm.Execute( "sim unpause" );
             Assert.Equal( "Frame 152, game second 10", Uniterm.Execute( "sim step 100" ) );
             Assert.True( player.StoredMetal > metal );
+            // The player still sees its home, which the game lists as the planet the player views.
+            Assert.True( HomePlanet().GetDoHumansHaveVision() );
+            Assert.Equal( new[] { PlayerAccount.Local.PlayerPrimaryKeyID }, HomePlanet().ViewedByPlayerAccounts_DuringGame );
             // The frames also run from the program's own loop, once enough time has passed.
             for ( int i = 0; i < 20; i++ )
                 PlayerLoop.RunFrame( 0.016f );
@@ -226,17 +231,38 @@ namespace Tests
         }
 
         [Fact]
-        public void AnAttackOnATargetItMayNotAttackIsDroppedAndTheShipKeepsItsOrders()
+        public void AMovedFleetFormsItsColumnAndAnAttackOnATargetItMayNotAttackIsDroppedAndTheShipKeepsItsOrders()
         {
             StartGame();
             string[] fighters = PlayerShipIDs( "Fighter" ).Split( ',' );
             GameEntity_Squad fighter = World_AIW2.Instance.GetEntityByID_Squad( int.Parse( fighters[0] ) );
-            Uniterm.Execute( "sim move " + fighters[0] + " 201000,201000" );
+            Uniterm.Execute( "sim move " + fighters[0] + "," + fighters[1] + " 201000,201000" );
             Uniterm.Execute( "sim attack " + fighters[0] + " " + fighters[1] );
-            Uniterm.Execute( "sim attack " + fighters[0] + " 999999" );
             Uniterm.Execute( "sim step 1" );
             Assert.Single( fighter.Orders.QueuedOrders );
             Assert.Equal( EntityOrderType.Move_Normal, fighter.Orders.QueuedOrders[0].TypeData.Type );
+            // The second ship of the column goes the formation's spacing behind the first.
+            Assert.Equal( ZenmevelPoint.Create( 201000, 200700 ), World_AIW2.Instance.GetEntityByID_Squad( int.Parse( fighters[1] ) ).Orders.QueuedOrders[0].RelatedPoint );
+        }
+
+        [Fact]
+        public void AMistakenOrderIsAnsweredAndNothingIsQueuedOrTakenFromThePool()
+        {
+            Assert.Equal( "No game is running", Uniterm.Execute( "sim goto 1 1" ) );
+            Assert.Equal( "No game is running", Uniterm.Execute( "hack DownloadScience 1 2" ) );
+            StartGame();
+            string fighter = PlayerShipIDs( "Fighter" ).Split( ',' )[0];
+            int created = GameCommand.TotalGameCommandsPooledOrCreated;
+            Assert.Equal( "sim goto needs 2 argument(s)", Uniterm.Execute( "sim goto" ) );
+            Assert.Equal( "No squad with ID 999999", Uniterm.Execute( "sim goto 999999 1" ) );
+            Assert.Equal( "No planet with index 99", Uniterm.Execute( "sim goto " + fighter + " 99" ) );
+            Assert.Equal( "No squad with ID 999999", Uniterm.Execute( "sim attack " + fighter + " 999999" ) );
+            Assert.Equal( "No fleet with ID 999", Uniterm.Execute( "sim science 999" ) );
+            Assert.StartsWith( "sim failed: ", Uniterm.Execute( "sim move " + fighter + " 1,x" ) );
+            Assert.Equal( "No squad with ID 999", Uniterm.Execute( "hack DownloadScience 999 " + fighter ) );
+            // No command was taken from the pool, so none was queued.
+            Assert.Equal( created, GameCommand.TotalGameCommandsPooledOrCreated );
+            Assert.Equal( "Frame 11, game second 1", Uniterm.Execute( "sim step 10" ) );
         }
 
         [Fact]
@@ -253,6 +279,22 @@ namespace Tests
             Assert.True( World_AIW2.Instance.DesyncDetected );
             Assert.Contains( "Metal_Stored", File.ReadAllText( game.PlayerDataDirectory + "DesyncErrors.txt" ) );
             Engine_Universal.LastErrorText = errorBefore;
+        }
+
+        [Fact]
+        public void AClientSnapshotForAFrameTheServerHasNotRunWaitsAndIsComparedOnceItHas()
+        {
+            StartGame();
+            World_AIW2 world = World_AIW2.Instance;
+            SyncInformation early = SyncInformation.Create();
+            early.FrameNumber++;
+            Assert.False( world.OnServer_ProcessSyncInfoFromClient( early ) );
+            Assert.Contains( "OnServer_BackloggedClientSyncInfo.Count: 0, checked again after each frame", Engine_Universal.LastErrorText );
+            Assert.Contains( early, world.OnServer_BackloggedClientSyncInfo );
+            Uniterm.Execute( "sim step 1" );
+            Assert.Empty( world.OnServer_BackloggedClientSyncInfo );
+            Assert.DoesNotContain( world.OnServer_MySyncInfo, Info => Info.FrameNumber == early.FrameNumber );
+            Assert.False( world.DesyncDetected );
         }
     }
 }

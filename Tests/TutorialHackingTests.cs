@@ -152,7 +152,7 @@ namespace Tests
         [Fact]
         public void ATestChamberSpawnsExactlyItsListedUnitsWithFullVisionNoPauseAndNoVictory()
         {
-            StartGame( "newgame TestChamber 1 10 1" );
+            Assert.Equal( "Generating TestChamber map, seed 1, 1 planets, 1 AI faction(s)", StartGame( "newgame TestChamber 1 20 1" ) );
             Assert.True( Engine_AIW2.Instance.IsTestChamber );
             Assert.Single( World_AIW2.Instance.Galaxies[0].Planets );
             Planet planet = World_AIW2.Instance.Galaxies[0].Planets[0];

@@ -115,6 +115,9 @@ namespace LanriMex
                     fleet.PFaction = PlanetFactionOrNull;
                     fleet.Planet = PlanetFactionOrNull.Planet;                    
                     break;
+                case FleetCategory.PlayerMobile:
+                    fleet.Formation = FleetFormationTypeDataTable.Instance.DefaultRow;
+                    break;
             }
             if ( CenterpieceOrNull != null )
             {

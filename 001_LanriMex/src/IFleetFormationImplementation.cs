@@ -1,3 +1,5 @@
+using IxsaTia;
+
 namespace LanriMex
 {
     public interface IFleetFormationImplementation
@@ -7,5 +9,11 @@ namespace LanriMex
         /// from the row.
         /// </summary>
         void LoadCustomData( FleetFormationTypeData TypeData );
+
+        /// <summary>
+        /// Where the ship at this place (from 0) in the fleet's order stands when the fleet is
+        /// sent to the point.
+        /// </summary>
+        ZenmevelPoint GetShipLocation( ZenmevelPoint FleetLocation, int Place );
     }
 }

@@ -1948,7 +1948,7 @@ namespace LanriMex
                 // our own sync data for that frame is available.
                 if (!this.OnServer_BackloggedClientSyncInfo.Contains(syncInfo))
                 {
-                    ZenmevelDebugging.ZenmevelDebugLog("Warning: OnServer_BackloggedClientSyncInfo.Count: " + this.OnServer_BackloggedClientSyncInfo.Count + " but it is never checked!", Verbosity.ShowAsError);
+                    ZenmevelDebugging.ZenmevelDebugLog("Warning: OnServer_BackloggedClientSyncInfo.Count: " + this.OnServer_BackloggedClientSyncInfo.Count + ", checked again after each frame", Verbosity.ShowAsError);
                     this.OnServer_BackloggedClientSyncInfo.Add(syncInfo);
                 }
                 return false;
