@@ -15,6 +15,12 @@ namespace Zenmevel.AIW2.External
     {
         private const int LocalConnectionIndex = 0;
 
+        /// <summary>
+        /// Each new or loaded game gets its own layer, whose first batch goes at once: the frames
+        /// a load authorizes would otherwise run before the commands given for them arrive.
+        /// </summary>
+        private bool hasSentABatch;
+
         public void ConnectionCheckFromClient()
         {
             // The local client cannot lose its connection to itself.
@@ -48,9 +54,10 @@ namespace Zenmevel.AIW2.External
         public void OnServer_CheckForSendingServerBatchMessageToClients()
         {
             World_AIW2 world = World_AIW2.Instance;
-            if ( world.OnServer_FramesStoredUpForNextBatch < world.SimulationProfile.BatchMessageFromServerToClientInterval_Frames
+            if ( this.hasSentABatch && world.OnServer_FramesStoredUpForNextBatch < world.SimulationProfile.BatchMessageFromServerToClientInterval_Frames
                 && world.CurrentFrameNumber < world.AuthorizedToExecuteThroughFrameNumber )
                 return;
+            this.hasSentABatch = true;
             world.OnServer_FramesStoredUpForNextBatch = 0;
             for ( int i = 0; i < world.OnServer_GameCommandsThatHaveNotYetBeenSentToClients.Count; i++ )
             {

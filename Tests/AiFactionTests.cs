@@ -34,7 +34,6 @@ namespace Tests
         {
             StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", false );
             Uniterm.Execute( "sim step 1" );
-            string errorBefore = Engine_Universal.LastErrorText;
             Planet home = World_AIW2.Instance.Galaxies[0].GetFirstPlanetOf( PlanetPopulationType.HumanHomeworld );
             Planet aiPlanet = null;
             home.DoForPlanetsWithinXHops_NoFilters( -1, delegate ( Planet Planet, int Hops )
@@ -62,7 +61,7 @@ namespace Tests
             } );
             Assert.All( attackers, Squad => Assert.Same( home, Squad.Planet ) );
             // Units made outside the sim show as a desync.
-            Engine_Universal.LastErrorText = errorBefore;
+            Assert.True( World_AIW2.Instance.DesyncDetected );
         }
     }
 }

@@ -91,14 +91,12 @@ namespace Tests
         {
             StartTests.StartedGame.StartGame( "newgame Lattice 5 20 1", false );
             Galaxy galaxy = World_AIW2.Instance.Galaxies[0];
-            string errorBefore = Engine_Universal.LastErrorText;
 
             Assert.Equal( "No map type named Spiral", Uniterm.Execute( "newgame Spiral 5 20 1" ) );
             Assert.Contains( "InternalName='Spiral' but it's not there", Engine_Universal.LastErrorText );
             Assert.Equal( "A game needs at least one AI faction", StartTests.StartedGame.StartGame( "newgame Lattice 5 12 0", false ) );
             Assert.Same( galaxy, World_AIW2.Instance.Galaxies[0] );
             Assert.StartsWith( "Frame ", Uniterm.Execute( "sim step 10" ) );
-            Engine_Universal.LastErrorText = errorBefore;
         }
 
         [Fact]

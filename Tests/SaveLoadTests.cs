@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using IxsaTia;
 using LanriMex;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -39,24 +38,17 @@ namespace Tests
             StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", true );
         }
 
-        private static void RunToFrame( int FrameNumber )
-        {
-            for ( int i = 0; i < 1000 && World_AIW2.Instance.CurrentFrameNumber < FrameNumber; i++ )
-                PlayerLoop.RunFrame( 0.016f );
-        }
-
         /// <summary>
-        /// Unpauses after one more paused frame (as the unpause command's delivery takes), and gives
-        /// the world as Describe gives it after each of the next 100 sim frames.
+        /// Unpauses, and gives the world as Describe gives it after each of the next 100 sim
+        /// frames.
         /// </summary>
         private static List<string> PlayOnFromThePause()
         {
-            RunToFrame( World_AIW2.Instance.CurrentFrameNumber + 1 );
-            World.Instance.IsPaused = false;
+            Uniterm.Execute( "sim unpause" );
             List<string> frames = new List<string>();
             while ( frames.Count < 100 )
             {
-                RunToFrame( World_AIW2.Instance.CurrentFrameNumber + 1 );
+                Uniterm.Execute( "sim step 1" );
                 frames.Add( Describe() );
             }
             return frames;
@@ -103,26 +95,18 @@ namespace Tests
         [Fact]
         public void ASavedBattleLoadsAsTheSameWorldWithItsLogAndPlaysOnTheSame()
         {
-            string errorAtStart = Engine_Universal.LastErrorText;
             StartGame();
-            // AI attackers at the player's home make a battle, and the event goes into the log.
-            // They are placed from outside the sim, which the sync check reports as a desync.
-            Planet home = World_AIW2.Instance.Galaxies[0].GetFirstPlanetOf( PlanetPopulationType.HumanHomeworld );
-            Faction ai = World_AIW2.Instance.AIFactions[0];
-            ZenmevelPoint station = home.GetCommandStationOrNull().WorldLocation;
-            ZenmevelSimContext context = Engine_AIW2.Instance.MainThreadContext;
-            GameEntity_Squad raider = null;
-            for ( int i = 0; i < 4; i++ )
-                raider = ai.SpawnNewUnit( context, home, station.GetPointTowardsOther( ZenmevelPoint.ZeroZeroPoint, 1500 + i * 200, station.GetDistanceTo( ZenmevelPoint.ZeroZeroPoint, false ) ),
-                    GameEntityTypeDataTable.Instance.GetRowByName( "Guardian" ), 1, ai.LooseFleet, 0, EntityBehaviorType.Attacker_Full, -1, null );
-            World_AIW2.Instance.QueueLogMessageCommand( "Raiders at " + home.Name, string.Empty, raider, context );
-            Assert.Equal( "Raiders at " + home.Name, Engine_AIW2.NonSimNotificationList_Display.GetInUseList()[0].StringForComparison1 );
-            RunToFrame( World_AIW2.Instance.CurrentFrameNumber + 100 );
+            // The player's fleet fights at a neighbouring AI planet, and a refused hack goes into
+            // the log.
+            string fighters = SimulationTests.PlayerShipIDs( "Fighter" );
+            Uniterm.Execute( "sim goto " + fighters + "," + SimulationTests.PlayerShipIDs( "FleetFlagship" ) + " " + SimulationTests.NeighbouringAIPlanet().PlanetIndex );
+            Uniterm.Execute( "hack DownloadScience " + fighters.Split( ',' )[0] + " " + SimulationTests.HomePlanet().GetCommandStationOrNull().PrimaryKeyID );
+            Uniterm.Execute( "sim step 400" );
+            string refusal = "Fighter cannot hack Home Command Station with Download Science.";
+            Assert.Equal( refusal, Engine_AIW2.NonSimNotificationList_Display.GetInUseList()[0].StringForComparison1 );
             // Paused for the save, as a load is.
-            World_AIW2.Instance.QueueGameCommand( GameCommand.Create( GameCommandTypeTable.Instance.GetRowByName( "PauseOnly" ), GameCommandSource.IsLiterallyFromDirectClickOfLocalPlayer ), false );
-            for ( int i = 0; i < 100 && !World.Instance.IsPaused; i++ )
-                PlayerLoop.RunFrame( 0.016f );
-            RunToFrame( World_AIW2.Instance.CurrentFrameNumber + 2 );
+            Uniterm.Execute( "sim pause" );
+            Uniterm.Execute( "sim step 2" );
 
             Assert.Equal( "Saved a", Uniterm.Execute( "save a" ) );
             string saved = Describe();
@@ -136,11 +120,10 @@ namespace Tests
             Assert.Equal( saved, Describe() );
             Assert.Equal( RunStatus.Running, Engine_Universal.RunStatus );
             Assert.True( World.Instance.IsLoaded );
-            Assert.Equal( "Raiders at " + home.Name, Engine_AIW2.NonSimNotificationList_Display.GetInUseList()[0].StringForComparison1 );
+            Assert.Equal( refusal, Engine_AIW2.NonSimNotificationList_Display.GetInUseList()[0].StringForComparison1 );
             Assert.True( World.Instance.IsPaused );
             Assert.Equal( next, PlayOnFromThePause() );
             Assert.Equal( errorBefore, Engine_Universal.LastErrorText );
-            Engine_Universal.LastErrorText = errorAtStart;
         }
 
         [Fact]
@@ -174,7 +157,6 @@ namespace Tests
             Assert.NotEqual( errorBefore, Engine_Universal.LastErrorText );
             Assert.Equal( RunStatus.OnMainMenu, Engine_Universal.RunStatus );
             Assert.False( World.Instance.IsLoaded );
-            Engine_Universal.LastErrorText = errorBefore;
         }
 
         [Fact]

@@ -39,7 +39,7 @@ namespace Tests
             Uniterm.Execute( "sim step 1" );
         }
 
-        private static Planet HomePlanet()
+        internal static Planet HomePlanet()
         {
             return World_AIW2.Instance.Galaxies[0].GetFirstPlanetOf( PlanetPopulationType.HumanHomeworld );
         }
@@ -47,7 +47,7 @@ namespace Tests
         /// <summary>
         /// The IDs of the player's ships of the type at home, comma-separated.
         /// </summary>
-        private static string PlayerShipIDs( string TypeName )
+        internal static string PlayerShipIDs( string TypeName )
         {
             StringBuilder ids = new StringBuilder();
             HomePlanet().DoForEntities( delegate ( GameEntity_Squad squad )
@@ -62,7 +62,7 @@ namespace Tests
         /// <summary>
         /// A neighbour of the player's homeworld that the AI holds.
         /// </summary>
-        private static Planet NeighbouringAIPlanet()
+        internal static Planet NeighbouringAIPlanet()
         {
             Planet result = null;
             HomePlanet().DoForLinkedNeighbors( delegate ( Planet neighbor )
@@ -205,7 +205,6 @@ namespace Tests
             GameEntity_Squad frigate = Spawn( World_AIW2.Instance.AIFactions[0], home, "ShieldFrigate", 191000 );
             EntitySystem gun = raider.Systems[0];
             ZenmevelSimContext context = Engine_AIW2.Instance.MainThreadContext;
-            string errorBefore = Engine_Universal.LastErrorText;
 
             // 1000 a slug: the frigate's shield takes half, and the armoured hull double.
             Assert.Equal( 1000, gun.GetAttackPowerAgainst( frigate, null, false ) );
@@ -227,7 +226,7 @@ namespace Tests
             Assert.Null( World_AIW2.Instance.GetEntityByID_Squad( id ) );
             Assert.Equal( 0, home.GetPlanetFactionForFaction( World_AIW2.Instance.AIFactions[0] ).Entities.Count );
             // Units made and hit from outside the sim also show as a desync.
-            Engine_Universal.LastErrorText = errorBefore;
+            Assert.True( World_AIW2.Instance.DesyncDetected );
         }
 
         [Fact]
@@ -271,14 +270,12 @@ namespace Tests
             StartGame();
             Uniterm.Execute( "sim step 5" );
             Assert.False( World_AIW2.Instance.DesyncDetected );
-            string errorBefore = Engine_Universal.LastErrorText;
             File.Delete( game.PlayerDataDirectory + "DesyncErrors.txt" );
 
             World_AIW2.Instance.GetLocalPlayerFaction().StoredMetal += 1;
             Uniterm.Execute( "sim step 1" );
             Assert.True( World_AIW2.Instance.DesyncDetected );
             Assert.Contains( "Metal_Stored", File.ReadAllText( game.PlayerDataDirectory + "DesyncErrors.txt" ) );
-            Engine_Universal.LastErrorText = errorBefore;
         }
 
         [Fact]

@@ -14,8 +14,8 @@ namespace Tests
     /// <summary>
     /// The visual layer's jobs on a new game: the galaxy map, the planet view with its camera,
     /// selection, and the icon atlas. Each test starts its own game (a 12-planet lattice with one
-    /// AI), lets the planets take their owners and ends the setup the way the first unpause does,
-    /// and goes back to the main menu after it.
+    /// AI), plays it from its first unpause for ten game seconds, and goes back to the main menu
+    /// after it.
     /// </summary>
     [Collection( "Started game" )]
     public class VisualJobsTests : IDisposable
@@ -25,11 +25,9 @@ namespace Tests
 
         public VisualJobsTests()
         {
-            StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", false );
+            StartTests.StartedGame.StartGame( "newgame Lattice 5 12 1", true );
+            Uniterm.Execute( "sim step 100" );
             galaxy = World_AIW2.Instance.Galaxies[0];
-            foreach ( Planet planet in galaxy.Planets )
-                planet.CheckForOwnershipChange( Engine_AIW2.Instance.MainThreadContext );
-            World_AIW2.Instance.DoLogicAfterUnpauseFromGameSetup( Engine_AIW2.Instance.MainThreadContext );
             home = Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed();
             StartTests.StartedGame.RunFrames( 3 );
         }
