@@ -82,7 +82,6 @@ namespace Zenmevel.AIW2.External
             World.Instance.StartedPlayingAt = ZenmevelTime.TimeSinceStartF;
             World.Instance.IsLoaded = true;
             Engine_Universal.SetRunStatus( RunStatus.Running );
-            NotificationNonSim.BuildListsForDisplay();
             World.Instance.HandleLocalWorldStart();
             return "Loaded " + SaveName;
         }

@@ -13,19 +13,68 @@ namespace Zenmevel.AIW2.External
     public class SimCommand
     {
         /// <summary>
+        /// What the galaxy map, the resource bar, the planet view and the fleet window would show,
+        /// with the IDs that orders take, one line each: the planets (index, name, owner, intel,
+        /// linked planets), each faction's stored metal, science and hacking, the squads (ID, type,
+        /// faction, planet, position, hull left, and "selected" on those the local player has
+        /// selected) and the local player's fleets (ID, name, levels gained). Given a planet's
+        /// index, only that planet and the squads on it.
+        /// </summary>
+        private static string List( World_AIW2 World, string[] Words )
+        {
+            Planet only = Words.Length > 0 ? World.GetPlanetByIndex( int.Parse( Words[0], CultureInfo.InvariantCulture ) ) : null;
+            if ( Words.Length > 0 && only == null )
+                return "No planet " + Words[0];
+            System.Text.StringBuilder list = new System.Text.StringBuilder();
+            foreach ( Planet planet in World.Galaxies[0].Planets )
+            {
+                if ( only != null && planet != only )
+                    continue;
+                Faction owner = planet.GetControllingFaction();
+                list.Append( "Planet " ).Append( planet.PlanetIndex ).Append( ' ' ).Append( planet.Name ).Append( ", owner " ).Append( owner == null ? "none" : owner.FactionIndex + " " + owner.GetDisplayName() )
+                    .Append( ", " ).Append( planet.IntelLevel ).Append( ", links" );
+                planet.DoForLinkedNeighbors( delegate ( Planet Neighbor )
+                {
+                    list.Append( ' ' ).Append( Neighbor.PlanetIndex );
+                    return DelReturn.Continue;
+                } );
+                list.Append( '\n' );
+            }
+            foreach ( Faction faction in World.Factions )
+                list.Append( "Faction " ).Append( faction.FactionIndex ).Append( ' ' ).Append( faction.GetDisplayName() ).Append( ": metal " ).Append( faction.StoredMetal )
+                    .Append( ", science " ).Append( faction.StoredScience ).Append( ", hacking " ).Append( faction.StoredHacking ).Append( '\n' );
+            World.DoForEntities( delegate ( GameEntity_Squad Squad )
+            {
+                if ( only == null || Squad.Planet == only )
+                    list.Append( "Squad " ).Append( Squad.PrimaryKeyID ).Append( ' ' ).Append( Squad.TypeData.InternalName ).Append( ", faction " ).Append( Squad.PlanetFaction.Faction.FactionIndex )
+                        .Append( ", planet " ).Append( Squad.Planet.PlanetIndex ).Append( " at " ).Append( Squad.WorldLocation ).Append( ", hull " ).Append( Squad.GetCurrentHullPoints() )
+                        .Append( Squad.GetIsSelected() ? ", selected\n" : "\n" );
+                return DelReturn.Continue;
+            } );
+            foreach ( Fleet fleet in World.Fleets )
+                if ( fleet.Faction == World.GetLocalPlayerFaction() )
+                    list.Append( "Fleet " ).Append( fleet.FleetID ).Append( ' ' ).Append( fleet.GetName() ).Append( ": levels " ).Append( fleet.AddedMarkLevelsForFleet_FromEXP )
+                        .Append( " from experience, " ).Append( fleet.AddedMarkLevelsForFleet_FromScience ).Append( " from science\n" );
+            return list.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// "list [planet]" lists the planets, factions, squads and fleets (see List).
         /// "step N" runs N sim frames at once. Every other verb queues the game command of that name
         /// as a click would, for the squads listed by ID (comma-separated) where the command takes
         /// squads; it executes on the frame it is stamped for: "pause", "unpause", "move IDs X,Y",
         /// "goto IDs planetIndex", "attack IDs targetID", "stop IDs", "science fleetID".
         /// </summary>
         [Command( "sim", "Steps the game N frames, pauses or unpauses it, or gives units an order",
-            "step N | pause | unpause | move IDs X,Y | goto IDs planet | attack IDs target | stop IDs | science fleet" )]
+            "list [planet] | step N | pause | unpause | move IDs X,Y | goto IDs planet | attack IDs target | stop IDs | science fleet" )]
         public static string Sim( string Verb, string Arguments = "" )
         {
             if ( Engine_Universal.RunStatus != RunStatus.Running )
                 return "No game is running";
             World_AIW2 world = World_AIW2.Instance;
             string[] words = Arguments.Split( new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
+            if ( Verb == "list" )
+                return List( world, words );
             if ( Verb == "step" )
             {
                 bool stalled = false, ranFrame = false;

@@ -1,4 +1,5 @@
 using IxsaTia;
+using IxsaTia.UnitermData;
 using LanriMex;
 using UnityEngine;
 
@@ -31,6 +32,16 @@ namespace Zenmevel.AIW2.External
             hasClickedContinue = true;
             SetShown( ZenmevelVisualOrganizer.Instance.VictorySceneParent, false );
             SetShown( ZenmevelVisualOrganizer.Instance.LossSceneParent, false );
+        }
+
+        /// <summary>
+        /// The console's stand-in for the scene's continue button.
+        /// </summary>
+        [Command( "continue", "Goes on from the victory or loss scene" )]
+        public static string Continue()
+        {
+            ZenmevelVisualOrganizer.Instance.ClickContinueAfterLossOrVictory();
+            return "Continued";
         }
 
         private static void SetShown( Transform SceneParent, bool ShouldShow )

@@ -14,7 +14,7 @@ namespace Host
     /// </summary>
     public static class Program
     {
-        private const int FrameMilliseconds = 16;
+        internal const int FrameMilliseconds = 16;
 
         public static void Main(string[] Args)
         {

@@ -76,7 +76,7 @@ namespace Tests
                 Assert.Equal( secondsPlayed, GameSettings.Current.AllTimeStatistics.SecondsPlayed );
 
                 // Once the player goes on from the victory scene, the game's own music comes back.
-                ZenmevelVisualOrganizer.Instance.ClickContinueAfterLossOrVictory();
+                Uniterm.Execute( "continue" );
                 StartTests.StartedGame.RunFrames( 2 );
                 Assert.False( Engine_AIW2.Instance.PresentationLayer.GetIsVictorySceneShowing() );
                 Assert.Equal( "InGame1", PlayingTrack() );

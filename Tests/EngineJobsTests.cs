@@ -97,23 +97,17 @@ namespace Tests
             World_AIW2.Instance.HasEverBeenUnpaused = true;
             try
             {
-                Press( KeyCode.Tab );
+                Uniterm.Execute( "key Tab" );
                 Assert.Equal( GameViewMode.MainGameView, Engine_AIW2.Instance.CurrentGameViewMode );
 
-                // Rebound as the key window would, through the temp copies, then saved.
-                InputActionTypeDataTable.Instance.CopyCurrentValuesToTemp();
-                toggle.TempModifier1KeyCode = ZenmevelInputCode.LeftControl;
-                toggle.TempKeyCode = ZenmevelInputCode.G;
-                InputActionTypeDataTable.Instance.CopyTempValuesToCurrent();
-                ZenmevelInput.SaveInputMappingsToDisk();
-                Assert.Equal( "Ctrl+G", toggle.GetHumanReadableKeyCombo() );
+                // Rebound by the typed line, as the key window would: through the temp copies, then saved.
+                Assert.Equal( "ToggleGalaxyMap = Ctrl+G", Uniterm.Execute( "bind ToggleGalaxyMap G LeftControl" ) );
                 Assert.Contains( "<map bind=\"ToggleGalaxyMap\" key=\"G\" modifier_1=\"LeftControl\" />", File.ReadAllText( game.PlayerDataDirectory + "inputmappings.dat" ) );
 
-                Press( KeyCode.Tab );
+                Uniterm.Execute( "key Tab" );
+                Uniterm.Execute( "key G" );
                 Assert.Equal( GameViewMode.MainGameView, Engine_AIW2.Instance.CurrentGameViewMode );
-                Input.SetKey( KeyCode.LeftControl, true );
-                Press( KeyCode.G );
-                Input.SetKey( KeyCode.LeftControl, false );
+                Uniterm.Execute( "key G LeftControl" );
                 Assert.Equal( GameViewMode.GalaxyMapView, Engine_AIW2.Instance.CurrentGameViewMode );
 
                 toggle.UpdateKeycodeValues( ZenmevelInputCode.Tab, ZenmevelInputCode.None, ZenmevelInputCode.None, ZenmevelInputCode.None );
@@ -123,8 +117,7 @@ namespace Tests
             }
             finally
             {
-                toggle.UpdateKeycodeValues( ZenmevelInputCode.Tab, ZenmevelInputCode.None, ZenmevelInputCode.None, ZenmevelInputCode.None );
-                ZenmevelInput.SaveInputMappingsToDisk();
+                Uniterm.Execute( "bind ToggleGalaxyMap Tab" );
                 World_AIW2.Instance.HasEverBeenUnpaused = false;
                 Engine_AIW2.Instance.SetCurrentGameViewMode( GameViewMode.ModalMenu );
             }
@@ -207,14 +200,6 @@ namespace Tests
                 XmlModTable.Instance.Rows.AddRange( mods );
                 Directory.Delete( root, true );
             }
-        }
-
-        private static void Press( KeyCode Key )
-        {
-            Input.SetKey( Key, true );
-            PlayerLoop.RunFrame( 0.016f );
-            Input.SetKey( Key, false );
-            PlayerLoop.RunFrame( 0.016f );
         }
 
         private static void Write( string Path, string Rows )

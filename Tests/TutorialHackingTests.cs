@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using IxsaTia;
 using LanriMex;
-using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -34,10 +33,7 @@ namespace Tests
 
         private static void PressTab()
         {
-            Input.SetKey( KeyCode.Tab, true );
-            PlayerLoop.RunFrame( 0.016f );
-            Input.SetKey( KeyCode.Tab, false );
-            PlayerLoop.RunFrame( 0.016f );
+            Uniterm.Execute( "key Tab" );
             Uniterm.Execute( "sim step 1" );
         }
 
@@ -58,6 +54,7 @@ namespace Tests
         public void ATutorialStartsWithItsForcedSetupAdvancesOnItsConditionsAndObjectivesAndMainMenuTipsAreListed()
         {
             Assert.Equal( "GalaxyMap,PlanetNames,Expand,Stacks,Shields", string.Join( ",", TipCategoryTable.MainMenuTips.Select( Tip => Tip.InternalName ) ) );
+            Assert.Equal( TipCategoryTable.MainMenuTips.Select( Tip => Tip.FullText ), Uniterm.Execute( "show tips" ).Split( '\n' ) );
 
             Assert.Equal( "Starting tutorial FirstSteps", StartGame( "tutorial FirstSteps" ) );
             World_AIW2 world = World_AIW2.Instance;
@@ -80,24 +77,15 @@ namespace Tests
 
             // The objectives window, when open, asks for the objectives themselves, not only their
             // count: taking each planet next to the home planet.
-            ObjectiveGenerator.ShouldOnlyGenerateObjectiveCount = false;
-            try
+            List<string> expected = new List<string>();
+            home.DoForLinkedNeighbors( delegate ( Planet neighbor )
             {
-                Uniterm.Execute( "sim step 10" );
-                List<string> expected = new List<string>();
-                home.DoForLinkedNeighbors( delegate ( Planet neighbor )
-                {
-                    expected.Add( "Take " + neighbor.Name );
-                    return DelReturn.Continue;
-                } );
-                List<ActualObjective> objectives = ObjectiveCategoryTable.Instance.GetRowByName( "Expansion" ).ActualObjectives_Display;
-                Assert.Equal( expected.OrderBy( Name => Name ), objectives.Select( Objective => Objective.DisplayName ).OrderBy( Name => Name ) );
-                Assert.Equal( expected.Count, ObjectiveGenerator.ObjectiveCount_Display );
-            }
-            finally
-            {
-                ObjectiveGenerator.ShouldOnlyGenerateObjectiveCount = true;
-            }
+                expected.Add( "Planets to take: Take " + neighbor.Name );
+                return DelReturn.Continue;
+            } );
+            Assert.Equal( expected.OrderBy( Name => Name ), Uniterm.Execute( "show objectives" ).Split( '\n' ).OrderBy( Name => Name ) );
+            Assert.Equal( expected.Count, ObjectiveGenerator.ObjectiveCount_Display );
+            Assert.True( ObjectiveGenerator.ShouldOnlyGenerateObjectiveCount );
         }
 
         [Fact]
@@ -147,6 +135,10 @@ namespace Tests
             Uniterm.Execute( "sim step 1" );
             Assert.Null( flagship.ActiveHack );
             Assert.Equal( (FInt)50, player.StoredHacking );
+            Assert.StartsWith( "Not enough hacking points for ", Uniterm.Execute( "show notifications" ) );
+            // A new game shows only its own notifications.
+            StartGame( "newgame TestChamber 1 10 1" );
+            Assert.Equal( "None", Uniterm.Execute( "show notifications" ) );
         }
 
         [Fact]

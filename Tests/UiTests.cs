@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using IxsaTia;
 using UnityEngine;
@@ -32,11 +33,7 @@ namespace Tests
         /// </summary>
         private static void ClickAt( float X, float Y )
         {
-            Input.mousePosition = new Vector3( X, Screen.height - Y, 0 );
-            Input.SetMouseButton( 0, true );
-            StartTests.StartedGame.RunFrames( 1 );
-            Input.SetMouseButton( 0, false );
-            StartTests.StartedGame.RunFrames( 1 );
+            Uniterm.Execute( FormattableString.Invariant( $"click {X} {Screen.height - Y}" ) );
         }
 
         private static void ClickOn( ZenmevelUI_Element Element )
@@ -64,14 +61,17 @@ namespace Tests
                 int clicks = ClicksShown();
 
                 ClickOn( CountButton );
-                NameInput.ReferenceInputField.SimulateTyping( "Ada" );
-                StartTests.StartedGame.RunFrames( 2 );
+                ClickOn( NameInput );
+                Uniterm.Execute( "type Ada" );
+                StartTests.StartedGame.RunFrames( 1 );
 
                 Assert.Equal( "Hello, Ada. Clicks: " + ( clicks + 1 ), GreetingText );
             }
             finally
             {
                 SetShown( false );
+                // A click on nothing takes the focus from the input, so keys reach the game again.
+                Uniterm.Execute( "click 0 0" );
             }
         }
 
@@ -82,14 +82,17 @@ namespace Tests
             try
             {
                 NameInput.ReferenceInputField.text = string.Empty;
-                NameInput.ReferenceInputField.SimulateTyping( "Bo" );
-                StartTests.StartedGame.RunFrames( 2 );
+                ClickOn( NameInput );
+                Uniterm.Execute( "type Bo" );
+                StartTests.StartedGame.RunFrames( 1 );
                 int clicks = ClicksShown();
                 SetShown( false );
                 Assert.False( window.Canvas.enabled );
 
-                NameInput.ReferenceInputField.SimulateTyping( "b" );
+                // The input keeps the focus while hidden; the click beside it takes it away.
+                Uniterm.Execute( "type b" );
                 ClickOn( CountButton );
+                Assert.Equal( "No input is focused", Uniterm.Execute( "type c" ) );
                 StartTests.StartedGame.RunFrames( 2 );
                 Assert.Equal( "Hello, Bo. Clicks: " + clicks, GreetingText );
 

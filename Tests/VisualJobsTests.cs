@@ -36,18 +36,10 @@ namespace Tests
 
         public void Dispose()
         {
-            Input.mousePosition = Vector3.zero;
-            Input.SetAxis( "Horizontal", 0f );
+            Uniterm.Execute( "pointer 0 0" );
+            Uniterm.Execute( "axis Horizontal 0" );
             Engine_AIW2.Instance.QuitGameAndGoBackToMainMenu();
             StartTests.StartedGame.RunFrames( 1 );
-        }
-
-        private static void PressKey( KeyCode Key )
-        {
-            Input.SetKey( Key, true );
-            StartTests.StartedGame.RunFrames( 1 );
-            Input.SetKey( Key, false );
-            StartTests.StartedGame.RunFrames( 2 );
         }
 
         /// <summary>
@@ -55,13 +47,7 @@ namespace Tests
         /// </summary>
         private static void Drag( Vector3 From, Vector3 To )
         {
-            Input.mousePosition = From;
-            Input.SetMouseButton( 0, true );
-            StartTests.StartedGame.RunFrames( 1 );
-            Input.mousePosition = To;
-            StartTests.StartedGame.RunFrames( 1 );
-            Input.SetMouseButton( 0, false );
-            StartTests.StartedGame.RunFrames( 1 );
+            Uniterm.Execute( FormattableString.Invariant( $"drag {From.x} {From.y} {To.x} {To.y}" ) );
         }
 
         private static ZenmevelInstancedRendererItem ItemOf( GameEntity_Base Entity )
@@ -94,7 +80,7 @@ namespace Tests
         [Fact]
         public void TheGalaxyMapGivesEachPlanetAndLinkAVisualThatFollowsItsOwner()
         {
-            PressKey( KeyCode.Tab );
+            Uniterm.Execute( "key Tab" );
             Assert.Equal( GameViewMode.GalaxyMapView, Engine_AIW2.Instance.CurrentGameViewMode );
 
             int links = 0;
@@ -200,7 +186,7 @@ namespace Tests
             Assert.Equal( squads.Count - 1, ZenmevelInstancedRenderer.ItemsShown.Count );
 
             // Leaving the planet view lets go of every visual.
-            PressKey( KeyCode.Tab );
+            Uniterm.Execute( "key Tab" );
             Assert.Empty( ZenmevelInstancedRenderer.ItemsShown );
             Assert.Empty( ZenmevelGameObjectResourcePool.ParentForPlanets.GetComponentsInChildren<ZenmevelVisualGenericObject>() );
         }
@@ -232,7 +218,7 @@ namespace Tests
         {
             Transform camera = ZenmevelVisualOrganizer.Instance.MainViewCameraWrapper.transform;
             Vector3 before = camera.position;
-            Input.SetAxis( "Horizontal", 1f );
+            Uniterm.Execute( "axis Horizontal 1" );
             StartTests.StartedGame.RunFrames( 30 );
             Assert.True( camera.position.x > before.x + 1f );
             Assert.Equal( before.z, camera.position.z, 3 );
@@ -249,6 +235,7 @@ namespace Tests
 
             Drag( stationPoint, stationPoint );
             Assert.Equal( new[] { station }, Selected() );
+            Assert.Contains( "Squad " + station.PrimaryKeyID + " " + station.TypeData.InternalName + ", faction 0, planet " + home.PlanetIndex + " at " + station.WorldLocation + ", hull " + station.GetCurrentHullPoints() + ", selected\n", Uniterm.Execute( "sim list " + home.PlanetIndex ) );
             Assert.True( Engine_AIW2.Instance.GetSelectionContains( SelectionCommandScope.CurrentPlanet, EntityRollupType.KingUnitsOnly ) );
 
             // A box around the fleet, which stands apart from the station.
@@ -263,6 +250,17 @@ namespace Tests
             Engine_AIW2.Instance.ClearSelection( SelectionCommandScope.CurrentPlanet, true, false );
             Assert.False( Engine_AIW2.Instance.GetHasSelection( SelectionCommandScope.CurrentPlanet ) );
             Assert.False( flagship.GetIsSelected() );
+        }
+
+        [Fact]
+        public void ATypedLineNamingAnUnknownKeyActionOrPlanetIsAnsweredAndChangesNothing()
+        {
+            Assert.Equal( "Unknown key: Tabb", Uniterm.Execute( "key Tabb" ) );
+            Assert.Equal( "Unknown action: ToggleMap", Uniterm.Execute( "bind ToggleMap G" ) );
+            Assert.Equal( "Unknown key: GG", Uniterm.Execute( "bind ToggleGalaxyMap GG" ) );
+            Assert.Equal( "Tab", InputActionTypeDataTable.GetActionByName_FairlySlow( "ToggleGalaxyMap" ).GetHumanReadableKeyCombo() );
+            Assert.Equal( "No planet " + galaxy.Planets.Count, Uniterm.Execute( "sim list " + galaxy.Planets.Count ) );
+            Assert.Equal( GameViewMode.MainGameView, Engine_AIW2.Instance.CurrentGameViewMode );
         }
 
         [Fact]

@@ -1001,10 +1001,12 @@ namespace LanriMex
         #region HandleLocalWorldStart
         /// <summary>
         /// Test chambers, or setups with no scenario implementation or a scenario that skips setup,
-        /// go straight to the main view. Everything else starts on the galaxy map.
+        /// go straight to the main view. Everything else starts on the galaxy map. The
+        /// notifications are rebuilt from this world's message log.
         /// </summary>
         public void HandleLocalWorldStart()
         {
+            NotificationNonSim.BuildListsForDisplay();
             bool startInMainGame = false;
             if (Engine_AIW2.Instance.IsTestChamber)
                 startInMainGame = true;

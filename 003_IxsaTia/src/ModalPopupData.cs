@@ -12,8 +12,10 @@ namespace IxsaTia {
       result.BodyText = BodyText;
       result.NoOrCloseButtonText = OkButtonText;
       result.Style = (IsTall ? ModalPopupStyle.OkTall : ModalPopupStyle.Ok);
-      // Popups are only queued here; nothing in this type shows or removes them.
+      // Popups are only queued here; nothing in this type removes them. No popup window is
+      // drawn, so each is printed once as it is raised.
       Engine_Universal.CurrentPopups.Add(result);
+      UnityEngine.Debug.Log((HeaderText + "\n" + BodyText).Trim());
     }
     public static void CreateAndLogYesNoStyle(ModalClickHandler OnYes, ModalClickHandler OnNo, string HeaderText, string BodyText, string YesButtonText, string NoButtonText) {
       ModalPopupData result = new ModalPopupData();
@@ -25,6 +27,7 @@ namespace IxsaTia {
       result.NoOrCloseButtonText = NoButtonText;
       result.Style = ModalPopupStyle.YesNo;
       Engine_Universal.CurrentPopups.Add(result);
+      UnityEngine.Debug.Log((HeaderText + "\n" + BodyText).Trim());
     }
     #endregion
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using TMPro;
 
 namespace IxsaTia
@@ -153,8 +154,10 @@ namespace IxsaTia
 
         /// <summary>
         /// Does the engine's event system's part for the interface: the element under the pointer
-        /// gets the enter and exit events, and a release of the left button over it is its click,
-        /// which a clickable element hands to its controller as a MouseHandlingInput.
+        /// gets the enter and exit events, a press of the left button selects it if it is
+        /// selectable (else nothing is selected), so an input clicked takes the typed text, and a
+        /// release of the left button over it is its click, which a clickable element hands to
+        /// its controller as a MouseHandlingInput.
         /// </summary>
         private void RouteMouse()
         {
@@ -169,6 +172,8 @@ namespace IxsaTia
                 if ( found )
                     found.OnPointerEnter( eventData );
             }
+            if ( Input.GetKeyDown( KeyCode.Mouse0 ) )
+                EventSystem.current.SetSelectedGameObject( found && found.GetComponent<Selectable>() ? found.gameObject : null );
             if ( found && Input.GetKeyUp( KeyCode.Mouse0 ) && found is IPointerClickHandler clickHandler )
                 clickHandler.OnPointerClick( eventData );
         }

@@ -42,13 +42,16 @@ namespace UnityEngine.EventSystems
 
     /// <summary>
     /// The latest enabled EventSystem is current. Nothing is drawn, so no pointer is ever over
-    /// the UI: IsPointerOverGameObject is false and RaycastAll finds nothing; nothing is selected.
+    /// the UI: IsPointerOverGameObject is false and RaycastAll finds nothing; the selected object
+    /// is the one last given to SetSelectedGameObject.
     /// </summary>
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
 
-        public GameObject currentSelectedGameObject { get; }
+        public GameObject currentSelectedGameObject { get; private set; }
+
+        public void SetSelectedGameObject(GameObject selected) { currentSelectedGameObject = selected; }
 
         public bool IsPointerOverGameObject() { return false; }
 
