@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using IxsaTia;
 using LanriMex;
 using UnityEngine;
@@ -65,6 +66,9 @@ namespace Tests
                 Assert.Equal( CampaignConclusionType.Won, World.Instance.ConclusionType );
                 Assert.True( Engine_AIW2.Instance.PresentationLayer.GetIsVictorySceneShowing() );
                 Assert.Equal( "GameWin_Stage1_1", PlayingTrack() );
+                // Once its track has ended, the second stage of the victory music plays.
+                StartTests.StartedGame.RunFrames( 70 );
+                Assert.Equal( "GameWin_Stage2_1", PlayingTrack() );
                 // The win in a galaxy of 12 planets met the small-galaxy condition, and the settings
                 // were saved with it; seconds played are saved with them.
                 Assert.True( smallGalaxy.GetIsAlreadyComplete() );
@@ -97,6 +101,19 @@ namespace Tests
             Assert.Equal( CampaignConclusionType.Lost, World.Instance.ConclusionType );
             Assert.True( Engine_AIW2.Instance.PresentationLayer.GetIsLossSceneShowing() );
             Assert.Equal( "GameLoss_Stage1_1", PlayingTrack() );
+        }
+
+        [Fact]
+        public void AClickPlaysTheButtonsSoundItemOnItsBus()
+        {
+            ZenmevelUI_Button button = ZenmevelUI_WindowTable.Instance.GetRowByName( "ExampleWindow" ).Elements.OfType<ZenmevelUI_Button>().Single();
+            ZenmevelSFXItem sound = (ZenmevelSFXItem)SFXItemTable.ItemsByName[button.ClickSoundEffect];
+            Uniterm.Execute( "examplewindow" );
+            StartTests.StartedGame.RunFrames( 1 );
+            UiTests.ClickOn( button );
+            Uniterm.Execute( "examplewindow" );
+            Assert.Equal( "Interface", sound.Bus.InternalName );
+            Assert.Contains( sound.Bus.SourceList, Voice => Voice.Source.isPlaying && Voice.Source.clip == sound.Clips[0].Clip );
         }
 
         [Fact]

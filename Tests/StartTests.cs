@@ -115,7 +115,10 @@ namespace Tests
             Assert.True( Engine_Universal.HasFinishedInitialization );
             Assert.Equal( RunStatus.OnMainMenu, game.RunStatusAtStart );
             Assert.Equal( GameViewMode.ModalMenu, game.ViewModeAtStart );
-            Assert.Contains( "Init stage: World", File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" ) );
+            // Every ship model passed the visual layer's check as its type loaded.
+            string log = File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" );
+            Assert.Contains( "Init stage: World", log );
+            Assert.DoesNotContain( "Errors on", log );
             // The balance dump has its header and a line for each ship type.
             string[] balance = File.ReadAllLines( game.PlayerDataDirectory + "GameEntityReferenceData.csv" );
             Assert.StartsWith( "Title,", balance[0] );

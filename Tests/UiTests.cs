@@ -39,7 +39,7 @@ namespace Tests
             StartTests.StartedGame.RunFrames( 1 );
         }
 
-        private static void ClickOn( ZenmevelUI_Element Element )
+        internal static void ClickOn( ZenmevelUI_Element Element )
         {
             ClickAt( Element.UISpaceX + Element.UISpaceWidth / 2, Element.UISpaceY + Element.UISpaceHeight / 2 );
         }

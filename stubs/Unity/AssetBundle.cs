@@ -7,7 +7,10 @@ namespace UnityEngine
     /// <summary>
     /// The game ships no art, so a bundle file is a placeholder: a text file whose lines name the
     /// components a prefab carries, "<asset>: <type>, <type>", with "<asset>/<child>: <type>" for a
-    /// child object (lines starting with # are comments). LoadAsset gives a blank placeholder named
+    /// child object (lines starting with # are comments). A line "<asset> layer: <index>" sets the
+    /// prefab's layer, and "<asset> <field>: <value>, <value>" gives an array field of a listed
+    /// component its values: numbers, or blank assets by name (a mesh, or the clip of an entry that
+    /// holds one, as a sound item's clips do). LoadAsset gives a blank placeholder named
     /// after the asset, the same one each time the same name is asked for: a GameObject kept out of
     /// the scene like an asset, with the components its bundle lists (or the component asked for),
     /// or else a new object of the type asked for. The assets a listed component refers to are
@@ -55,6 +58,9 @@ namespace UnityEngine
                         listed.Add(target.AddComponent(type));
                 }
             }
+            foreach (KeyValuePair<string, string[]> entry in componentsByAsset)
+                if (entry.Key.StartsWith(AssetName + " "))
+                    SetMember(prefab, entry.Key.Substring(AssetName.Length + 1), entry.Value);
             // Filled once every listed component is on the placeholder, so they can refer to one another.
             foreach (Component component in listed)
                 FillBlankReferences(component);
@@ -94,6 +100,43 @@ namespace UnityEngine
                 else if (typeof(Object).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject) && !type.IsAbstract)
                     field.SetValue(Listed, Activator.CreateInstance(type, true));
             }
+        }
+
+        private static void SetMember(GameObject Prefab, string Member, string[] Values)
+        {
+            if (Member == "layer")
+            {
+                Prefab.layer = int.Parse(Values[0]);
+                return;
+            }
+            foreach (Component component in Prefab.GetComponents<Component>())
+            {
+                System.Reflection.FieldInfo field = component.GetType().GetField(Member);
+                if (field == null)
+                    continue;
+                Type elementType = field.FieldType.GetElementType();
+                Array array = Array.CreateInstance(elementType, Values.Length);
+                for (int i = 0; i < Values.Length; i++)
+                    array.SetValue(FromText(Values[i].Trim(), elementType), i);
+                field.SetValue(component, array);
+            }
+        }
+
+        /// <summary>A number, a blank asset of that name, or an entry whose asset field holds one.</summary>
+        private static object FromText(string Text, Type ValueType)
+        {
+            if (ValueType.IsPrimitive)
+                return Convert.ChangeType(Text, ValueType, System.Globalization.CultureInfo.InvariantCulture);
+            if (typeof(Object).IsAssignableFrom(ValueType))
+            {
+                Object asset = (Object)Activator.CreateInstance(ValueType, true);
+                asset.name = Text;
+                return asset;
+            }
+            object entry = Activator.CreateInstance(ValueType);
+            System.Reflection.FieldInfo assetField = Array.Find(ValueType.GetFields(), f => typeof(Object).IsAssignableFrom(f.FieldType));
+            assetField.SetValue(entry, FromText(Text, assetField.FieldType));
+            return entry;
         }
 
         private static Component FindInChildren(Transform Parent, Type ComponentType)

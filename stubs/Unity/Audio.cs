@@ -3,15 +3,20 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    /// <summary>A blank placeholder (the game ships no sound): one second of silence.</summary>
     public sealed class AudioClip : Object
     {
+        public float length { get; } = 1f;
     }
 
     public sealed class AudioListener : Behaviour
     {
     }
 
-    /// <summary>Plays nothing: Play and PlayDelayed set isPlaying, Stop clears it.</summary>
+    /// <summary>
+    /// Plays nothing: a clip that Play or PlayDelayed starts counts as playing until its length (after
+    /// the delay) has passed in the player loop, or until Stop.
+    /// </summary>
     public sealed class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
@@ -21,11 +26,12 @@ namespace UnityEngine
         public float dopplerLevel { get; set; } = 1f;
         public float minDistance { get; set; } = 1f;
         public float maxDistance { get; set; } = 500f;
-        public bool isPlaying { get; private set; }
+        public bool isPlaying { get { return Time.time < playingUntil; } }
+        private float playingUntil;
 
-        public void Play() { isPlaying = true; }
-        public void PlayDelayed(float delay) { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { PlayDelayed(0f); }
+        public void PlayDelayed(float delay) { playingUntil = clip ? Time.time + delay + clip.length : 0f; }
+        public void Stop() { playingUntil = 0f; }
     }
 }
 
