@@ -12,11 +12,6 @@ namespace Zenmevel.AIW2.External
     /// </summary>
     public class SelectionLogic_GalaxyMap : IUpdateCycler
     {
-        /// <summary>
-        /// How far, in pixels, the cursor may move between press and release for a click.
-        /// </summary>
-        private const float ClickTolerance = 4f;
-
         private GalaxyMapSelectionManager manager;
 
         public void Init( IUpdateSource Source )
@@ -26,24 +21,12 @@ namespace Zenmevel.AIW2.External
 
         public void RunUpdate()
         {
-            Camera camera = ZenmevelMainGameVisuals.GalaxyViewCamera;
             if ( Engine_AIW2.Instance.CurrentGameViewMode != GameViewMode.GalaxyMapView )
                 return;
-            if ( Input.GetKeyDown( KeyCode.Mouse0 ) )
-            {
-                manager.isSelecting = true;
-                manager.mousePosition = Input.mousePosition;
-            }
-            if ( !manager.isSelecting )
+            bool? isClick = SelectionDrag.Update( ZenmevelMainGameVisuals.GalaxyViewCamera, SelectionCommandScope.AllPlanets, ref manager.isSelecting, ref manager.mousePosition, ref manager.selectionViewportBounds );
+            if ( isClick == null )
                 return;
-            manager.selectionViewportBounds = Utils.GetViewportBounds( camera, manager.mousePosition, Input.mousePosition );
-            if ( Input.GetKey( KeyCode.Mouse0 ) )
-                return;
-
-            manager.isSelecting = false;
-            if ( !Input.GetKey( KeyCode.LeftShift ) && !Input.GetKey( KeyCode.RightShift ) )
-                Engine_AIW2.Instance.ClearSelection( SelectionCommandScope.AllPlanets, true, false );
-            if ( Vector3.Distance( manager.mousePosition, Input.mousePosition ) <= ClickTolerance )
+            if ( isClick.Value )
             {
                 // Links lie on their own layer, under the icons.
                 if ( manager.SimpleRaycast( Physics.DefaultRaycastLayers & ~( 1 << (int)CollisionLayers.BinaryGalaxyPlanetLink ) ) )

@@ -12,11 +12,6 @@ namespace Zenmevel.AIW2.External
     /// </summary>
     public class SelectionLogic_PlanetView : IUpdateCycler
     {
-        /// <summary>
-        /// How far, in pixels, the cursor may move between press and release for a click.
-        /// </summary>
-        private const float ClickTolerance = 4f;
-
         private SelectionManager manager;
 
         public void Init( IUpdateSource Source )
@@ -29,24 +24,10 @@ namespace Zenmevel.AIW2.External
             Camera camera = ZenmevelMainGameVisuals.MainViewCamera;
             if ( !camera || Engine_AIW2.Instance.CurrentGameViewMode != GameViewMode.MainGameView )
                 return;
-            if ( Input.GetKeyDown( KeyCode.Mouse0 ) )
-            {
-                manager.isSelecting = true;
-                manager.mousePosition = Input.mousePosition;
-            }
-            if ( !manager.isSelecting )
+            bool? isClick = SelectionDrag.Update( camera, SelectionCommandScope.CurrentPlanet, ref manager.isSelecting, ref manager.mousePosition, ref manager.selectionViewportBounds );
+            if ( isClick == null )
                 return;
-            manager.selectionViewportBounds = Utils.GetViewportBounds( camera, manager.mousePosition, Input.mousePosition );
-            if ( Input.GetKey( KeyCode.Mouse0 ) )
-                return;
-
-            manager.isSelecting = false;
-            Planet planet = Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed();
-            if ( planet == null )
-                return;
-            if ( !Input.GetKey( KeyCode.LeftShift ) && !Input.GetKey( KeyCode.RightShift ) )
-                Engine_AIW2.Instance.ClearSelection( SelectionCommandScope.CurrentPlanet, true, false );
-            if ( Vector3.Distance( manager.mousePosition, Input.mousePosition ) <= ClickTolerance )
+            if ( isClick.Value )
             {
                 if ( !manager.SimpleRaycast( 1 << ZenmevelMainGameVisuals.SelectableShipID ) )
                     return;
@@ -55,7 +36,7 @@ namespace Zenmevel.AIW2.External
                     clicked.Select( false );
                 return;
             }
-            planet.DoForEntities( delegate( GameEntity_Squad entity )
+            Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed().DoForEntities( delegate( GameEntity_Squad entity )
             {
                 if ( entity.GetMayBeSelected() && manager.IsWithinSelectionBounds( entity.WorldLocation.ToVisualMainGameCoordinates_Numerics() ) )
                     entity.Select( false );

@@ -35,7 +35,7 @@ namespace Host
 
             GameScene.Build();
             bool quit = false;
-            while (!quit && !Application.QuitRequested)
+            while (!quit)
             {
                 PlayerLoop.RunFrame(FrameMilliseconds / 1000f);
                 // Typed lines wait until the game has started, or until a script has failed, and

@@ -36,7 +36,7 @@ namespace Tests
                 Assert.Equal( "NetworkPort = 28700", Uniterm.Execute( "setting NetworkPort 80" ) );
                 Assert.Equal( "UseFullscreen = True", Uniterm.Execute( "setting UseFullscreen true" ) );
                 Assert.True( Screen.fullScreen );
-                Assert.Equal( 1920, Screen.width );
+                Assert.Equal( 1920, Screen.currentResolution.width );
                 Assert.Contains( "MasterVolume=\"55\"", File.ReadAllText( game.PlayerDataDirectory + "newsettings.dat" ) );
 
                 GameSettings.LoadFromDisk();

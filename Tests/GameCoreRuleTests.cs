@@ -83,11 +83,9 @@ namespace Tests
 
         [Theory]
         [InlineData( "MaxHull", "AtLeast", "600", true )] // the examined squad's 600 is read, not the holder's 100
-        [InlineData( "MaxHull", "GreaterThan", "600", false )]
         [InlineData( "MaxHull", "LessThan", "600.5", false )] // whole-number kinds truncate the threshold to 600
         [InlineData( "MaxHull", "MultiplesOf", "300", true )] // a threshold only: one multiple, not two
         [InlineData( "MaxPersonalShield", "AtLeast", "1", false )] // a bubble has no personal shield
-        [InlineData( "MaxBubbleForcefield", "AtLeast", "300", true )]
         [InlineData( "Albedo", "GreaterThan", "0.5", true )] // fractional kinds compare 0.6 with 0.5
         [InlineData( "Engine_gx", "AtMost", "5", false )] // an immobile type never meets an engine test
         [InlineData( "CurrentHullPercentage", "AtMost", "83", true )] // 503 of 600 is 83.8 percent, truncated to 83

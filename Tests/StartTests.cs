@@ -43,7 +43,6 @@ namespace Tests
 
             public StartedGame()
             {
-                PlayerLoop.Reset();
                 Engine_Universal.CurrentBaseDirectory = AppContext.BaseDirectory;
                 Engine_Universal.CurrentGameDataDirectory = AppContext.BaseDirectory + "GameData/";
                 Engine_Universal.CurrentPlayerDataDirectory = PlayerDataDirectory;
@@ -84,7 +83,6 @@ namespace Tests
             public void Dispose()
             {
                 PlayerLoop.Quit();
-                PlayerLoop.Reset();
             }
         }
 

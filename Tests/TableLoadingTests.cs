@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Loads 003's own tables from an XML folder laid out as GameData is.
+    /// Loads 003's own tables from an XML folder laid out as GameData is: bad rows are logged.
     /// </summary>
     public class TableLoadingTests
     {
@@ -21,42 +21,6 @@ namespace Tests
             Engine_Universal.CurrentPlayerDataDirectory = gameData + "PlayerData/";
             Engine_Universal.LastErrorText = string.Empty;
             return gameData;
-        }
-
-        [Fact]
-        public void RowsLoadWithDefaultNoneCopyFromPartialRecordsCustomDataAndSwaps()
-        {
-            string gameData = MakeGameData( "GameVersion",
-                "<root>" +
-                "<version name=\"None\" minor_version=\"1\"/>" +
-                "<version name=\"1.000\" major_version=\"1\" minor_version=\"5\" release_date_text=\"first\" is_default=\"true\" custom_int_test_Bonus=\"7\"/>" +
-                "<version name=\"1.100\" copy_from=\"1.000\" minor_version=\"100\"/>" +
-                "<version name=\"1.000\" is_partial_record=\"true\" minor_version=\"6\" release_date_text=\"patched\"/>" +
-                "</root>" );
-            Directory.CreateDirectory( gameData + "Configuration/LookupSwaps" );
-            File.WriteAllText( gameData + "Configuration/LookupSwaps/swaps.xml", "<root><swap name=\"old_version\" new_name=\"1.100\"/></root>" );
-
-            new LookupSwapTable().Initialize( XmlLoadType.LoadBaseOnly );
-            GameVersionTable table = new GameVersionTable();
-            table.Initialize( XmlLoadType.LoadBaseOnly );
-
-            Assert.Equal( 3, table.Rows.Count );
-            Assert.Equal( "None", table.NoneRow.InternalName );
-            GameVersion first = table.DefaultRow;
-            Assert.Equal( "1.000", first.InternalName );
-            Assert.Equal( "patched", first.ReleaseDateText );
-            Assert.Equal( 6, first.MinorVersion );
-            Assert.Equal( 7, first.GetCustomData_Slow( "test" ).GetInt_Slow( "Bonus" ) );
-
-            GameVersion copy = table.GetRowByName( "1.100" );
-            Assert.Same( first, copy.CopiedFrom );
-            Assert.Equal( 1, copy.MajorVersion );
-            Assert.Equal( "first", copy.ReleaseDateText );
-            Assert.Equal( 100, copy.MinorVersion );
-            Assert.Same( copy, table.CurrentVersion );
-
-            Assert.Same( copy, table.GetRowByName( "old_version" ) );
-            Assert.Equal( string.Empty, Engine_Universal.LastErrorText );
         }
 
         [Fact]

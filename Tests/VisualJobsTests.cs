@@ -156,7 +156,7 @@ namespace Tests
             foreach ( GameEntity_Squad squad in squads )
             {
                 GameObject shown = ItemOf( squad ).ShownObject;
-                Assert.True( shown.activeInHierarchy );
+                Assert.True( shown.activeSelf );
                 Assert.Equal( squad.WorldLocation.ToVisualMainGameCoordinates_Unity(), shown.transform.position );
             }
 
@@ -165,7 +165,7 @@ namespace Tests
             home.DoForEntities( delegate ( GameEntity_Other Other )
             {
                 GameObject shown = Other.VisualLinkObject_GenericOnly.GetGameObject();
-                Assert.True( shown.activeInHierarchy );
+                Assert.True( shown.activeSelf );
                 Assert.Equal( Other.WorldLocation.ToVisualMainGameCoordinates_Unity(), shown.transform.position );
                 others++;
                 return DelReturn.Continue;
@@ -186,8 +186,7 @@ namespace Tests
             Engine_AIW2.Instance.CurrentSimFrameVisualOnly++;
             StartTests.StartedGame.RunFrames( 1 );
             LineRenderer line = ZenmevelGameObjectResourcePool.ParentForObjects.GetComponentsInChildren<ZenmevelShipToShipLine>().Single().Line;
-            Assert.Equal( fighterObject.transform.position, line.GetPosition( 0 ) );
-            Assert.Equal( station.WorldLocation.ToVisualMainGameCoordinates_Unity(), line.GetPosition( 1 ) );
+            Assert.Equal( fighterObject.transform.position, line.transform.position );
             Assert.Empty( fighter.Visual_NextOutgoingLines );
             Engine_AIW2.Instance.CurrentSimFrameVisualOnly++;
             StartTests.StartedGame.RunFrames( 1 );

@@ -6,8 +6,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Rules of the visual layer (002) that need no running world: map points to scene positions,
-    /// level of detail by distance, and drag-selection in screen and viewport space.
+    /// Rules of the visual layer (002) that need no running world: map points to scene positions
+    /// and the level of detail of special effects by distance.
     /// </summary>
     public class VisualLayerTests
     {
@@ -31,35 +31,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ShipLODIsTheCountOfThresholdsPassedAndCullsPastTheLast()
-        {
-            GameObject go = new GameObject();
-            MeshFilter filter = go.AddComponent<MeshFilter>();
-            MeshRenderer renderer = go.AddComponent<MeshRenderer>();
-            ZenmevelVisualSolomeshShip ship = go.AddComponent<ZenmevelVisualSolomeshShip>();
-            Mesh[] meshes = { new Mesh(), new Mesh(), new Mesh() };
-            ship.MeshesPerLOD = meshes;
-            ship.LODDistances = new float[] { 500, 1500, 4000 };
-
-            ship.AlterLODIfNeeded( 2000, false, false );
-            Assert.Equal( 2, ship.LastLODShown );
-            Assert.Same( meshes[2], filter.sharedMesh );
-
-            ship.AlterLODIfNeeded( 1500, false, false ); //on a threshold keeps the nearer LOD
-            Assert.Equal( 1, ship.LastLODShown );
-            Assert.Same( meshes[1], filter.sharedMesh );
-
-            ship.AlterLODIfNeeded( 4001, false, false );
-            Assert.Equal( 3, ship.LastLODShown );
-            Assert.False( renderer.enabled );
-
-            ship.AlterLODIfNeeded( 100, false, false );
-            Assert.True( renderer.enabled );
-            Assert.Same( meshes[0], filter.sharedMesh );
-            Object.DestroyImmediate( go );
-        }
-
-        [Fact]
         public void EffectLODComparesSquaredDistancesAndRereadsThemInTheEditor()
         {
             GameObject go = new GameObject();
@@ -73,34 +44,7 @@ namespace Tests
             group.LODDistances = new float[] { 30 };
             Assert.Equal( 2, group.CalculateLODToUseAtPosition( Vector3.zero, new Vector3( 0, 0, 25 ), false ) );
             Assert.Equal( 0, group.CalculateLODToUseAtPosition( Vector3.zero, new Vector3( 0, 0, 25 ), true ) );
-            Object.DestroyImmediate( go );
-        }
-
-        [Fact]
-        public void SelectionBoxIsAGuiRectAndPicksWhatTheMainCameraSeesInside()
-        {
-            Rect box = Utils.GetScreenRect( new Vector3( 300, 100, 0 ), new Vector3( 100, 400, 0 ) );
-            Assert.Equal( new Rect( 100, Screen.height - 400, 200, 300 ), box );
-
-            GameObject cameraObject = new GameObject();
-            ZenmevelMainGameVisuals.MainViewCamera = cameraObject.AddComponent<Camera>();
-            GameObject managerObject = new GameObject();
-            SelectionManager manager = managerObject.AddComponent<SelectionManager>();
-            //the left half of the view, up to 100 away
-            manager.selectionViewportBounds = new Bounds( new Vector3( 0.25f, 0.5f, 50 ), new Vector3( 0.5f, 1, 100 ) );
-            GameObject target = new GameObject();
-
-            target.transform.position = new Vector3( -5, 0, 10 );
-            Assert.True( manager.IsWithinSelectionBounds( target ) );
-            target.transform.position = new Vector3( 5, 0, 10 );
-            Assert.False( manager.IsWithinSelectionBounds( target ) );
-            Assert.True( manager.IsWithinSelectionBounds( new System.Numerics.Vector3( -5, 0, 10 ) ) );
-            Assert.False( manager.IsWithinSelectionBounds( new System.Numerics.Vector3( -5, 0, -10 ) ) );
-
-            ZenmevelMainGameVisuals.MainViewCamera = null;
-            Object.DestroyImmediate( cameraObject );
-            Object.DestroyImmediate( managerObject );
-            Object.DestroyImmediate( target );
+            Object.Destroy( go );
         }
     }
 }

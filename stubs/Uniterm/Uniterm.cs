@@ -12,11 +12,6 @@ public class Uniterm : MonoBehaviour
     private static readonly Dictionary<string, MemberInfo> conVars = new Dictionary<string, MemberInfo>(StringComparer.OrdinalIgnoreCase);
 
     /// <summary>
-    /// Everything logged, oldest first, as the console window would show it.
-    /// </summary>
-    public static readonly List<string> Lines = new List<string>();
-
-    /// <summary>
     /// A static method; its parameters are filled from the typed words, and a non-void result is logged.
     /// </summary>
     public static void RegisterCommand(string Name, MethodInfo Method)
@@ -39,7 +34,6 @@ public class Uniterm : MonoBehaviour
 
     private static void Log(string Text)
     {
-        Lines.Add(Text);
         Console.WriteLine(Text);
     }
 

@@ -6,17 +6,17 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        LinuxPlayer = 13
+        OSXPlayer,
+        WindowsPlayer,
+        WindowsEditor,
+        LinuxPlayer
     }
 
     public static class Application
     {
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static int targetFrameRate { get; set; } = -1;
+        public static int targetFrameRate { get; set; }
         public static string unityVersion { get { return "stand-in"; } }
 
         public static RuntimePlatform platform
@@ -28,33 +28,26 @@ namespace UnityEngine
                 return RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
             }
         }
-
-        /// <summary>Set by Quit; the host reads it to end its frame loop.</summary>
-        public static bool QuitRequested { get; internal set; }
-
-        public static void Quit() { QuitRequested = true; }
     }
 
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
-
-        public override string ToString() { return width + " x " + height; }
     }
 
     /// <summary>The window size, 1920 x 1080 until SetResolution changes it.</summary>
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
+        internal static int Width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
         public static bool fullScreen { get; set; }
 
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
+        public static Resolution currentResolution { get { return new Resolution { width = Width, height = height }; } }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
-            Screen.width = width;
+            Width = width;
             Screen.height = height;
             fullScreen = fullscreen;
         }
@@ -69,12 +62,12 @@ namespace UnityEngine
 
     public static class QualitySettings
     {
-        public static AnisotropicFiltering anisotropicFiltering { get; set; } = AnisotropicFiltering.Enable;
+        public static AnisotropicFiltering anisotropicFiltering { get; set; }
         public static int antiAliasing { get; set; }
         public static bool billboardsFaceCameraPosition { get; set; }
         public static int masterTextureLimit { get; set; }
         public static bool softParticles { get; set; }
-        public static int vSyncCount { get; set; } = 1;
+        public static int vSyncCount { get; set; }
     }
 
     /// <summary>Keeps its keys in memory for the run; Save writes nothing.</summary>

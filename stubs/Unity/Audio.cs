@@ -6,7 +6,7 @@ namespace UnityEngine
     /// <summary>A blank placeholder (the game ships no sound): one second of silence.</summary>
     public sealed class AudioClip : Object
     {
-        public float length { get; } = 1f;
+        internal float Length { get; } = 1f;
     }
 
     public sealed class AudioListener : Behaviour
@@ -21,16 +21,16 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public float pitch { get; set; } = 1f;
+        public float pitch { get; set; }
         public float spatialBlend { get; set; }
-        public float dopplerLevel { get; set; } = 1f;
-        public float minDistance { get; set; } = 1f;
-        public float maxDistance { get; set; } = 500f;
+        public float dopplerLevel { get; set; }
+        public float minDistance { get; set; }
+        public float maxDistance { get; set; }
         public bool isPlaying { get { return Time.time < playingUntil; } }
         private float playingUntil;
 
         public void Play() { PlayDelayed(0f); }
-        public void PlayDelayed(float delay) { playingUntil = clip ? Time.time + delay + clip.length : 0f; }
+        public void PlayDelayed(float delay) { playingUntil = clip ? Time.time + delay + clip.Length : 0f; }
         public void Stop() { playingUntil = 0f; }
     }
 }

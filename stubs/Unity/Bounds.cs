@@ -1,44 +1,27 @@
 // Stand-in for the game engine's API (see README): keeps values, does the math, renders nothing.
 namespace UnityEngine
 {
-    /// <summary>An axis-aligned box kept as its center and half size.</summary>
+    /// <summary>An axis-aligned box kept as its lowest and highest corners.</summary>
     public struct Bounds
     {
-        public Vector3 center;
-        public Vector3 extents;
+        private Vector3 min;
+        private Vector3 max;
 
-        public Bounds(Vector3 center, Vector3 size)
-        {
-            this.center = center;
-            extents = size * 0.5f;
-        }
-
-        public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-        public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
+        public Vector3 size { get { return max - min; } }
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {
-            extents = (max - min) * 0.5f;
-            center = min + extents;
+            this.min = min;
+            this.max = max;
         }
 
         public bool Contains(Vector3 point)
         {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
+            return point.x >= min.x && point.x <= max.x && point.y >= min.y && point.y <= max.y && point.z >= min.z && point.z <= max.z;
         }
 
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
+        public void Encapsulate(Bounds bounds) { SetMinMax(Vector3.Min(min, bounds.min), Vector3.Max(max, bounds.max)); }
 
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.min);
-            Encapsulate(bounds.max);
-        }
-
-        public Vector3 ClosestPoint(Vector3 point) { return Vector3.Max(min, Vector3.Min(max, point)); }
-
-        public override string ToString() { return "Center: " + center + ", Extents: " + extents; }
+        internal Vector3 ClosestPoint(Vector3 point) { return Vector3.Max(min, Vector3.Min(max, point)); }
     }
 }

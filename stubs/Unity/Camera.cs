@@ -3,24 +3,25 @@ namespace UnityEngine
 {
     public enum CameraClearFlags
     {
-        Skybox = 1,
-        SolidColor = 2
+        Skybox,
+        SolidColor
     }
 
     /// <summary>
-    /// A perspective camera looking along its transform's forward (z) axis, with a vertical field
-    /// of view in degrees and the screen's pixel size. Viewport points run 0..1 from the lower
-    /// left; their z is the distance along forward.
+    /// A perspective camera looking along its transform's forward (z) axis, 60 degrees high, over
+    /// the screen's pixels; it sees from 1 to 10000 ahead, past either camera's farthest zoom.
+    /// Viewport points run 0..1 from the lower left; their z is the distance along forward.
     /// </summary>
     public class Camera : Behaviour
     {
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public float fieldOfView { get; set; } = 60f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public int pixelWidth { get { return Screen.width; } }
+        private const float FieldOfView = 60f;
+
+        public CameraClearFlags clearFlags { get; set; }
+        public float nearClipPlane { get { return 1f; } }
+        public float farClipPlane { get { return 10000f; } }
+        public int pixelWidth { get { return Screen.Width; } }
         public int pixelHeight { get { return Screen.height; } }
-        public float aspect { get { return (float)pixelWidth / pixelHeight; } }
+        private float Aspect { get { return (float)pixelWidth / pixelHeight; } }
 
         /// <summary>The first enabled camera of an active object (no object is tagged "MainCamera" here).</summary>
         public static Camera main
@@ -29,7 +30,7 @@ namespace UnityEngine
             {
                 foreach (GameObject go in GameObject.Scene)
                 {
-                    if (!go.activeInHierarchy)
+                    if (!go.ActiveInHierarchy)
                         continue;
                     Camera cam = go.GetComponent<Camera>();
                     if (cam != null && cam.enabled)
@@ -39,13 +40,13 @@ namespace UnityEngine
             }
         }
 
-        private float HalfHeight { get { return Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
+        private float HalfHeight { get { return Mathf.Tan(FieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Transform t = transform;
             Vector3 local = Quaternion.Inverse(t.rotation) * (position - t.position);
-            float h = HalfHeight * local.z, w = h * aspect;
+            float h = HalfHeight * local.z, w = h * Aspect;
             return new Vector3(0.5f + 0.5f * local.x / w, 0.5f + 0.5f * local.y / h, local.z);
         }
 
@@ -67,7 +68,7 @@ namespace UnityEngine
         private Vector3 ViewportDirection(Vector3 viewport)
         {
             float h = HalfHeight;
-            return new Vector3((viewport.x - 0.5f) * 2f * h * aspect, (viewport.y - 0.5f) * 2f * h, 1f);
+            return new Vector3((viewport.x - 0.5f) * 2f * h * Aspect, (viewport.y - 0.5f) * 2f * h, 1f);
         }
     }
 }

@@ -8,69 +8,52 @@ namespace UnityEngine
 {
     public class Component : Object
     {
-        internal GameObject m_GameObject;
-
-        public GameObject gameObject { get { return m_GameObject; } }
-        public Transform transform { get { return m_GameObject?.transform; } }
+        public GameObject gameObject { get; internal set; }
+        public Transform transform { get { return gameObject?.transform; } }
 
         public override string name
         {
-            get { return m_GameObject != null ? m_GameObject.name : base.name; }
+            get { return gameObject != null ? gameObject.name : base.name; }
             set
             {
-                if (m_GameObject != null)
-                    m_GameObject.name = value;
+                if (gameObject != null)
+                    gameObject.name = value;
                 else
                     base.name = value;
             }
         }
 
-        public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
+        public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
+        internal Component GetComponent(Type type) { return gameObject.GetComponent(type); }
+        public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
 
         /// <summary>Called on a fresh copy made by Instantiate, after gameObject is set.</summary>
         internal virtual void OnCloned()
         {
         }
-
-        internal override void DestroyNow()
-        {
-            if (m_Destroyed)
-                return;
-            if (this is Transform && !m_GameObject.m_Destroyed && m_GameObject.m_InScene)
-            {
-                Debug.LogError("Can't destroy Transform component of '" + name + "'.");
-                return;
-            }
-            if (this is MonoBehaviour mb)
-                mb.RefreshState(false);
-            m_GameObject?.m_Components.Remove(this);
-            base.DestroyNow();
-        }
     }
 
     public class Behaviour : Component
     {
-        private bool m_Enabled = true;
+        private bool isEnabled = true;
 
         public bool enabled
         {
-            get { return m_Enabled; }
+            get { return isEnabled; }
             set
             {
-                if (m_Enabled == value)
+                if (isEnabled == value)
                     return;
-                m_Enabled = value;
-                if (this is MonoBehaviour mb && m_GameObject != null)
-                    mb.RefreshState(m_GameObject.activeInHierarchy);
+                isEnabled = value;
+                if (this is MonoBehaviour mb && gameObject != null)
+                    mb.RefreshState(gameObject.ActiveInHierarchy);
             }
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
+        internal bool IsActiveAndEnabled { get { return isEnabled && gameObject != null && gameObject.ActiveInHierarchy; } }
     }
 
     /// <summary>
@@ -87,42 +70,41 @@ namespace UnityEngine
 
         private static readonly Dictionary<Type, Messages> messageCache = new Dictionary<Type, Messages>();
 
-        internal bool m_Awoken;
-        internal bool m_Started;
-        private bool m_OnEnableCalled;
+        private bool awoken;
+        internal bool Started;
+        private bool onEnableCalled;
 
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public void StartCoroutine(IEnumerator routine)
         {
             var co = new Coroutine(this, routine);
             PlayerLoop.Coroutines.Add(co);
             co.Step();
-            return co;
         }
 
         internal override void OnCloned()
         {
-            m_Awoken = false;
-            m_Started = false;
-            m_OnEnableCalled = false;
+            awoken = false;
+            Started = false;
+            onEnableCalled = false;
         }
 
         /// <summary>Brings Awake/OnEnable/OnDisable up to date with whether the object is active.</summary>
         internal void RefreshState(bool objectActive)
         {
-            if (objectActive && !m_Awoken)
+            if (objectActive && !awoken)
             {
-                m_Awoken = true;
+                awoken = true;
                 Send(Get().Awake);
             }
-            bool shouldBeEnabled = objectActive && enabled && !m_Destroyed;
-            if (shouldBeEnabled && !m_OnEnableCalled)
+            bool shouldBeEnabled = objectActive && enabled && !Destroyed;
+            if (shouldBeEnabled && !onEnableCalled)
             {
-                m_OnEnableCalled = true;
+                onEnableCalled = true;
                 Send(Get().OnEnable);
             }
-            else if (!shouldBeEnabled && m_OnEnableCalled)
+            else if (!shouldBeEnabled && onEnableCalled)
             {
-                m_OnEnableCalled = false;
+                onEnableCalled = false;
                 Send(Get().OnDisable);
             }
         }

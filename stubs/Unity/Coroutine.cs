@@ -4,55 +4,35 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_Seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            m_Seconds = seconds;
-        }
-    }
-
     /// <summary>
-    /// A running routine from StartCoroutine. It may yield null (next frame), WaitForSeconds,
-    /// another IEnumerator (run nested until it ends) or a Coroutine (wait until it ends); any
+    /// A running routine from StartCoroutine. A yielded IEnumerator runs nested until it ends; any
     /// other value waits one frame.
     /// </summary>
-    public sealed class Coroutine : YieldInstruction
+    internal sealed class Coroutine
     {
-        internal readonly MonoBehaviour Owner;
+        private readonly MonoBehaviour owner;
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        private float resumeAt;
         private int steppedInFrame = -1;
-        private Coroutine waitingFor;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            Owner = owner;
+            this.owner = owner;
             stack.Push(routine);
         }
 
         internal bool IsDone { get { return stack.Count == 0; } }
 
-        internal void Stop() { stack.Clear(); }
-
-        /// <summary>Runs the routine up to its next wait, if its current wait is over.</summary>
+        /// <summary>Runs the routine up to its next wait, once a frame, while its owner is active.</summary>
         internal void Step()
         {
-            if (!Owner || !Owner.gameObject.activeInHierarchy)
+            if (!owner || !owner.gameObject.ActiveInHierarchy)
             {
-                Stop();
+                stack.Clear();
                 return;
             }
-            if (steppedInFrame == Time.frameCount || Time.time < resumeAt || (waitingFor != null && !waitingFor.IsDone))
+            if (steppedInFrame == Time.FrameCount)
                 return;
-            steppedInFrame = Time.frameCount;
-            waitingFor = null;
+            steppedInFrame = Time.FrameCount;
             while (stack.Count > 0)
             {
                 IEnumerator top = stack.Peek();
@@ -63,7 +43,7 @@ namespace UnityEngine
                 }
                 catch (System.Exception e)
                 {
-                    Stop();
+                    stack.Clear();
                     PlayerLoop.Report(e);
                     return;
                 }
@@ -72,20 +52,11 @@ namespace UnityEngine
                     stack.Pop();
                     continue;
                 }
-                object yielded = top.Current;
-                if (yielded is IEnumerator nested)
+                if (top.Current is IEnumerator nested)
                 {
                     stack.Push(nested);
                     continue;
                 }
-                if (yielded is Coroutine other)
-                {
-                    if (other.IsDone)
-                        continue;
-                    waitingFor = other;
-                }
-                else if (yielded is WaitForSeconds wait)
-                    resumeAt = Time.time + wait.m_Seconds;
                 return;
             }
         }

@@ -5,9 +5,6 @@ namespace UnityEngine
 {
     public enum LogType
     {
-        Error,
-        Assert,
-        Warning,
         Log,
         Exception
     }
@@ -23,6 +20,6 @@ namespace UnityEngine
     {
         public static void Log(object message) { Console.WriteLine(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
+        internal static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); }
     }
 }

@@ -5,18 +5,12 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction<T0>(T0 arg0);
 
-    /// <summary>Calls its listeners in the order they were added.</summary>
+    /// <summary>Keeps its listeners; nothing here raises the event.</summary>
     public class UnityEvent<T0>
     {
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.RemoveAll(l => l == call); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> l in listeners.ToArray())
-                l(arg0);
-        }
+        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
     }
 }

@@ -9,10 +9,8 @@ namespace UnityEngine
         /// <summary>Every live GameObject of the scene, oldest first (bundle assets are not in it).</summary>
         internal static readonly List<GameObject> Scene = new List<GameObject>();
 
-        internal readonly List<Component> m_Components = new List<Component>();
-        internal bool m_InScene;
-        private bool m_ActiveSelf = true;
-        private Transform m_Transform;
+        internal readonly List<Component> Components = new List<Component>();
+        internal bool InScene;
 
         public GameObject() : this("New Game Object")
         {
@@ -32,30 +30,29 @@ namespace UnityEngine
         private GameObject(string name, Transform transform)
         {
             this.name = name;
-            m_Transform = transform;
-            transform.m_GameObject = this;
-            m_Components.Add(transform);
-            m_InScene = true;
+            this.transform = transform;
+            transform.gameObject = this;
+            Components.Add(transform);
+            InScene = true;
             Scene.Add(this);
         }
 
-        public Transform transform { get { return m_Transform; } }
+        public Transform transform { get; private set; }
         public int layer { get; set; }
         public bool isStatic { get; set; }
-        public bool activeSelf { get { return m_ActiveSelf; } }
-        public bool activeInHierarchy { get { return m_InScene && ActiveChain; } }
-        public GameObject gameObject { get { return this; } }
+        public bool activeSelf { get; private set; } = true;
+        internal bool ActiveInHierarchy { get { return InScene && ActiveChain; } }
 
         internal bool ActiveChain
         {
-            get { return m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.ActiveChain); }
+            get { return activeSelf && (transform.parent == null || transform.parent.gameObject.ActiveChain); }
         }
 
         public void SetActive(bool value)
         {
-            if (m_ActiveSelf == value)
+            if (activeSelf == value)
                 return;
-            m_ActiveSelf = value;
+            activeSelf = value;
             RefreshActivation();
         }
 
@@ -65,21 +62,21 @@ namespace UnityEngine
         }
 
         /// <summary>Adds the component (and any it requires); Awake and OnEnable run once the object is active.</summary>
-        public Component AddComponent(Type componentType)
+        internal Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(req.m_Type0) == null)
-                    AddComponent(req.m_Type0);
+                if (GetComponent(req.RequiredType) == null)
+                    AddComponent(req.RequiredType);
             Component c = (Component)Activator.CreateInstance(componentType, true);
-            c.m_GameObject = this;
-            m_Components.Add(c);
+            c.gameObject = this;
+            Components.Add(c);
             RefreshActivation();
             return c;
         }
 
         public T GetComponent<T>()
         {
-            foreach (Component c in m_Components)
+            foreach (Component c in Components)
                 if (c is T found)
                     return found;
             return default(T);
@@ -87,16 +84,16 @@ namespace UnityEngine
 
         public Component GetComponent(Type type)
         {
-            foreach (Component c in m_Components)
+            foreach (Component c in Components)
                 if (type.IsInstanceOfType(c))
                     return c;
             return null;
         }
 
-        public T[] GetComponents<T>()
+        internal T[] GetComponents<T>()
         {
             var list = new List<T>();
-            foreach (Component c in m_Components)
+            foreach (Component c in Components)
                 if (c is T found)
                     list.Add(found);
             return list.ToArray();
@@ -116,9 +113,9 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public T GetComponentInParent<T>()
+        internal T GetComponentInParent<T>()
         {
-            for (Transform t = m_Transform; t != null; t = t.parent)
+            for (Transform t = transform; t != null; t = t.parent)
             {
                 if (!t.gameObject.ActiveChain)
                     continue;
@@ -133,7 +130,7 @@ namespace UnityEngine
         {
             if (!includeInactive && !go.ActiveChain)
                 return;
-            foreach (Component c in go.m_Components)
+            foreach (Component c in go.Components)
             {
                 if (c is T found)
                 {
@@ -142,7 +139,7 @@ namespace UnityEngine
                         return;
                 }
             }
-            foreach (Transform child in go.m_Transform.m_Children)
+            foreach (Transform child in go.transform.Children)
             {
                 Collect(child.gameObject, includeInactive, list, firstOnly);
                 if (firstOnly && list.Count > 0)
@@ -156,66 +153,64 @@ namespace UnityEngine
         /// </summary>
         internal void RefreshActivation()
         {
-            if (m_Destroyed)
+            if (Destroyed)
                 return;
-            bool active = activeInHierarchy;
-            foreach (Component c in m_Components.ToArray())
-                if (c is MonoBehaviour mb && !c.m_Destroyed)
+            bool active = ActiveInHierarchy;
+            foreach (Component c in Components.ToArray())
+                if (c is MonoBehaviour mb && !c.Destroyed)
                     mb.RefreshState(active);
-            foreach (Transform child in m_Transform.m_Children.ToArray())
+            foreach (Transform child in transform.Children.ToArray())
                 child.gameObject.RefreshActivation();
         }
 
         internal static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            Transform t = (Transform)source.m_Transform.CloneAsset();
-            t.m_Parent = null;
-            t.m_Children = new List<Transform>();
+            Transform t = (Transform)source.transform.CloneAsset();
             var copy = new GameObject(source.name, t)
             {
                 layer = source.layer,
                 isStatic = source.isStatic,
                 hideFlags = source.hideFlags,
-                m_ActiveSelf = source.m_ActiveSelf
+                activeSelf = source.activeSelf
             };
             map[source] = copy;
-            map[source.m_Transform] = t;
-            foreach (Component c in source.m_Components)
+            map[source.transform] = t;
+            foreach (Component c in source.Components)
             {
                 if (c is Transform)
                     continue;
                 Component cc = (Component)c.CloneAsset();
-                cc.m_GameObject = copy;
+                cc.gameObject = copy;
                 cc.OnCloned();
-                copy.m_Components.Add(cc);
+                copy.Components.Add(cc);
                 map[c] = cc;
             }
-            foreach (Transform child in source.m_Transform.m_Children)
-                CloneTree(child.gameObject, map).m_Transform.Attach(t);
+            foreach (Transform child in source.transform.Children)
+                CloneTree(child.gameObject, map).transform.Attach(t);
             return copy;
         }
 
         /// <summary>Takes a new object out of the scene, to serve as an asset (a bundle placeholder).</summary>
         internal GameObject MakeAsset()
         {
-            m_InScene = false;
+            InScene = false;
             Scene.Remove(this);
             return this;
         }
 
         internal override void DestroyNow()
         {
-            if (m_Destroyed)
+            if (Destroyed)
                 return;
-            foreach (Transform child in m_Transform.m_Children.ToArray())
+            foreach (Transform child in transform.Children.ToArray())
                 child.gameObject.DestroyNow();
-            foreach (Component c in m_Components.ToArray())
+            foreach (Component c in Components.ToArray())
                 if (c is MonoBehaviour mb)
                     mb.RefreshState(false);
-            m_Transform.Attach(null);
+            transform.Attach(null);
             Scene.Remove(this);
-            m_InScene = false;
-            foreach (Component c in m_Components.ToArray())
+            InScene = false;
+            foreach (Component c in Components.ToArray())
                 c.DestroyNow();
             base.DestroyNow();
         }

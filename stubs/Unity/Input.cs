@@ -47,13 +47,5 @@ namespace UnityEngine
             heldLastFrame.Clear();
             heldLastFrame.UnionWith(held);
         }
-
-        internal static void Reset()
-        {
-            held.Clear();
-            heldLastFrame.Clear();
-            axes.Clear();
-            mousePosition = Vector3.zero;
-        }
     }
 }

@@ -6,11 +6,10 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    [Flags]
     public enum HideFlags
     {
-        None = 0,
-        HideInHierarchy = 1
+        None,
+        HideInHierarchy
     }
 
     /// <summary>
@@ -21,26 +20,21 @@ namespace UnityEngine
     {
         private static readonly List<Object> pendingDestroy = new List<Object>();
 
-        private string m_Name = string.Empty;
-        internal bool m_Destroyed;
+        internal bool Destroyed;
 
-        public virtual string name
-        {
-            get { return m_Name; }
-            set { m_Name = value; }
-        }
+        public virtual string name { get; set; } = string.Empty;
 
         public HideFlags hideFlags { get; set; }
 
         public static implicit operator bool(Object o)
         {
-            return (object)o != null && !o.m_Destroyed;
+            return (object)o != null && !o.Destroyed;
         }
 
         public static bool operator ==(Object a, Object b)
         {
-            bool aNull = (object)a == null || a.m_Destroyed;
-            bool bNull = (object)b == null || b.m_Destroyed;
+            bool aNull = (object)a == null || a.Destroyed;
+            bool bNull = (object)b == null || b.Destroyed;
             if (aNull || bNull)
                 return aNull && bNull;
             return ReferenceEquals(a, b);
@@ -48,9 +42,8 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public override bool Equals(object other) { return other is Object o ? this == o : other == null && m_Destroyed; }
+        public override bool Equals(object other) { return other is Object o ? this == o : other == null && Destroyed; }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -69,13 +62,11 @@ namespace UnityEngine
         /// </summary>
         public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object
         {
-            if (!original)
-                throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject sourceGO = original as GameObject ?? (original as Component)?.gameObject;
             if (sourceGO == null)
             {
                 Object copy = original.CloneAsset();
-                copy.m_Destroyed = false;
+                copy.Destroyed = false;
                 copy.name = original.name + "(Clone)";
                 return (T)copy;
             }
@@ -139,12 +130,6 @@ namespace UnityEngine
                 pendingDestroy.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (obj)
-                obj.DestroyNow();
-        }
-
         internal static void FlushDestroyed()
         {
             Object[] pending = pendingDestroy.ToArray();
@@ -156,7 +141,7 @@ namespace UnityEngine
 
         internal virtual void DestroyNow()
         {
-            m_Destroyed = true;
+            Destroyed = true;
         }
 
         /// <summary>The first active component of type T in the scene.</summary>
@@ -164,11 +149,11 @@ namespace UnityEngine
         {
             foreach (GameObject go in GameObject.Scene.ToArray())
             {
-                if (!go.activeInHierarchy)
+                if (!go.ActiveInHierarchy)
                     continue;
                 if (go is T self)
                     return self;
-                foreach (Component c in go.m_Components)
+                foreach (Component c in go.Components)
                     if (c is T found)
                         return found;
             }

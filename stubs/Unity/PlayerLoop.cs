@@ -25,23 +25,23 @@ namespace UnityEngine
             List<MonoBehaviour> behaviours = ActiveBehaviours();
             foreach (MonoBehaviour b in behaviours)
             {
-                if (!b.m_Started && b.isActiveAndEnabled)
+                if (!b.Started && b.IsActiveAndEnabled)
                 {
-                    b.m_Started = true;
+                    b.Started = true;
                     b.SendStart();
                 }
             }
             foreach (MonoBehaviour b in behaviours)
-                if (b.m_Started && b.isActiveAndEnabled)
+                if (b.Started && b.IsActiveAndEnabled)
                     b.SendUpdate();
             foreach (Coroutine co in Coroutines.ToArray())
                 co.Step();
             Coroutines.RemoveAll(co => co.IsDone);
             foreach (MonoBehaviour b in behaviours)
-                if (b.m_Started && b.isActiveAndEnabled)
+                if (b.Started && b.IsActiveAndEnabled)
                     b.SendLateUpdate();
             foreach (MonoBehaviour b in behaviours)
-                if (b.m_Started && b.isActiveAndEnabled)
+                if (b.Started && b.IsActiveAndEnabled)
                     b.SendOnGUI();
             Object.FlushDestroyed();
             Input.EndFrame();
@@ -51,23 +51,9 @@ namespace UnityEngine
         public static void Quit()
         {
             foreach (GameObject go in GameObject.Scene.ToArray())
-                foreach (Component c in go.m_Components.ToArray())
+                foreach (Component c in go.Components.ToArray())
                     if (c is MonoBehaviour b)
                         b.SendOnApplicationQuit();
-        }
-
-        /// <summary>Destroys every object and clears Time, Input and the kept exceptions, for a fresh start.</summary>
-        public static void Reset()
-        {
-            foreach (GameObject go in GameObject.Scene.ToArray())
-                if (go.transform.parent == null)
-                    Object.DestroyImmediate(go);
-            Object.FlushDestroyed();
-            Coroutines.Clear();
-            Exceptions.Clear();
-            Time.Reset();
-            Input.Reset();
-            Application.QuitRequested = false;
         }
 
         internal static void Report(Exception e)
@@ -80,8 +66,8 @@ namespace UnityEngine
         {
             var list = new List<MonoBehaviour>();
             foreach (GameObject go in GameObject.Scene)
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.m_Components)
+                if (go.ActiveInHierarchy)
+                    foreach (Component c in go.Components)
                         if (c is MonoBehaviour b)
                             list.Add(b);
             return list;

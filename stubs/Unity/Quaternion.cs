@@ -1,21 +1,18 @@
 // Stand-in for the game engine's API (see README): keeps values, does the math, renders nothing.
-using System;
-using System.Globalization;
-
 namespace UnityEngine
 {
     /// <summary>
     /// Rotation in a left-handed frame (x right, y up, z forward). Euler angles are in degrees and
     /// apply z first, then x, then y.
     /// </summary>
-    public struct Quaternion : IEquatable<Quaternion>
+    public struct Quaternion
     {
         public float x;
         public float y;
         public float z;
         public float w;
 
-        public Quaternion(float x, float y, float z, float w)
+        internal Quaternion(float x, float y, float z, float w)
         {
             this.x = x;
             this.y = y;
@@ -27,7 +24,7 @@ namespace UnityEngine
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
-            axis = axis.normalized;
+            axis = axis.Normalized;
             float half = angle * Mathf.Deg2Rad * 0.5f;
             float s = Mathf.Sin(half);
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, Mathf.Cos(half));
@@ -40,25 +37,25 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-        public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
+        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
-        public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
+        private static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
         /// <summary>The rotation whose z axis points along forward and whose y axis leans to up.</summary>
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        internal static Quaternion LookRotation(Vector3 forward, Vector3 up)
         {
-            Vector3 f = forward.normalized;
-            if (f.sqrMagnitude < 1E-10f)
+            Vector3 f = forward.Normalized;
+            if (f.SqrMagnitude < 1E-10f)
                 return identity;
             Vector3 r = Vector3.Cross(up, f);
-            if (r.sqrMagnitude < 1E-10f)
+            if (r.SqrMagnitude < 1E-10f)
                 r = Vector3.Cross(Mathf.Abs(f.y) < 0.9f ? Vector3.up : Vector3.right, f);
-            r = r.normalized;
+            r = r.Normalized;
             return FromBasis(r, Vector3.Cross(f, r), f);
         }
 
         /// <summary>The rotation whose matrix has the columns r, u, f.</summary>
-        internal static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
+        private static Quaternion FromBasis(Vector3 r, Vector3 u, Vector3 f)
         {
             float trace = r.x + u.y + f.z;
             Quaternion q;
@@ -109,15 +106,6 @@ namespace UnityEngine
                 (1f - 2f * (yy + zz)) * v.x + 2f * (xy - wz) * v.y + 2f * (xz + wy) * v.z,
                 2f * (xy + wz) * v.x + (1f - 2f * (xx + zz)) * v.y + 2f * (yz - wx) * v.z,
                 2f * (xz - wy) * v.x + 2f * (yz + wx) * v.y + (1f - 2f * (xx + yy)) * v.z);
-        }
-
-        public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
-        public override bool Equals(object other) { return other is Quaternion q && Equals(q); }
-        public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
         }
     }
 }

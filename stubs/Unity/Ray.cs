@@ -3,24 +3,20 @@ namespace UnityEngine
 {
     public struct Ray
     {
-        private Vector3 m_Origin;
-        private Vector3 m_Direction;
+        internal readonly Vector3 Origin;
+        internal readonly Vector3 Direction;
 
-        public Ray(Vector3 origin, Vector3 direction)
+        internal Ray(Vector3 origin, Vector3 direction)
         {
-            m_Origin = origin;
-            m_Direction = direction.normalized;
+            Origin = origin;
+            Direction = direction.Normalized;
         }
-
-        public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-        public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-
-        public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
     }
 
     public struct RaycastHit
     {
-        public float distance { get; set; }
-        public Collider collider { get; set; }
+        internal float Distance;
+
+        public Collider collider { get; internal set; }
     }
 }

@@ -1,10 +1,9 @@
 // Stand-in for the game engine's API (see README): keeps values, does the math, renders nothing.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Rect : IEquatable<Rect>
+    public struct Rect
     {
         public float x;
         public float y;
@@ -29,13 +28,7 @@ namespace UnityEngine
         public static bool operator ==(Rect a, Rect b) { return a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height; }
         public static bool operator !=(Rect a, Rect b) { return !(a == b); }
 
-        public bool Equals(Rect other) { return this == other; }
         public override bool Equals(object other) { return other is Rect r && this == r; }
         public override int GetHashCode() { return HashCode.Combine(x, y, width, height); }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
-        }
     }
 }

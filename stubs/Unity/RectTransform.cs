@@ -45,12 +45,7 @@ namespace UnityEngine
 
         public Vector2 anchoredPosition
         {
-            get { return (Vector2)localPosition - AnchorReference; }
-            set
-            {
-                Vector2 p = AnchorReference + value;
-                localPosition = new Vector3(p.x, p.y, localPosition.z);
-            }
+            set { localPosition = new Vector3(AnchorReference.x + value.x, AnchorReference.y + value.y, localPosition.z); }
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)

@@ -7,8 +7,7 @@ namespace TMPro
 {
     public enum TextAlignmentOptions
     {
-        TopLeft = 257,
-        Left = 513
+        Left
     }
 
     /// <summary>Keeps its text and style; lays out nothing.</summary>
@@ -16,9 +15,9 @@ namespace TMPro
     {
         public string text { get; set; } = string.Empty;
         public float fontSize { get; set; } = 36f;
-        public bool richText { get; set; } = true;
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
-        public Color32 faceColor { get; set; } = new Color32(255, 255, 255, 255);
+        public bool richText { get; set; }
+        public TextAlignmentOptions alignment { get; set; }
+        public Color32 faceColor { get; set; }
     }
 
     public class TextMeshPro : TMP_Text
@@ -43,7 +42,7 @@ namespace TMPro
         }
 
         public string text { get; set; } = string.Empty;
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
+        public SubmitEvent onSubmit { get; set; }
         public OnValidateInput onValidateInput { get; set; }
 
         public void SimulateTyping(string characters)

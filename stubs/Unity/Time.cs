@@ -8,20 +8,14 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get; private set; }
-        public static int frameCount { get; private set; }
+        internal static int FrameCount { get; private set; }
 
         internal static void Advance(float seconds)
         {
-            frameCount++;
+            FrameCount++;
             unscaledDeltaTime = deltaTime = seconds;
             time += seconds;
-            smoothDeltaTime = frameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
-        }
-
-        internal static void Reset()
-        {
-            time = deltaTime = unscaledDeltaTime = smoothDeltaTime = 0f;
-            frameCount = 0;
+            smoothDeltaTime = FrameCount == 1 ? deltaTime : smoothDeltaTime + (deltaTime - smoothDeltaTime) * 0.2f;
         }
     }
 }

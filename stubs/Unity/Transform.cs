@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    /// <summary>The game only rotates objects in their own space.</summary>
     public enum Space
     {
-        World,
         Self
     }
 
@@ -15,74 +15,71 @@ namespace UnityEngine
     /// </summary>
     public class Transform : Component
     {
-        internal Transform m_Parent;
-        internal List<Transform> m_Children = new List<Transform>();
+        internal List<Transform> Children = new List<Transform>();
 
         public Vector3 localPosition { get; set; }
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
         public int hierarchyCapacity { get; set; }
 
+        private Transform parentTransform;
+
         public Transform parent
         {
-            get { return m_Parent; }
+            get { return parentTransform; }
             set { SetParent(value, true); }
         }
 
-        public int childCount { get { return m_Children.Count; } }
-        public Transform GetChild(int index) { return m_Children[index]; }
+        public int childCount { get { return Children.Count; } }
+        public Transform GetChild(int index) { return Children[index]; }
 
         public Vector3 position
         {
-            get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
-            set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
+            get { return parent == null ? localPosition : parent.TransformPoint(localPosition); }
+            set { localPosition = parent == null ? value : parent.InverseTransformPoint(value); }
         }
 
         public Quaternion rotation
         {
-            get { return m_Parent == null ? localRotation : m_Parent.rotation * localRotation; }
-            set { localRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+            get { return parent == null ? localRotation : parent.rotation * localRotation; }
+            set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
         }
 
-        public Vector3 lossyScale
+        private Vector3 LossyScale
         {
-            get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
+            get { return parent == null ? localScale : Vector3.Scale(parent.LossyScale, localScale); }
         }
 
         public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
-        public Vector3 TransformPoint(Vector3 point)
+        internal Vector3 TransformPoint(Vector3 point)
         {
             Vector3 p = localRotation * Vector3.Scale(localScale, point) + localPosition;
-            return m_Parent == null ? p : m_Parent.TransformPoint(p);
+            return parent == null ? p : parent.TransformPoint(p);
         }
 
         public Vector3 InverseTransformPoint(Vector3 point)
         {
-            Vector3 p = m_Parent == null ? point : m_Parent.InverseTransformPoint(point);
+            Vector3 p = parent == null ? point : parent.InverseTransformPoint(point);
             p = Quaternion.Inverse(localRotation) * (p - localPosition);
             return new Vector3(p.x / localScale.x, p.y / localScale.y, p.z / localScale.z);
         }
-
-        public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
         /// <summary>With worldPositionStays the world position, rotation and (roughly) scale are kept; otherwise the local ones.</summary>
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (parent == m_Parent)
+            if (parent == this.parent)
                 return;
-            Vector3 pos = position, scale = lossyScale;
+            Vector3 pos = position, scale = LossyScale;
             Quaternion rot = rotation;
             Attach(parent);
             if (worldPositionStays)
             {
                 position = pos;
                 rotation = rot;
-                Vector3 ps = parent == null ? Vector3.one : parent.lossyScale;
+                Vector3 ps = parent == null ? Vector3.one : parent.LossyScale;
                 localScale = new Vector3(scale.x / ps.x, scale.y / ps.y, scale.z / ps.z);
             }
             gameObject.RefreshActivation();
@@ -91,63 +88,37 @@ namespace UnityEngine
         /// <summary>Moves this transform under parent, with no other change.</summary>
         internal void Attach(Transform parent)
         {
-            m_Parent?.m_Children.Remove(this);
-            m_Parent = parent;
-            parent?.m_Children.Add(this);
+            parentTransform?.Children.Remove(this);
+            parentTransform = parent;
+            parent?.Children.Add(this);
         }
 
-        /// <summary>A child by name, or by a path of names joined with '/'.</summary>
+        /// <summary>A copy with no parent and no children yet.</summary>
+        internal override Object CloneAsset()
+        {
+            Transform copy = (Transform)base.CloneAsset();
+            copy.parentTransform = null;
+            copy.Children = new List<Transform>();
+            return copy;
+        }
+
+        /// <summary>The child of that name.</summary>
         public Transform Find(string n)
         {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform child in t.m_Children)
-                {
-                    if (child.name == part)
-                    {
-                        next = child;
-                        break;
-                    }
-                }
-                if (next == null)
-                    return null;
-                t = next;
-            }
-            return t;
+            return Children.Find(child => child.name == n);
         }
 
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Rotate(Quaternion.Euler(eulers), relativeTo);
-        }
+        public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Rotate(Quaternion.Euler(xAngle, yAngle, zAngle), relativeTo);
-        }
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
 
-        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
-        {
-            Rotate(Quaternion.AngleAxis(angle, axis), relativeTo);
-        }
+        public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
-        private void Rotate(Quaternion q, Space relativeTo)
-        {
-            if (relativeTo == Space.Self)
-                localRotation = localRotation * q;
-            else
-                rotation = q * rotation;
-        }
-
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
             Vector3 forward = worldPosition - position;
-            if (forward.sqrMagnitude > 1E-10f)
-                rotation = Quaternion.LookRotation(forward, worldUp);
+            if (forward.SqrMagnitude > 1E-10f)
+                rotation = Quaternion.LookRotation(forward, Vector3.up);
         }
     }
 }

@@ -31,29 +31,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
-        private float m_Value;
-
-        public float minValue { get; set; }
-        public float maxValue { get; set; } = 1f;
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-
-        /// <summary>Clamped to minValue..maxValue; a change is reported to onValueChanged.</summary>
-        public float value
-        {
-            get { return m_Value; }
-            set
-            {
-                float v = Mathf.Clamp(value, minValue, maxValue);
-                if (v == m_Value)
-                    return;
-                m_Value = v;
-                onValueChanged.Invoke(v);
-            }
-        }
+        public UnityEvent<float> onValueChanged { get; } = new UnityEvent<float>();
     }
 
     public class Scrollbar : Selectable
