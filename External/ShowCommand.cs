@@ -15,7 +15,7 @@ namespace Zenmevel.AIW2.External
         /// Prints one line each: the objectives by category, built in full as the objectives window
         /// asks for them while it is open (not only their count); the main menu's tips; the
         /// notifications as NotificationNonSim.BuildListsForDisplay built them, newest first; the
-        /// view mode, the screen's size and the texts of the windows shown.
+        /// view mode and the texts of the windows shown.
         /// </summary>
         [Command( "show", "Shows the objectives, the main menu's tips, the notifications, or the view and the texts of the windows shown",
             "objectives | tips | notifications | screen" )]
@@ -43,7 +43,7 @@ namespace Zenmevel.AIW2.External
                         lines.Add( notification.StringForComparison1 );
                     break;
                 case "screen":
-                    lines.Add( "View: " + Engine_AIW2.Instance.CurrentGameViewMode + ", screen " + UnityEngine.Screen.width + "x" + UnityEngine.Screen.height );
+                    lines.Add( "View: " + Engine_AIW2.Instance.CurrentGameViewMode );
                     foreach ( ZenmevelUI_Window window in ZenmevelUI_WindowTable.Instance.Rows )
                         foreach ( ZenmevelUI_Element element in window.Elements )
                             if ( window.Canvas.enabled && element is ZenmevelUI_Text text )

@@ -43,7 +43,6 @@ namespace Tests
 
             public StartedGame()
             {
-                PlayerLoop.Reset();
                 Engine_Universal.CurrentBaseDirectory = AppContext.BaseDirectory;
                 Engine_Universal.CurrentGameDataDirectory = AppContext.BaseDirectory + "GameData/";
                 Engine_Universal.CurrentPlayerDataDirectory = PlayerDataDirectory;
@@ -84,7 +83,6 @@ namespace Tests
             public void Dispose()
             {
                 PlayerLoop.Quit();
-                PlayerLoop.Reset();
             }
         }
 
@@ -115,7 +113,10 @@ namespace Tests
             Assert.True( Engine_Universal.HasFinishedInitialization );
             Assert.Equal( RunStatus.OnMainMenu, game.RunStatusAtStart );
             Assert.Equal( GameViewMode.ModalMenu, game.ViewModeAtStart );
-            Assert.Contains( "Init stage: World", File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" ) );
+            // Every ship model passed the visual layer's check as its type loaded.
+            string log = File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" );
+            Assert.Contains( "Init stage: World", log );
+            Assert.DoesNotContain( "Errors on", log );
             // The balance dump has its header and a line for each ship type.
             string[] balance = File.ReadAllLines( game.PlayerDataDirectory + "GameEntityReferenceData.csv" );
             Assert.StartsWith( "Title,", balance[0] );

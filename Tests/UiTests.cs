@@ -36,7 +36,7 @@ namespace Tests
             Uniterm.Execute( FormattableString.Invariant( $"click {X} {Screen.height - Y}" ) );
         }
 
-        private static void ClickOn( ZenmevelUI_Element Element )
+        internal static void ClickOn( ZenmevelUI_Element Element )
         {
             ClickAt( Element.UISpaceX + Element.UISpaceWidth / 2, Element.UISpaceY + Element.UISpaceHeight / 2 );
         }
