@@ -24,7 +24,7 @@ namespace Zenmevel.AIW2.External
         {
             Planet only = Words.Length > 0 ? World.GetPlanetByIndex( int.Parse( Words[0], CultureInfo.InvariantCulture ) ) : null;
             if ( Words.Length > 0 && only == null )
-                return "No planet " + Words[0];
+                return "No planet with index " + Words[0];
             System.Text.StringBuilder list = new System.Text.StringBuilder();
             foreach ( Planet planet in World.Galaxies[0].Planets )
             {

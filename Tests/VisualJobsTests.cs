@@ -256,7 +256,7 @@ namespace Tests
             Assert.Equal( "Unknown action: ToggleMap", Uniterm.Execute( "bind ToggleMap G" ) );
             Assert.Equal( "Unknown key: GG", Uniterm.Execute( "bind ToggleGalaxyMap GG" ) );
             Assert.Equal( "Tab", InputActionTypeDataTable.GetActionByName_FairlySlow( "ToggleGalaxyMap" ).GetHumanReadableKeyCombo() );
-            Assert.Equal( "No planet " + galaxy.Planets.Count, Uniterm.Execute( "sim list " + galaxy.Planets.Count ) );
+            Assert.Equal( "No planet with index " + galaxy.Planets.Count, Uniterm.Execute( "sim list " + galaxy.Planets.Count ) );
             Assert.Equal( GameViewMode.MainGameView, Engine_AIW2.Instance.CurrentGameViewMode );
         }
 
