@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using IxsaTia;
 using IxsaTia.Sprites;
 using LanriMex;
@@ -18,6 +21,12 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     /// </summary>
     private readonly Dictionary<string, InstancedRendererBase> prefabRenderers = new Dictionary<string, InstancedRendererBase>();
     private IVisualObject shownPlanetObject;
+    /// <summary>
+    /// The engine lets only the main thread make and change scene objects. What the work thread
+    /// asks of the scene while it makes a new map waits here for the next update; a request from
+    /// the main thread runs the waiting ones first, so that all keep their order.
+    /// </summary>
+    private readonly ConcurrentQueue<Action> sceneWork = new ConcurrentQueue<Action>();
 
     #region Start and frames
     public void OnApplicationInitialization()
@@ -49,11 +58,12 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     }
 
     /// <summary>
-    /// Readies the sprite manager for this frame's sprites, and moves the planet view's ships and
-    /// shots to their entities.
+    /// Does the scene work the work thread asked for, readies the sprite manager for this frame's
+    /// sprites, and moves the planet view's ships and shots to their entities.
     /// </summary>
     public void OnUpdate()
     {
+        DoWaitingSceneWork();
         ZenmevelSpriteManager.Instance.ResetForNextFrame();
         ZenmevelSpriteManager.Instance.SetSizesFromSpriteCamera();
         ZenmevelInstancedRenderer.UpdateItemsShown(ZenmevelMainGameVisuals.Instance.MainCameraPos, Time.deltaTime);
@@ -62,6 +72,20 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     public void OnPreQuit()
     {
         // The visual layer keeps nothing that must be saved or released before the program ends.
+    }
+
+    private void DoOnMainThread(Action SceneWork)
+    {
+        sceneWork.Enqueue(SceneWork);
+        if (!Engine_Universal.WorkThreadIsRunning || Thread.CurrentThread.ManagedThreadId != Engine_Universal.OnlyForCheckingContext_WorkThreadID)
+            DoWaitingSceneWork();
+    }
+
+    private void DoWaitingSceneWork()
+    {
+        Action work;
+        while (sceneWork.TryDequeue(out work))
+            work();
     }
     #endregion
 
@@ -72,14 +96,17 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     /// </summary>
     public void OnGameViewModeChange(GameViewMode OldMode, GameViewMode NewMode)
     {
-        ThisGameController controller = ThisGameController.Instance;
-        controller.ModalMenu.SetActive(NewMode == GameViewMode.ModalMenu);
-        controller.MainGameView.SetActive(NewMode == GameViewMode.MainGameView);
-        controller.GalaxyMapView.SetActive(NewMode == GameViewMode.GalaxyMapView);
-        if (NewMode != GameViewMode.MainGameView)
-            SelectionManager.Instance.ClearStuffForWhenNotInMainView();
-        if (NewMode != GameViewMode.GalaxyMapView)
-            GalaxyMapSelectionManager.Instance.ClearStuffForWhenNotInGalaxyMapView();
+        DoOnMainThread(delegate ()
+        {
+            ThisGameController controller = ThisGameController.Instance;
+            controller.ModalMenu.SetActive(NewMode == GameViewMode.ModalMenu);
+            controller.MainGameView.SetActive(NewMode == GameViewMode.MainGameView);
+            controller.GalaxyMapView.SetActive(NewMode == GameViewMode.GalaxyMapView);
+            if (NewMode != GameViewMode.MainGameView)
+                SelectionManager.Instance.ClearStuffForWhenNotInMainView();
+            if (NewMode != GameViewMode.GalaxyMapView)
+                GalaxyMapSelectionManager.Instance.ClearStuffForWhenNotInGalaxyMapView();
+        });
     }
 
     /// <summary>
@@ -126,9 +153,12 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     /// </summary>
     public void OnClearEntireGalaxyMap()
     {
-        Transform parent = ZenmevelVisualOrganizer.Instance.GalaxyMapPlanetParent;
-        for (int i = 0; i < parent.childCount; i++)
-            GameObject.Destroy(parent.GetChild(i).gameObject);
+        DoOnMainThread(delegate ()
+        {
+            Transform parent = ZenmevelVisualOrganizer.Instance.GalaxyMapPlanetParent;
+            for (int i = 0; i < parent.childCount; i++)
+                GameObject.Destroy(parent.GetChild(i).gameObject);
+        });
     }
 
     /// <summary>
@@ -137,26 +167,29 @@ public class PresentationLayer_AIW2 : IGameSpecificPresentationLayer
     /// </summary>
     public void PopulateEntireGalaxyMap(Galaxy galaxy)
     {
-        for (int i = 0; i < galaxy.Planets.Count; i++)
-            CreateGalaxyMapPlanet(galaxy.Planets[i]);
-        for (int i = 0; i < galaxy.Planets.Count; i++)
+        DoOnMainThread(delegate ()
         {
-            Planet planet = galaxy.Planets[i];
-            planet.DoForLinkedNeighbors(delegate (Planet neighbor)
+            for (int i = 0; i < galaxy.Planets.Count; i++)
+                CreateGalaxyMapPlanet(galaxy.Planets[i]);
+            for (int i = 0; i < galaxy.Planets.Count; i++)
             {
-                // Each link is made once, from its lower-indexed planet.
-                if (neighbor.PlanetIndex < planet.PlanetIndex)
+                Planet planet = galaxy.Planets[i];
+                planet.DoForLinkedNeighbors(delegate (Planet neighbor)
+                {
+                    // Each link is made once, from its lower-indexed planet.
+                    if (neighbor.PlanetIndex < planet.PlanetIndex)
+                        return DelReturn.Continue;
+                    GalaxyMapPlanetLink link = new GalaxyMapPlanetLink();
+                    link.PlanetOne = planet;
+                    link.PlanetTwo = neighbor;
+                    link.Position1 = planet.GalaxyMapVisualObject.transform.position;
+                    link.Position2 = neighbor.GalaxyMapVisualObject.transform.position;
+                    planet.GalaxyMapVisualObject.GalaxyMapLines.Add(link);
+                    neighbor.GalaxyMapVisualObject.GalaxyMapLines.Add(link);
                     return DelReturn.Continue;
-                GalaxyMapPlanetLink link = new GalaxyMapPlanetLink();
-                link.PlanetOne = planet;
-                link.PlanetTwo = neighbor;
-                link.Position1 = planet.GalaxyMapVisualObject.transform.position;
-                link.Position2 = neighbor.GalaxyMapVisualObject.transform.position;
-                planet.GalaxyMapVisualObject.GalaxyMapLines.Add(link);
-                neighbor.GalaxyMapVisualObject.GalaxyMapLines.Add(link);
-                return DelReturn.Continue;
-            });
-        }
+                });
+            }
+        });
     }
 
     /// <summary>
