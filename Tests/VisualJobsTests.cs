@@ -119,7 +119,7 @@ namespace Tests
             GalaxyMapPlanet homeVisual = (GalaxyMapPlanet)home.GalaxyMapVisualObject;
             Assert.Equal( "NonAIPlanetHome", homeVisual.PlanetMapIcon.RelatedTypeData.InternalName );
             // The home's king is the planet's own icon, so no other icon shows it.
-            Assert.All( homeVisual.OtherMapIcons, Icon => Assert.Null( Icon.RelatedEntityOrNull ) );
+            Assert.DoesNotContain( homeVisual.OtherMapIcons, Icon => Icon.RelatedEntityOrNull == home.GetCommandStationOrNull() );
 
             Planet aiPlanet = galaxy.Planets.First( Planet => Planet.IntelLevel != PlanetIntelLevel.Unexplored && Planet.GetIsControlledByFactionType( FactionType.AI ) );
             GalaxyMapPlanet aiVisual = (GalaxyMapPlanet)aiPlanet.GalaxyMapVisualObject;
@@ -129,6 +129,34 @@ namespace Tests
             Assert.Same( station, aiVisual.OtherMapIcons[0].RelatedEntityOrNull );
             Assert.Same( station.TypeData.SpriteIcon, aiVisual.OtherMapIcons[0].RelatedTypeData.SpriteIcon );
             Assert.True( aiVisual.OtherMapIcons.Skip( 1 ).All( Icon => Icon.RelatedEntityOrNull == null && !Icon.gameObject.activeSelf ) );
+        }
+
+        [Fact]
+        public void OnTheGalaxyMapABoxAroundHomeSelectsItsFlagshipsAndAClickOneOfThem()
+        {
+            Uniterm.Execute( "key Tab" );
+            Camera camera = ZenmevelMainGameVisuals.GalaxyViewCamera;
+            GalaxyMapPlanet homeVisual = (GalaxyMapPlanet)home.GalaxyMapVisualObject;
+            Vector3 homePoint = camera.WorldToScreenPoint( homeVisual.transform.position );
+            home.DoForLinkedNeighbors( delegate ( Planet Neighbor )
+            {
+                Assert.True( Vector3.Distance( homePoint, camera.WorldToScreenPoint( Neighbor.GalaxyMapVisualObject.transform.position ) ) >= 50 );
+                return DelReturn.Continue;
+            } );
+
+            Drag( homePoint - new Vector3( 20, 20, 0 ), homePoint + new Vector3( 20, 20, 0 ) );
+            string[] selected = Uniterm.Execute( "sim list" ).Split( '\n' ).Where( Line => Line.EndsWith( ", selected" ) ).ToArray();
+            Assert.Equal( 3, selected.Length );
+            foreach ( string name in new[] { "FleetFlagship", "Battlestation", "SupportFlagship" } )
+                Assert.Single( selected, Line => Line.Contains( " " + name + ", faction 0, planet " + home.PlanetIndex + " " ) );
+
+            ZenmevelGalaxyMapIcon icon = homeVisual.OtherMapIcons.Single( Icon => Icon.RelatedEntityOrNull != null && Icon.RelatedEntityOrNull.TypeData.InternalName == "Battlestation" );
+            Vector3 iconPoint = camera.WorldToScreenPoint( icon.transform.position );
+            Drag( iconPoint, iconPoint );
+            Assert.Equal( new[] { icon.RelatedEntityOrNull }, Selected() );
+
+            Uniterm.Execute( "click 100 100" );
+            Assert.False( Engine_AIW2.Instance.GetHasSelection( SelectionCommandScope.AllPlanets ) );
         }
 
         [Fact]
