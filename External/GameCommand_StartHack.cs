@@ -40,7 +40,7 @@ namespace Zenmevel.AIW2.External
                 refusal = "Not enough hacking points for " + type.DisplayName + ": it costs " + cost.IntValue + ".";
             if ( refusal != null )
             {
-                World_AIW2.Instance.QueueLogMessageCommand( refusal, Context );
+                World_AIW2.Instance.QueueLogMessageCommand( refusal, string.Empty, hacker, Context );
                 return;
             }
             faction.StoredHacking -= cost;

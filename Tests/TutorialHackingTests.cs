@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IxsaTia;
 using LanriMex;
+using UnityEngine;
 using Xunit;
 
 namespace Tests
@@ -83,9 +84,54 @@ namespace Tests
                 expected.Add( "Planets to take: Take " + neighbor.Name );
                 return DelReturn.Continue;
             } );
-            Assert.Equal( expected.OrderBy( Name => Name ), Uniterm.Execute( "show objectives" ).Split( '\n' ).OrderBy( Name => Name ) );
+            Assert.Equal( expected.OrderBy( Name => Name ), Uniterm.Execute( "show objectives" ).Split( '\n' ).Select( Line => Line.Substring( Line.IndexOf( ' ' ) + 1 ) ).OrderBy( Name => Name ) );
             Assert.Equal( expected.Count, ObjectiveGenerator.ObjectiveCount_Display );
             Assert.True( ObjectiveGenerator.ShouldOnlyGenerateObjectiveCount );
+        }
+
+        [Fact]
+        public void ClickingAnObjectiveOrANotificationViewsItsPlanet()
+        {
+            StartGame( "newgame Lattice 5 20 1" );
+            Planet home = Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed();
+            Planet valal = World_AIW2.Instance.GetPlanetByIndex( 1 );
+            GameEntity_Squad flagship = FirstSquad( FactionType.Player, "FleetFlagship" );
+            List<int> fleet = new List<int>();
+            flagship.FleetMembership.Fleet.DoForEntities( delegate ( GameEntity_Squad Squad )
+            {
+                fleet.Add( Squad.PrimaryKeyID );
+                return DelReturn.Continue;
+            } );
+            Uniterm.Execute( "sim goto " + string.Join( ",", fleet ) + " 1" );
+            Uniterm.Execute( "sim step 600" );
+
+            string[] objectives = Uniterm.Execute( "show objectives" ).Split( '\n' );
+            int number = Array.FindIndex( objectives, Line => Line.EndsWith( ": Take " + valal.Name ) ) + 1;
+            Assert.Equal( number + ". Planets to take: Take " + valal.Name, objectives[number - 1] );
+            Assert.Equal( "No objective 99", Uniterm.Execute( "show objective 99" ) );
+            Uniterm.Execute( "show objective " + number );
+            Assert.Equal( GameViewMode.GalaxyMapView, Engine_AIW2.Instance.CurrentGameViewMode );
+            Assert.Same( valal, Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed() );
+            StartTests.StartedGame.RunFrames( 100 );
+            Vector3 valalPoint = ZenmevelMainGameVisuals.GalaxyViewCamera.WorldToViewportPoint( valal.GalaxyMapVisualObject.transform.position );
+            Assert.Equal( 0.5, valalPoint.x, 2 );
+            Assert.Equal( 0.5, valalPoint.y, 2 );
+
+            // The planet view shows Valal's battle: the fleet's ships, and its shots' sound.
+            Uniterm.Execute( "key Tab" );
+            Uniterm.Execute( "sim step 20" );
+            Assert.True( ( (ZenmevelInstancedRendererItem)flagship.InstancedRenderer ).ShownObject.activeSelf );
+            ZenmevelSFXItem shotFired = (ZenmevelSFXItem)SFXItemTable.ItemsByName["ShotFired"];
+            Assert.Contains( shotFired.Bus.SourceList, Voice => Voice.Source.isPlaying && Voice.Source.clip == shotFired.Clips[0].Clip );
+
+            // A refused hack's notification names the hacker's planet.
+            GameEntity_Squad support = FirstSquad( FactionType.Player, "SupportFlagship" );
+            Uniterm.Execute( "hack DownloadScience " + support.PrimaryKeyID + " " + FirstSquad( FactionType.AI, "AICommandStation" ).PrimaryKeyID );
+            Uniterm.Execute( "sim step 1" );
+            Assert.Equal( "1. Download Science needs the hacker at the target's planet.", Uniterm.Execute( "show notifications" ) );
+            Assert.Equal( "No notification 2", Uniterm.Execute( "show notification 2" ) );
+            Uniterm.Execute( "show notification 1" );
+            Assert.Same( home, Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed() );
         }
 
         [Fact]
@@ -135,7 +181,7 @@ namespace Tests
             Uniterm.Execute( "sim step 1" );
             Assert.Null( flagship.ActiveHack );
             Assert.Equal( (FInt)50, player.StoredHacking );
-            Assert.StartsWith( "Not enough hacking points for ", Uniterm.Execute( "show notifications" ) );
+            Assert.StartsWith( "1. Not enough hacking points for ", Uniterm.Execute( "show notifications" ) );
             // A new game shows only its own notifications.
             StartGame( "newgame TestChamber 1 10 1" );
             Assert.Equal( "None", Uniterm.Execute( "show notifications" ) );
