@@ -29,6 +29,7 @@ namespace Zenmevel.AIW2.External
             string[] words = What.Split( new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
             string clicked = words.Length == 2 ? words[1] : null;
             List<string> lines = new List<string>();
+            List<Action> clicks = new List<Action>();
             switch ( clicked != null ? words[0] + " N" : What )
             {
                 case "objectives":
@@ -41,15 +42,9 @@ namespace Zenmevel.AIW2.External
                         foreach ( ActualObjective objective in category.ActualObjectives_Display )
                         {
                             lines.Add( lines.Count + 1 + ". " + category.DisplayName + ": " + objective.DisplayName );
-                            if ( clicked == lines.Count.ToString() )
-                            {
-                                Click( objective );
-                                return "Clicked " + lines[lines.Count - 1];
-                            }
+                            clicks.Add( delegate () { Click( objective ); } );
                         }
                     }
-                    if ( clicked != null )
-                        return "No objective " + clicked;
                     break;
                 case "tips":
                     foreach ( Tip tip in TipCategoryTable.MainMenuTips )
@@ -60,14 +55,8 @@ namespace Zenmevel.AIW2.External
                     foreach ( NotificationNonSim notification in Engine_AIW2.NonSimNotificationList_Display.GetInUseList() )
                     {
                         lines.Add( lines.Count + 1 + ". " + notification.StringForComparison1 );
-                        if ( clicked == lines.Count.ToString() )
-                        {
-                            notification.HandleClick();
-                            return "Clicked " + lines[lines.Count - 1];
-                        }
+                        clicks.Add( delegate () { notification.HandleClick(); } );
                     }
-                    if ( clicked != null )
-                        return "No notification " + clicked;
                     break;
                 case "screen":
                     lines.Add( "View: " + Engine_AIW2.Instance.CurrentGameViewMode );
@@ -78,6 +67,14 @@ namespace Zenmevel.AIW2.External
                     break;
                 default:
                     return "Unknown list: " + What;
+            }
+            if ( clicked != null )
+            {
+                int number;
+                if ( !int.TryParse( clicked, out number ) || number < 1 || number > clicks.Count )
+                    return "No " + words[0] + " " + clicked;
+                clicks[number - 1]();
+                return "Clicked " + lines[number - 1];
             }
             return lines.Count > 0 ? string.Join( "\n", lines ) : "None";
         }
