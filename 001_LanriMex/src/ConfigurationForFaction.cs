@@ -195,6 +195,7 @@ namespace LanriMex
 			result.ChosenCenterColor = this.ChosenCenterColor;
 			result.ChosenBorderColor = this.ChosenBorderColor;
 			result.AllowRemoval = this.AllowRemoval;
+			result.MustBeAwakenedByPlayer = this.MustBeAwakenedByPlayer;
 			result.StartingPlanetIndex = this.StartingPlanetIndex;
 			result.InitialFleet = this.InitialFleet;
 			result.InitialBattlestation = this.InitialBattlestation;
