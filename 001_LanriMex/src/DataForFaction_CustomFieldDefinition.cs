@@ -63,7 +63,7 @@ namespace LanriMex
                             option = row.GetDisplayName();
                             tooltip = row.GetTooltipString();
                         }
-						if ( !row.IsHidden )
+						if ( row == null || !row.IsHidden )
 							cachedOptions.Add( RefThreeTuple<string, string, string>.Create( darkPlaceThatsAlsoTheTableForType, option, tooltip ) );
                     }
                     break;
