@@ -423,13 +423,13 @@ namespace LanriMex
                         GameEntity_Squad relatedEntity = this.RelatedSquad.GetSquad();
                         if (relatedEntity == null)
                             return;
-                        // weaponTotal accumulates across every weapon and every target and is
-                        // never reset. Each target is credited the running total so far, not just
-                        // its own share. Example: with two targets worth 5 and 3, the first gets 5
-                        // and the second gets 8, and the related entity is then credited 8 again.
-                        int weaponTotal = 0;
+                        // weaponTotal accumulates across the targets of one weapon and is reset for
+                        // each weapon. Each target is credited only its own share. Example: with two
+                        // targets worth 5 and 3, the first gets 5, the second gets 3, and the
+                        // related entity is then credited 8 for that weapon.
                         for (int i = 0; i < ForEntity.Systems.Count; i++)
                         {
+                            int weaponTotal = 0;
                             EntitySystem system = ForEntity.Systems[i];
                             if (system.TypeData.Category != EntitySystemCategory.Weapon)
                                 continue;
@@ -441,6 +441,7 @@ namespace LanriMex
                                     continue;//don't have this count, I guess
                                 if (target == relatedEntity)
                                     hasTouchedFirstPriorityTargetEntity = true;
+                                int totalBeforeTarget = weaponTotal;
                                 int weaponPower = system.GetAttackPowerAgainst(target, null,
                                     //this did not used to be there, but should really have been since this is limited to first commands, and those only go against one target
                                     true
@@ -459,9 +460,9 @@ namespace LanriMex
                                         weaponTotal += weaponPower;
                                 }
                                 if (CalculateForLastFrame)
-                                    target.CalculatedAttackerDamageTotal_LastFrame += weaponTotal;
+                                    target.CalculatedAttackerDamageTotal_LastFrame += weaponTotal - totalBeforeTarget;
                                 if (CalculateForInProgress)
-                                    target.CalculatedAttackerDamageTotal_InProgress += weaponTotal;
+                                    target.CalculatedAttackerDamageTotal_InProgress += weaponTotal - totalBeforeTarget;
                             }
                             // If the order's target is missing from this weapon's priority list,
                             // its power against that target is added once so the ordered target is
