@@ -174,8 +174,7 @@ namespace LanriMex
                 switch (DecollisionClear)
                 {
                     // In this mode, decollision orders are removed here and skip the source
-                    // switch. Other orders still fall through to the CSource switch below, so
-                    // CSource still decides what happens to them.
+                    // switch. Other orders are kept and skip the CSource switch below as well.
                     case ClearDecollisionOnParent.OnlyClearDecollisionOrdersAndNothingElse:
                         if (order.TypeData.Type == EntityOrderType.Move_Decollision)
                         {
@@ -184,7 +183,7 @@ namespace LanriMex
                             this.QueuedOrders.RemoveAt( i );
                             continue;
                         }
-                        break;
+                        continue;
                 }
                 switch (CSource)
                 {
