@@ -2435,12 +2435,12 @@ namespace LanriMex
                         // the full overage and stops at zero, so ships that already exist are only
                         // despawned if undeployed units alone could not cover it. For example, 3
                         // over with 2 undeployed leaves 0 undeployed, and the despawn check below
-                        // still sees over as 3.
+                        // sees over as 1.
                         if (NumberCreatedButNotDeployed > 0)
                         {
-                            NumberCreatedButNotDeployed -= over;
-                            if (NumberCreatedButNotDeployed < 0)
-                                NumberCreatedButNotDeployed = 0;
+                            int consumed = Math.Min( over, NumberCreatedButNotDeployed );
+                            NumberCreatedButNotDeployed -= consumed;
+                            over -= consumed;
                         }
 
                         if ( over > 0 && ( Fleet.Category == FleetCategory.PlayerPlanetaryCommand || Fleet.Category == FleetCategory.PlayerPlanetaryDefense ) &&
@@ -2526,7 +2526,7 @@ namespace LanriMex
                     // Lines below the fleet's highest mark get cheaper. The discount tier is
                     // picked by the gap: 1 through 5 marks each have their own constants, and 6 or
                     // more share one. The scaled value is truncated by IntValue.
-                    int difference = EffectiveMark - Fleet.MaxMarkLevelOfAnyInFleet;
+                    int difference = Fleet.MaxMarkLevelOfAnyInFleet - EffectiveMark;
                     if ( difference > 0 )
                     {
                         switch ( difference )
