@@ -92,6 +92,8 @@ namespace LanriMex
         return null;
       }
       GameEntity_Other Entity = GameEntity_Other.CreateNewWithExistingID( Faction, World_AIW2.Instance.GetNextEntityOtherPrimaryKeyID(), TypeData);
+      if (Entity == null)
+        return null;
 
       // The zero point means no location was given, so the position set during initialization is
       // kept.
