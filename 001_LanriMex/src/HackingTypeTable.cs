@@ -89,12 +89,12 @@ namespace LanriMex
 			if ( faction == null || faction.Type != FactionType.AI )
 				return this.BaseCostInHackingPoints;
 
-			// Mark level 1 or below adds nothing; above it the full mark level is multiplied, e.g.
-			// base 10, added 5, mark 3 gives 10 + 5 * 3 = 25, while mark 1 gives 10.
+			// Mark level 1 or below adds nothing; above it the levels past 1 are multiplied, e.g.
+			// base 10, added 5, mark 3 gives 10 + 5 * 2 = 20, while mark 1 gives 10.
 			if ( planet.MarkLevelForAIOnly.Ordinal <= 1 )
 				return this.BaseCostInHackingPoints;
 
-			return this.BaseCostInHackingPoints + this.AddedCostInHackingPointsPerMarkLevelOfPlanet * planet.MarkLevelForAIOnly.Ordinal;
+			return this.BaseCostInHackingPoints + this.AddedCostInHackingPointsPerMarkLevelOfPlanet * ( planet.MarkLevelForAIOnly.Ordinal - 1 );
 		}
 
 		public int GetEffectiveHackDuration()
