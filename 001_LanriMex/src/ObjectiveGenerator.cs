@@ -12,12 +12,12 @@ namespace LanriMex
     public static int ObjectiveCount_Building = 0;
     
     /// <summary>
-    /// When humans can see the planet, it is already in view, and an entity is given, the view is
+    /// When humans can see the planet and an entity is given, the view is
     /// centred on that entity. Otherwise the galaxy map is opened and centred on the planet.
     /// </summary>
     public static void CenteringHelper( Planet planet, GameEntity_Squad entity )
     {
-      if ( planet.GetDoHumansHaveVision() && Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed() == planet && entity != null )
+      if ( planet.GetDoHumansHaveVision() && entity != null )
       {
         if ( Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed() != planet )
           Engine_AIW2.Instance.PresentationLayer.ReactToLeavingPlanetView( Engine_AIW2.Instance.NonSim_GetPlanetBeingCurrentlyViewed() );
