@@ -159,6 +159,10 @@ namespace Tests
             Write( root + "XMLMods/Alpha/GameVersion/mod.xml", "<version name=\"1.000\" is_partial_record=\"true\" minor_version=\"1\" release_date_text=\"alpha\"/>" );
             Write( root + "XMLMods/Zeta/GameVersion/mod.xml", "<version name=\"1.000\" is_partial_record=\"true\" minor_version=\"1\" release_date_text=\"zeta\"/>" );
             Write( root + "XMLMods/Off/GameVersion/mod.xml", "<version name=\"1.001\" is_partial_record=\"true\" minor_version=\"2\" release_date_text=\"off\"/>" );
+            // A mod's partial record takes a planet out of random seeding; another's leaves one in.
+            Write( root + "GameData/Configuration/PlanetDefinition/base.xml", "<planet name=\"Rocky\" visuals=\"assets/planets/rocky.prefab\"/><planet name=\"Ocean\" visuals=\"assets/planets/ocean.prefab\"/>" );
+            Write( root + "XMLMods/Alpha/PlanetDefinition/mod.xml", "<planet name=\"Rocky\" is_partial_record=\"true\" do_not_randomly_seed=\"true\"/>" );
+            Write( root + "XMLMods/Zeta/PlanetDefinition/mod.xml", "<planet name=\"Ocean\" is_partial_record=\"true\"/>" );
             File.WriteAllText( root + "XMLMods/Off/ModIsDisabled.txt", "" );
             Directory.CreateDirectory( root + "PlayerData" );
             File.WriteAllText( root + "PlayerData/XMLLoadingOrder.txt", "// order\nZeta\n  Alpha  \n" );
@@ -187,6 +191,9 @@ namespace Tests
                 Assert.Equal( "base", table.GetRowByName( "1.001" ).ReleaseDateText );
                 Assert.Equal( new[] { "1.000", "1.001", "2.000" }, table.Rows.ConvertAll( Row => Row.InternalName ) );
                 Assert.Same( table.GetRowByName( "2.000" ), table.GetRowByName( "ModTestRenamedVersion" ) );
+                PlanetDefinitionTable planets = new PlanetDefinitionTable();
+                planets.Initialize( XmlLoadType.LoadBaseAndExpansionsAndMods );
+                Assert.Equal( new[] { "Ocean" }, planets.RandomlySeedableRows.ConvertAll( Row => Row.InternalName ) );
                 Assert.Equal( string.Empty, Engine_Universal.LastErrorText );
             }
             finally

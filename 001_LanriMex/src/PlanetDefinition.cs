@@ -64,7 +64,12 @@ namespace LanriMex
 
             // A row is added even when its visuals failed to load.
             if (!TypeDataObject.DoNotRandomlySeed)
-                RandomlySeedableRows.Add(TypeDataObject);
+            {
+                if (!RandomlySeedableRows.Contains(TypeDataObject))
+                    RandomlySeedableRows.Add(TypeDataObject);
+            }
+            else
+                RandomlySeedableRows.Remove(TypeDataObject);
 
             return DelReturn.Continue;
         }
