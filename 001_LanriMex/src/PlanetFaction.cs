@@ -507,7 +507,7 @@ namespace LanriMex
                                     // pf may be null if the faction has no record on that squad's
                                     // planet. Recursion here reaches the same-fleet path again,
                                     // but the faction check above stops it once the members match.
-                                    if (pf != squad.PlanetFaction)
+                                    if (pf != null && pf != squad.PlanetFaction)
                                         squad.PlanetFaction.SwitchToFaction(squad, pf);//this Other needs to differ
                                 }
                                 return DelReturn.Continue;
