@@ -91,9 +91,9 @@ namespace LanriMex
         // Clears the Speed group and removes all references and links in units.
         public void Dismantle()
         {
-            // Does not clear members' back-references to this group, unlike Clear.
+            // Also clears members' back-references to this group, via Clear.
             OverrideSpeedLimit = -1;
-            Entities.Clear();
+            Clear();
         }
 
         /// <summary>
