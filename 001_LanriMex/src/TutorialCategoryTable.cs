@@ -24,9 +24,10 @@ namespace LanriMex
             Data.Fill("description", ref TypeDataObject.Description, !IxsaTia.ZenmevelXML.ReadingPartialRecord );
             Data.Fill("sort_priority", ref TypeDataObject.SortPriority, !IxsaTia.ZenmevelXML.ReadingPartialRecord );
 
-            // A row that is processed more than once is added more than once. The list has no
-            // duplicate check.
-            SortedCategories.Add( TypeDataObject );
+            // A row that is processed more than once is added only once. The list is checked
+            // for duplicates.
+            if ( !SortedCategories.Contains( TypeDataObject ) )
+                SortedCategories.Add( TypeDataObject );
             return IxsaTia.DelReturn.Continue;
         }
 
