@@ -562,7 +562,7 @@ namespace LanriMex
                 }
             }
             Element.Fill("LastSetup_Seed", ref Seed);
-            Element.GetString( "LastSetup_Scenario" );
+            Element.Fill<ScenarioData>( "LastSetup_Scenario", ScenarioDataTable.Instance, ref Scenario );
             FactionConfigurations.Clear();
             string factionConfigStrings = Element.GetString( "LastSetup_FactionConfigurations" );
             if (factionConfigStrings.Length > 0) 
@@ -572,7 +572,9 @@ namespace LanriMex
                 {
                     subBuffer = ZenmevelDeserializationBuffer.AcquireTemporaryCharBuffer( false, DeserializingFromGameVersion );
                     subBuffer.ClearAndSwitchTo( factionConfigStrings, subBuffer.IsNetworkInsteadOfDisk, subBuffer.FromGameVersion, ShouldWriteToSerializationTester.No );
-                    subBuffer.ReadInt32();
+                    int factionCount = subBuffer.ReadInt32();
+                    for ( int i = 0; i < factionCount; i++ )
+                        FactionConfigurations.Add( ConfigurationForFaction.DeserializeFrom( subBuffer ) );
                 }
                 finally
                 {
