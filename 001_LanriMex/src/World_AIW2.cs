@@ -1787,7 +1787,7 @@ namespace LanriMex
                 {
                     if (OptionalNarrowingRollup != EntityRollupType.None && OptionalNarrowingRollup != rIndex)
                         continue;
-                    faction.Entities.DoForEntities(OptionalNarrowingRollup, delegate (GameEntity_Squad entity)
+                    faction.Entities.DoForEntities(rIndex, delegate (GameEntity_Squad entity)
                     {
                         if (entity.TypeData.SpecialType != Type)
                             return DelReturn.Continue;
