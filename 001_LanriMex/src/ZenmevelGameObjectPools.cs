@@ -75,9 +75,9 @@ namespace LanriMex
                 ZenmevelDebugging.ZenmevelDebugLog( "No IZenmevelGameObjectResourcePoolable found on '" + Proto.name + "'.", Verbosity.DoNotShow );
             }
             this.RelatedTypeData = RelatedTypeData;
-            // Runs even when the lookup above found no poolable component, since the log does not
-            // stop the constructor.
-            PrototypePoolable.DoPrototypeOnlyPreprocessing( RelatedTypeData );
+            // Runs only when the lookup above found a poolable component.
+            if ( PrototypePoolable != null )
+                PrototypePoolable.DoPrototypeOnlyPreprocessing( RelatedTypeData );
             // Marks the prototype as supplied so InitPrototype never overwrites it from a bundle.
             isFromDirectPrototype = true;
             MakeSurePoolHasAtLeast( MakeSurePoolHas, OverridingName );
@@ -141,6 +141,8 @@ namespace LanriMex
                     break;
             }
 
+            if ( !PrototypeObject || PrototypePoolable == null )
+                return;
             string objectName = ( OverridingName != null && OverridingName.Length > 0 ) ? OverridingName : PrototypeObject.name;
             // Only the shortfall is made, e.g. Count 50 with 30 queued creates 20.
             int adjustCount = Count - poolQueue.Count;
