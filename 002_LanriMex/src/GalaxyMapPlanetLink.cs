@@ -94,7 +94,7 @@ public class GalaxyMapPlanetLink : GalaxyMapPlanetLinkBase
                 break;
             case WarningLevel.IncomingWaves:
                 lineRend.material = alertMaterial;
-                warpObj.SetActive(false);
+                warpObj.SetActive(true);
                 AnimateIncomingWave();
                 break;
             case WarningLevel.None:
