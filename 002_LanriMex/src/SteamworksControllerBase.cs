@@ -174,7 +174,10 @@ public class SteamworksControllerBase
             else
             {
                 if (!HasLoadedStats)
+                {
                     GetCurrentStats();
+                    IsGettingStats = true;
+                }
             }
         }
     }
