@@ -760,11 +760,6 @@ public class ZenmevelPlacementGimbal : MonoBehaviour
         if (distance > ExternalVisualConstants.Instance.gimbal_starts_scaling_up_at_distance)
         {//scales up if too far away
             float scaleValue = 1f + (distance- ExternalVisualConstants.Instance.gimbal_starts_scaling_up_at_distance) * ExternalVisualConstants.Instance.gimbal_scaling_up_multiplier;
-            // The type multiplier is applied here before the change test and again after it, so it
-            // ends up squared in the final scale.
-            if (TypeData != null && TypeData.GimbalIconSizeMultiplier > 0 )
-                scaleValue *= TypeData.GimbalIconSizeMultiplier;
-
             // The cached scale excludes the user setting, so a changed ShipIconScale setting alone
             // does not rescale until the distance changes or the gimbal is reactivated.
             if (Mat.Abs(lastScale - scaleValue) < 0.001f)
