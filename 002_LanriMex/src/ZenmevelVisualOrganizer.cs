@@ -223,9 +223,10 @@ public class ZenmevelVisualOrganizer : MonoBehaviour {
             RelatedCamera.clearFlags = CameraClearFlags.SolidColor;
             if ( !SpaceBGTransform.gameObject.activeSelf )
                 SpaceBGTransform.gameObject.SetActive( true );
-            // Rotate is relative, so newRot.y adds to the current turn on every call instead of
-            // setting an absolute angle.
-            SpaceBGTransform.Rotate( 0f, newRot.y, 0f, Space.Self );
+            // newRot.y sets an absolute turn around Y; the other axes keep their current values.
+            Vector3 bgEuler = SpaceBGTransform.localEulerAngles;
+            bgEuler.y = newRot.y;
+            SpaceBGTransform.localEulerAngles = bgEuler;
             SpaceBGRenderer.sharedMaterial = Def.SpaceBGMat;
         }
     }

@@ -3,12 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>The game only rotates objects in their own space.</summary>
-    public enum Space
-    {
-        Self
-    }
-
     /// <summary>
     /// Position, rotation and scale relative to the parent; the world values are composed through
     /// the parents (scale, then rotate, then move, at each level).
@@ -43,6 +37,20 @@ namespace UnityEngine
         {
             get { return parent == null ? localRotation : parent.rotation * localRotation; }
             set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
+        }
+
+        /// <summary>The local rotation in degrees, as Quaternion.Euler takes it (z first, then x, then y).</summary>
+        public Vector3 localEulerAngles
+        {
+            get
+            {
+                Quaternion q = localRotation;
+                float x = Mathf.Asin(Mathf.Clamp(2f * (q.w * q.x - q.y * q.z), -1f, 1f));
+                float y = Mathf.Atan2(2f * (q.x * q.z + q.w * q.y), 1f - 2f * (q.x * q.x + q.y * q.y));
+                float z = Mathf.Atan2(2f * (q.x * q.y + q.w * q.z), 1f - 2f * (q.x * q.x + q.z * q.z));
+                return new Vector3(x, y, z) / Mathf.Deg2Rad;
+            }
+            set { localRotation = Quaternion.Euler(value); }
         }
 
         private Vector3 LossyScale
@@ -109,8 +117,6 @@ namespace UnityEngine
         }
 
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
 
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
 
