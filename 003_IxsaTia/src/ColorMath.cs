@@ -96,7 +96,7 @@ namespace IxsaTia
         public static readonly Color LightWhipBlue = ColorMath.FromRGB(138, 174, 248);
         public static readonly Color PalePurple = ColorMath.FromRGB(152, 160, 199);
         public static readonly Color LightPurple = ColorMath.FromRGB(234, 161, 255);
-        public static readonly string LightPurpleString = "[#EAAIFF]";
+        public static readonly string LightPurpleString = "[#EAA1FF]";
         public static readonly Color BlueTopaz = ColorMath.FromRGB(72, 188, 242);
         public static readonly Color Chartreuse = ColorMath.FromRGB(72, 188, 242);
 
@@ -124,8 +124,8 @@ namespace IxsaTia
         public static readonly Color Gray = Color.gray;
 
 
-        public static readonly Color A120Crimson = ColorMath.FromARGB(120, ColorMath.Crimson);
-        public static readonly Color A120DarkSlateGray = ColorMath.FromARGB(120, ColorMath.DarkSlateGray);
+        public static readonly Color A120Crimson = ColorMath.FromARGB(120, 220, 20, 60);
+        public static readonly Color A120DarkSlateGray = ColorMath.FromARGB(120, 47, 79, 79);
         public static readonly Color A140Gray = ColorMath.FromARGB(140, Color.gray);
         public static readonly Color A150Gray = ColorMath.FromARGB(150, Color.gray);
         public static readonly Color A160Gray = ColorMath.FromARGB(160, Color.gray);
@@ -137,7 +137,7 @@ namespace IxsaTia
         public static readonly Color A160White = ColorMath.FromARGB(160, 255, 255, 255);
         public static readonly Color A140White = ColorMath.FromARGB(140, 255, 255, 255);
 
-        public static readonly Color A60Plum = ColorMath.FromARGB(60, ColorMath.Plum);
+        public static readonly Color A60Plum = ColorMath.FromARGB(60, 221, 160, 221);
         public static readonly Color A80Brown = ColorMath.FromARGB(80, 93, 64, 40);
         public static readonly Color YouBlue = ColorMath.FromRGB(110, 180, 252);
         public static readonly Color AlliesYellow = ColorMath.FromRGB(246, 221, 80);
@@ -484,6 +484,7 @@ namespace IxsaTia
             if (RGB.x == HSV.z) HSV.x = _M.z - _M.y;
             if (RGB.y == HSV.z) HSV.x = 0.33333334f + _M.x - _M.z;
             if (RGB.z == HSV.z) HSV.x = 0.6666667f + _M.y - _M.x;
+            if (HSV.x < 0) HSV.x += 1.0f;
 
             return HSV;
         }
