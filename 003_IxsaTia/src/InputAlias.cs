@@ -84,6 +84,8 @@ namespace IxsaTia
         {
             if (PrimaryID == OtherAlias.PrimaryID)
             {
+                if (AreMyModifiersStrictSubsetOf(OtherAlias))
+                    return true;
                 if (ModifierOneID == OtherAlias.ModifierOneID)
                 {
                     if (ModifierTwoID == OtherAlias.ModifierTwoID)
@@ -118,6 +120,21 @@ namespace IxsaTia
                     return true;
             }
             return false;
+        }
+
+        private bool HasModifier(ZenmevelInputCode rID)
+        {
+            return rID > 0 && (ModifierOneID == rID || ModifierTwoID == rID || ModifierThreeID == rID);
+        }
+
+        private bool AreMyModifiersStrictSubsetOf(InputAlias OtherAlias)
+        {
+            if (ModifierOneID > 0 && !OtherAlias.HasModifier(ModifierOneID)) return false;
+            if (ModifierTwoID > 0 && !OtherAlias.HasModifier(ModifierTwoID)) return false;
+            if (ModifierThreeID > 0 && !OtherAlias.HasModifier(ModifierThreeID)) return false;
+            return (OtherAlias.ModifierOneID > 0 && !HasModifier(OtherAlias.ModifierOneID))
+                || (OtherAlias.ModifierTwoID > 0 && !HasModifier(OtherAlias.ModifierTwoID))
+                || (OtherAlias.ModifierThreeID > 0 && !HasModifier(OtherAlias.ModifierThreeID));
         }
 
         internal bool CalculateIsPressed(bool WantCurrent, bool CareIfBlocked)
@@ -309,7 +326,7 @@ namespace IxsaTia
                 return 0.0f;
             }
 
-            float tempPrimeTime = PrimaryControlState.GetData(true).TimeReleased;
+            float tempPrimeTime = PrimaryControlState.GetData(true).TimePressed;
             if (tempPrimeTime > TimePressed)
             {
                 TimePressed = tempPrimeTime;
@@ -334,6 +351,8 @@ namespace IxsaTia
 
         public float ReleasedTime()
         {
+            if (PrimaryControlState == null)
+                return 0.0f;
             float TimeReleased = float.MinValue;
 
             if (CalculateIsPressed(true, true))
@@ -355,6 +374,8 @@ namespace IxsaTia
         /// </summary>
         public float ReleasedElapsedTime()
         {
+            if (PrimaryControlState == null)
+                return 0.0f;
             float TimeReleased = float.MinValue;
 
             if (CalculateIsPressed(true, true))
