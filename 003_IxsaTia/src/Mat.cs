@@ -861,12 +861,11 @@ namespace IxsaTia {
             //and I do believe they will be impossible unless there's be numbers larger than MAX INT, which won't happen
             //since Unity Floats will cause them to bomb down into smaller buckets past that range for rendering purposes
             Vector3N vector3N;
-            // Since k is the product of the two lengths (never negative), this holds whenever num
-            // is below a million times k. That covers every pair of non-zero vectors, because num
-            // can be at most 2k. So this branch, which treats u and v as opposite and rotates
-            // about an axis perpendicular to u, is the one taken in practice, and the Cross branch
-            // is reached only when k is zero.
-            if ( num < 1000000f * k ) {
+            // Since k is the product of the two lengths (never negative), num falls below a
+            // millionth of k only when u and v point in nearly opposite directions. This branch
+            // then treats u and v as opposite and rotates about an axis perpendicular to u, and
+            // the Cross branch handles every other pair.
+            if ( num < 0.000001f * k ) {
                 num = 0.0f;
                 vector3N = Mathf.Abs( u.X ) > Mathf.Abs( u.Z ) ? new Vector3N( -u.Y, u.X, 0.0f ) : new Vector3N( 0.0f, -u.Z, u.Y );
             } else {
