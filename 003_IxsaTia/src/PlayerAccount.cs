@@ -144,13 +144,15 @@ namespace IxsaTia
             // True when the last message is more than 30 seconds old.
             if ( serverOnly_TimeOfLastMessageReceivedFromThisAccount.CompareTo( ZenmevelTime.TimeSinceStartF - 30f ) < 0 )
             {
-                // Counts only the checks that find the account stale. Only
-                // HandleAccountHasDisconnected resets it, so true first comes on the 101st stale
-                // check.
+                // Counts consecutive checks that find the account stale. A check that finds it
+                // active, or HandleAccountHasDisconnected, resets it, so true first comes on the
+                // 101st consecutive stale check.
                 numberOfChecksSinceTimeOfLastMessageWasInActiveRange++;
                 if ( numberOfChecksSinceTimeOfLastMessageWasInActiveRange > 100 )
                     return true;
             }
+            else
+                numberOfChecksSinceTimeOfLastMessageWasInActiveRange = 0;
             return false;
         }
     }
