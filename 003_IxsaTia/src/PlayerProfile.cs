@@ -119,6 +119,8 @@ namespace IxsaTia
             this.SerializeTo(Buffer);
             try
             {
+                if ( System.IO.File.Exists( OldFile ) )
+                    System.IO.File.Delete( OldFile );
                 Engine_Universal.AppendTextToFile(OldFile, Buffer.ToString(), 0);
 
                 // Only set after the write succeeds, so a failed save does not become the profile
