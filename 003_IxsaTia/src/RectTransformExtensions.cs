@@ -30,15 +30,15 @@ namespace IxsaTia
         }
 
         /// <summary>
-        /// Gets the world-space X of the left border, plus the buffer scaled to the screen size.
+        /// Gets the world-space X of the right border, plus the buffer scaled to the screen size.
         /// </summary>
         public static float GetWorldSpaceMaxX(this RectTransform rectTransform, float Buffer)
         {
             Buffer *= ZenmevelUI.ratioFromScreenSize;
             rectTransform.GetWorldCorners(fourCorners);
-            // GetWorldCorners fills bottom-left, top-left, top-right, bottom-right, so index 1
-            // gives the left edge. A Buffer of 10 at a ratio of 0.5 adds 5.
-            return fourCorners[1].x + Buffer; // Parent should align with Global Grid Coordinates.
+            // GetWorldCorners fills bottom-left, top-left, top-right, bottom-right, so index 2
+            // gives the right edge. A Buffer of 10 at a ratio of 0.5 adds 5.
+            return fourCorners[2].x + Buffer; // Parent should align with Global Grid Coordinates.
         }
 
         /// <summary>
