@@ -25,9 +25,9 @@ namespace IxsaTia
         {
             if( Array == null )
                 return false;
-            // Calls Equals on each element, so a null element in a reference-type array throws.
+            // Compares each element with object.Equals, so null elements are handled.
             for( int i = 0; i < Array.Length; i++ )
-                if( Array[i].Equals( Item ) )
+                if( object.Equals( Array[i], Item ) )
                     return true;
 
             return false;
@@ -38,7 +38,7 @@ namespace IxsaTia
             if( Array == null )
                 return -1;
             for( int i = 0; i < Array.Length; i++ )
-                if( Array[i].Equals( Item ) )
+                if( object.Equals( Array[i], Item ) )
                     return i;
 
             return -1;
