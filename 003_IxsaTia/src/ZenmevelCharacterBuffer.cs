@@ -166,20 +166,28 @@ namespace IxsaTia
             switch ( NumberOfPlacesAfterTheDecimal )
             {
 			    case 4:
-                    // Floor rounds toward negative infinity, so for negative input the whole part
-                    // is one lower and the fraction is still positive; -1.25 becomes whole part -2
-                    // with fraction 0.75.
+                    if ( Item < 0 )
+                    {
+                        Add( '-' );
+                        Item = -Item;
+                    }
+                    // The sign is written first, so Floor works on a non-negative value; -1.25
+                    // becomes "-" with whole part 1 and fraction 0.25.
                     FloorToInt = Mathf.Floor( Item );
 					IntMainPart = Mathf.RoundToInt( FloorToInt );
                     float Remaining = (Item - FloorToInt);
-                    // Each threshold the fraction falls below adds a leading zero, because
+                    LesserInt = Mathf.RoundToInt( Remaining * (float)10000 );
+                    if ( LesserInt >= 10000 )
+                    {
+                        IntMainPart++;
+                        LesserInt -= 10000;
+                    }
+                    // Each threshold the rounded LesserInt falls below adds a leading zero, because
                     // LesserInt drops them; for example 3.05 has fraction 0.05, giving one zero
                     // and LesserInt 500, so "3.0500".
-                    if ( Remaining < (float)0.1 ) AdditionalZerosNeeded++;
-                    if ( Remaining < (float)0.01 ) AdditionalZerosNeeded++;
-                    if ( Remaining < (float)0.001 ) AdditionalZerosNeeded++;
-                    if ( Remaining < (float)0.0001 ) AdditionalZerosNeeded++;
-                    LesserInt = Mathf.RoundToInt( (Item - FloorToInt) * (float)10000 );
+                    if ( LesserInt < 1000 ) AdditionalZerosNeeded++;
+                    if ( LesserInt < 100 ) AdditionalZerosNeeded++;
+                    if ( LesserInt < 10 ) AdditionalZerosNeeded++;
                     break;
                 default:
                     throw new Exception( "ZenmevelCharacterBuffer.Add(float,NumberOfPlacesAfterTheDecimal) called with NumberOfPlacesAfterTheDecimal != 4 or 2; if you want numbers other than 4 or 2 supported, add the support ;)" );
