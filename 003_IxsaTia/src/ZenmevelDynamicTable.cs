@@ -336,7 +336,7 @@ namespace IxsaTia
 
 
         /// <summary>
-        /// Writes 0 for null and RowIndex + 1 otherwise, so RowIndex 4 is stored as 5.
+        /// Writes 0 for null and the row's position in Rows + 1 otherwise, so position 4 is stored as 5.
         /// DeserializeByIndex subtracts the 1 again.
         /// </summary>
         public void SerializeByIndex(T TypeDataObject, ZenmevelSerializationBuffer Buffer)
@@ -344,7 +344,7 @@ namespace IxsaTia
             if ( !IsPrimaryKeyStrict )
                 ZenmevelDebugging.ZenmevelDebugLog("Error: SerializeTo called on table without strict primary key: "+ this.GetType().Name, Verbosity.ShowAsError);
             else if ( AreSerializationsByIndex )
-                Buffer.AddItem(TypeDataObject == null ? 0 : TypeDataObject.RowIndex + 1);
+                Buffer.AddItem(TypeDataObject == null ? 0 : Rows.IndexOf(TypeDataObject) + 1);
             else
                 ZenmevelDebugging.ZenmevelDebugLog("Error: SerializeByIndex called on table without AreSerializationsByIndex: " + this.GetType().Name, Verbosity.ShowAsError);
         }
