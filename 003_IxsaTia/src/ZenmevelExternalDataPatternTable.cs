@@ -26,7 +26,8 @@ namespace IxsaTia
             string TypeName = Data.GetStringAndComplainIfMissing("type_name");
 
             TypeDataObject.Implementation = ZenmevelExternalTypeManager.LoadType<IZenmevelExternalDataPatternImplementation>(DllName, string.Empty, TypeName);
-            TypeDataObject.Implementation.ReceivePatternIndex(TypeDataObject.RowIndex);
+            if ( TypeDataObject.Implementation != null )
+                TypeDataObject.Implementation.ReceivePatternIndex(TypeDataObject.RowIndex);
 
             // ZenmevelExternalData.DeserializeFrom resolves saved pattern names through this
             // lookup.
