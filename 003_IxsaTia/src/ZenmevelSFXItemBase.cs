@@ -27,7 +27,7 @@ namespace IxsaTia
             if (FallbackItem.Item != null && FallbackItem.Item.FallbackItem != null && FallbackItem.Item.FallbackItem.Item == this)
                 return false; //this protects against an infinite loop of infinite loops.
 
-            return FallbackItem.Item.TryToPlayRandom(AtLocation, CurrentTime);
+            return FallbackItem.Item != null && FallbackItem.Item.TryToPlayRandom(AtLocation, CurrentTime);
         }
 
         /// <summary>
