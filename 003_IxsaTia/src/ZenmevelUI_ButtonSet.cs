@@ -76,8 +76,8 @@ namespace IxsaTia {
     }
 
     public ZenmevelUI_Button AddButton( IZenmevelUI_Button_Controller ButtonController, Vector2 Size, Vector2 UISpacePosition, float ButtonFontSize ) {
-      // Once initialization failed for a missing prefab, no buttons are handed out.
-      if ( hasLoggedNull )
+      // Without a prefab, no buttons are handed out.
+      if ( ReferenceChildPrefab == null )
         return null;
 
       ZenmevelUI_Button returnThis = null;
