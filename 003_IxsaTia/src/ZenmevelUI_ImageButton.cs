@@ -175,22 +175,23 @@ namespace IxsaTia
                             GameObject objAffected = rayHit.gameObject;
                             bool handled = false;
                             //reminder: subtexts are on TOP of subimages, so check those first
+                            if ( SubTexts != null )
                             foreach (SubText subText in SubTexts)
                             {
-                                if ( subText.Obj == objAffected )
+                                if ( subText != null && subText.Obj == objAffected )
                                 {
                                     controller.HandleSubTextMouseover( subText );
                                     handled = true;
                                     break;
                                 }
                             }
-                            if ( !handled )
+                            if ( !handled && SubImages != null )
                             {
                                 // No break here, so one object matching several subimages reports
                                 // each of them.
                                 foreach ( ZenmevelUI_Image.SubImage image in SubImages )
                                 {
-                                    if ( image.Object == objAffected )
+                                    if ( image != null && image.Object == objAffected )
                                     {
                                         controller.HandleSubImageMouseover( image );
                                         handled = true;
