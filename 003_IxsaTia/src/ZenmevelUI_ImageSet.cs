@@ -76,7 +76,7 @@ namespace IxsaTia
         /// </summary>
         public ZenmevelUI_Image AddImage( IZenmevelUI_Image_Controller ImageController, Vector2 Size, Vector2 Position )
 		{
-			if ( hasLoggedNull )
+			if ( ReferenceChildPrefab == null )
 				return null;
 
 			ZenmevelUI_Image NewImage = null;
