@@ -122,22 +122,21 @@ namespace IxsaTia
             if (Clips.Length == 0)
                 return;
 
-            // Reset to -1, so a clip becomes pickable only when CurrentTime is at least
-            // MinTimeBetweenPlaysOfEachItem - 1.
+            // Reset far into the past, so every clip becomes pickable again at any CurrentTime.
             for(int i = 0; i < clipTimesOfLastPlay.Length; i++)
-                clipTimesOfLastPlay[i] = -1;
+                clipTimesOfLastPlay[i] = float.NegativeInfinity;
         }
 
         private void FillInternalListWorking(float CurrentTime)
         {
-            // With no clips the lists keep whatever the previous group left in them.
-            if (Clips.Length == 0)
-                return;
-            
             if (internalListWorking.Count > 0)
                 internalListWorking.Clear();
             if (internalIndicesWorking.Count > 0)
                 internalIndicesWorking.Clear();
+
+            // With no clips the lists are left empty.
+            if (Clips.Length == 0)
+                return;
 
             AudioClip clip;
             float clipLastTime;
