@@ -160,6 +160,20 @@ namespace Tests
         }
 
         [Fact]
+        public void TheLastSaveAndTheLastGamesSetupAreReadBackWithTheSettings()
+        {
+            StartGame();
+            WorldSetup played = World_AIW2.Instance.SetupStoredLongTerm;
+            Uniterm.Execute( "save R&D" );
+            GameSettings.LoadFromDisk();
+            Assert.Equal( "R&D", GameSettings.Current.LastSavegameFile );
+            WorldSetup last = GameSettings_AIW2.Current.LastSetup;
+            Assert.Same( played.Scenario, last.Scenario );
+            Assert.NotEmpty( last.FactionConfigurations );
+            Assert.Equal( played.FactionConfigurations.ConvertAll( Configuration => Configuration.FactionData ), last.FactionConfigurations.ConvertAll( Configuration => Configuration.FactionData ) );
+        }
+
+        [Fact]
         public void AnIronmanGameSavesToItsOneIronmanFile()
         {
             GameSettings.Current.LastIronman = true;

@@ -105,8 +105,8 @@ namespace IxsaTia
 
         private static void Helper_AddField( ZenmevelCharacterBuffer Buffer, string fieldName, string fieldValue )
         {
-            // The value is written with no escaping, so a quote or '<' in it produces invalid XML.
-            Buffer.Add( Environment.NewLine ).Add( "\t" ).Add( fieldName ).Add( "=\"" ).Add( fieldValue ).Add( "\"" );
+            // The value is escaped so that quotes, '<' and '&' in it still produce valid XML.
+            Buffer.Add( Environment.NewLine ).Add( "\t" ).Add( fieldName ).Add( "=\"" ).Add( System.Security.SecurityElement.Escape( fieldValue ) ).Add( "\"" );
         }
     }
 }
