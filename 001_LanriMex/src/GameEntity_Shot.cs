@@ -95,6 +95,8 @@ namespace LanriMex
       }
 
       GameEntity_Shot shot = GameEntity_Shot.CreateNewWithExistingID( Faction, World_AIW2.Instance.GetNextEntityShotPrimaryKeyID(), TypeData );
+      if ( shot == null )
+        return null;
       // A zero point means no starting location was given, so the shot keeps whatever location
       // initialization left.
       if ( StartingLocation != ZenmevelPoint.ZeroZeroPoint )

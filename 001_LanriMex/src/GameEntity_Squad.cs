@@ -158,6 +158,8 @@ namespace LanriMex
                 return null;
             }
             GameEntity_Squad squad = GameEntity_Squad.CreateNewWithExistingID( Faction, World_AIW2.Instance.GetNextEntitySquadPrimaryKeyID(), TypeData );
+            if ( squad == null )
+                return null;
             squad.SetCurrentMarkLevel( MarkLevel );
             if ( Fleet != null )
                 Fleet.AddSquadToMembership_WithUniqueIDForDuplicates( squad, UniqueTypeDataDifferentiatorForDuplicates );
