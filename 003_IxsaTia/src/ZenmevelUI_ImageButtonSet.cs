@@ -29,8 +29,7 @@ namespace IxsaTia
 			Type = ZenmevelUI_ElementType.ButtonSet;
 			ElementName = base.name = NonsimName + " " + (++CLASS_COUNT);
 
-			// A missing prefab sets hasLoggedNull, which also makes every later AddImageButton
-			// return null.
+			// A missing prefab makes every later AddImageButton return null.
 			if ( ReferenceChildPrefab == null )
 			{
 				hasLoggedNull = true;
@@ -86,7 +85,7 @@ namespace IxsaTia
         /// </summary>
         public ZenmevelUI_ImageButton AddImageButton( IZenmevelUI_ImageButton_Controller ImageButtonController, Vector2 Size, Vector2 Position )
 		{
-			if ( hasLoggedNull )
+			if ( ReferenceChildPrefab == null )
 				return null;
 
 			ZenmevelUI_ImageButton NewButton = null;
