@@ -200,10 +200,11 @@ namespace LanriMex
                     break;
             }
 
-            // A later row with the same internal name replaces an earlier one in LookupByName, but
-            // VisibleRows keeps both.
+            // A later record with the same internal name amends the same row, which LookupByName
+            // and VisibleRows each hold once.
             LookupByName[ TypeDataObject.InternalName ] = TypeDataObject;
-            this.VisibleRows.Add( TypeDataObject );
+            if ( !this.VisibleRows.Contains( TypeDataObject ) )
+                this.VisibleRows.Add( TypeDataObject );
 
             //the rest of this is optional
             Data.Fill( "optional_dll_name", ref TypeDataObject.DllName, false );

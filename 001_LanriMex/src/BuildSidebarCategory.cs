@@ -86,7 +86,8 @@ namespace LanriMex
             TypeDataObject.NodeProcessor( Data );
             // Every row is added in XML order. SortedCategories is only sorted once
             // HandleSortingOfAllItemsAtVeryEnd runs.
-            BuildSidebarCategoryTable.SortedCategories.Add( TypeDataObject );
+            if ( !BuildSidebarCategoryTable.SortedCategories.Contains( TypeDataObject ) )
+                BuildSidebarCategoryTable.SortedCategories.Add( TypeDataObject );
             // The row is matched by exact internal name. It acts as the fallback category.
             if ( TypeDataObject.InternalName == "Uncategorized" )
                 BuildSidebarCategoryTable.Uncategorized = TypeDataObject;

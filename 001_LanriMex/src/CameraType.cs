@@ -51,7 +51,8 @@ namespace LanriMex
             // created.
             TypeDataObject.GenerateImplementation();
 
-			this.CameraTypesForMain.Add( TypeDataObject );
+			if ( !this.CameraTypesForMain.Contains( TypeDataObject ) )
+				this.CameraTypesForMain.Add( TypeDataObject );
             return DelReturn.Continue;
         }
 

@@ -40,7 +40,8 @@ namespace LanriMex
 			Data.Fill( "vsync_count", ref TypeDataObject.VSyncCount, false ); 
 			Data.Fill( "target_framerate", ref TypeDataObject.TargetFramerate, false );
 
-			FramerateTypes.Add( TypeDataObject );
+			if ( !FramerateTypes.Contains( TypeDataObject ) )
+				FramerateTypes.Add( TypeDataObject );
 
 			return DelReturn.Continue;
 		}

@@ -131,7 +131,8 @@ namespace LanriMex
 			if ( TypeDataObject.CoreFunction != CoreFunction.None )
 				CoreFunctions[TypeDataObject.CoreFunction] = TypeDataObject;
 
-			Sorted.Add( TypeDataObject );
+			if ( !Sorted.Contains( TypeDataObject ) )
+				Sorted.Add( TypeDataObject );
 			return DelReturn.Continue;
 		}
 	}

@@ -42,7 +42,8 @@ namespace LanriMex
 
 			// Rows are collected in load order here and only ordered later in
 			// DoPostInitializationLogic.
-			SortedGameSpeeds.Add( TypeDataObject );
+			if ( !SortedGameSpeeds.Contains( TypeDataObject ) )
+				SortedGameSpeeds.Add( TypeDataObject );
 
 			return DelReturn.Continue;
 		}

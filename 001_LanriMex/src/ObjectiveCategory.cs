@@ -117,7 +117,8 @@ namespace LanriMex
       /*AuthorLine*/Data.GetString( "author_line" );
       Data.Fill( "description", ref TypeDataObject.Description, !ZenmevelXML.ReadingPartialRecord );
       Data.Fill( "sort_priority", ref TypeDataObject.SortPriority, !ZenmevelXML.ReadingPartialRecord );
-      SortedCategories.Add( TypeDataObject );
+      if ( !SortedCategories.Contains( TypeDataObject ) )
+        SortedCategories.Add( TypeDataObject );
       return DelReturn.Continue;
     }
     public override void DoPostInitializationLogic()

@@ -142,7 +142,8 @@ namespace LanriMex {
 			// Clip lookup runs after the skip flags are read, since those flags decide which clips
 			// are looked up at all.
 			TypeDataObject.InitSFXGroupsFromName();
-			VoiceGroups.Add( TypeDataObject );
+			if ( !VoiceGroups.Contains( TypeDataObject ) )
+				VoiceGroups.Add( TypeDataObject );
 			return DelReturn.Continue;
 		}
 	}

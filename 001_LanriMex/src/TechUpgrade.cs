@@ -31,7 +31,8 @@ namespace LanriMex {
 		public override DelReturn NodeProcessor( ZenmevelXMLElement Data, TechUpgrade TypeDataObject ) {
 			TypeDataObject.NodeProcessor( Data );
 			// Rows are collected in load order here and sorted only once all rows are in.
-			SortedTechUpgrades.Add( TypeDataObject );
+			if ( !SortedTechUpgrades.Contains( TypeDataObject ) )
+				SortedTechUpgrades.Add( TypeDataObject );
 			return DelReturn.Continue;
 		}
 		public override void DoPostInitializationLogic() {

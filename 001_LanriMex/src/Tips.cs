@@ -75,7 +75,8 @@ namespace LanriMex {
 			Data.Fill( "is_used_for_main_menu", ref TypeDataObject.IsUsedForMainMenu );
 			// Categories are gathered in load order and sorted later in
 			// DoPostAllLoadingFinalLinkingLogic.
-			SortedCategories.Add( TypeDataObject );
+			if ( !SortedCategories.Contains( TypeDataObject ) )
+				SortedCategories.Add( TypeDataObject );
 			return DelReturn.Continue;
 		}
 		/// <summary>

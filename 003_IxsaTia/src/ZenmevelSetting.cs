@@ -250,7 +250,8 @@ namespace IxsaTia
                 case ZenmevelSettingType.StringHidden:
                     break;
                 default:
-                    VisibleRows.Add(TypeDataObject);
+                    if (!VisibleRows.Contains(TypeDataObject))
+                        VisibleRows.Add(TypeDataObject);
                     break;
             }
             return DelReturn.Continue;
