@@ -38,19 +38,19 @@ namespace LanriMex
 		/// </summary>
 		public static string GetDebugString( this FactionRelationship Flags )
 		{
-			ZenmevelCharacterBuffer ACB = new ZenmevelCharacterBuffer();
+			ZenmevelCharacterBuffer buffer = new ZenmevelCharacterBuffer();
 			int flagInt = 1;
 			while ( flagInt < 128 )
 			{
 				if ( Has( Flags, (FactionRelationship)flagInt ) )
 				{
-					if ( !ACB.GetIsEmpty() )
-						ACB.Add( "," );
-					ACB.Add( ((FactionRelationship)flagInt).ToString() );
+					if ( !buffer.GetIsEmpty() )
+						buffer.Add( "," );
+					buffer.Add( ((FactionRelationship)flagInt).ToString() );
 				}
 				flagInt <<= 1;
 			}
-			return ACB.ToString();
+			return buffer.ToString();
 		}
 	}
 }

@@ -450,7 +450,7 @@ namespace IxsaTia
         /// <summary>
         /// Returns hue, saturation and value, each in 0..1. When two channels tie for the maximum,
         /// the later check wins: blue over green, and green over red. Example: red (1,0,0) gives d
-        /// = 1 and _M = (3,4,4)/6, so the hue is 4/6 - 4/6 = 0.
+        /// = 1 and channelDeltas = (3,4,4)/6, so the hue is 4/6 - 4/6 = 0.
         /// </summary>
         public static Vector3 RGBToHSV(Vector3 RGB)
         {
@@ -477,13 +477,13 @@ namespace IxsaTia
             if (d == 0)
                 return HSV; //gray has no hue
 
-            Vector3 _M = new Vector3(HSV.z, HSV.z, HSV.z) - RGB + triple;
-            _M.x /= maxD6;
-            _M.y /= maxD6;
-            _M.z /= maxD6;
-            if (RGB.x == HSV.z) HSV.x = _M.z - _M.y;
-            if (RGB.y == HSV.z) HSV.x = 0.33333334f + _M.x - _M.z;
-            if (RGB.z == HSV.z) HSV.x = 0.6666667f + _M.y - _M.x;
+            Vector3 channelDeltas = new Vector3(HSV.z, HSV.z, HSV.z) - RGB + triple;
+            channelDeltas.x /= maxD6;
+            channelDeltas.y /= maxD6;
+            channelDeltas.z /= maxD6;
+            if (RGB.x == HSV.z) HSV.x = channelDeltas.z - channelDeltas.y;
+            if (RGB.y == HSV.z) HSV.x = 0.33333334f + channelDeltas.x - channelDeltas.z;
+            if (RGB.z == HSV.z) HSV.x = 0.6666667f + channelDeltas.y - channelDeltas.x;
             if (HSV.x < 0) HSV.x += 1.0f;
 
             return HSV;

@@ -50,9 +50,9 @@ namespace IxsaTia
 
             // Starts from freshly initialized data, so items missing from an older save keep their
             // InitializeData values.
-            ZenmevelExternalData aed = new ZenmevelExternalData(Pattern, ParentObject);
-            Pattern.Implementation.DeserializeExternalData(ParentObject, aed.Data, NumberOfSavedItems, Buffer);
-            return aed;
+            ZenmevelExternalData externalData = new ZenmevelExternalData(Pattern, ParentObject);
+            Pattern.Implementation.DeserializeExternalData(ParentObject, externalData.Data, NumberOfSavedItems, Buffer);
+            return externalData;
         }
     }
 }

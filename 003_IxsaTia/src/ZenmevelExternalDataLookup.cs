@@ -22,8 +22,8 @@ namespace IxsaTia
             int number = 0;
             for ( int i = 0; i < CollectionsByPatternIndex.Length; i++ )
             {
-                ZenmevelExternalData aed = CollectionsByPatternIndex[i];
-                if ( aed == null )
+                ZenmevelExternalData externalData = CollectionsByPatternIndex[i];
+                if ( externalData == null )
                     continue;
                 number++;
             }
@@ -31,10 +31,10 @@ namespace IxsaTia
             Buffer.AddItem(number);
             for ( int i = 0; i < CollectionsByPatternIndex.Length; i++ )
             {
-                ZenmevelExternalData aed = CollectionsByPatternIndex[i];
-                if ( aed == null )
+                ZenmevelExternalData externalData = CollectionsByPatternIndex[i];
+                if ( externalData == null )
                     continue;
-                aed.SerializeTo(Buffer);
+                externalData.SerializeTo(Buffer);
             }
         }
         public void DeserializeFrom(object ParentObject, ZenmevelDeserializationBuffer Buffer)
@@ -45,12 +45,12 @@ namespace IxsaTia
 
             for ( int i = 0; i < number; i++ )
             {
-                ZenmevelExternalData aed = ZenmevelExternalData.DeserializeFrom(ParentObject, Buffer);
-                if ( aed == null )
+                ZenmevelExternalData externalData = ZenmevelExternalData.DeserializeFrom(ParentObject, Buffer);
+                if ( externalData == null )
                     continue;
                 // The slot comes from the pattern's RowIndex, not the save order. Entries whose
                 // pattern name is unknown come back null and are skipped.
-                CollectionsByPatternIndex[aed.Pattern.RowIndex] = aed;
+                CollectionsByPatternIndex[externalData.Pattern.RowIndex] = externalData;
             }
         }
 

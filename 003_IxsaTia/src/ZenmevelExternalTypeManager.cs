@@ -208,8 +208,8 @@ namespace IxsaTia
                                 if (tt.GetInterface("IInitialSetupForDLL") == null)
                                     continue;
                                 string TypeName = tt.FullName;
-                                IInitialSetupForDLL iisfg = LoadType<IInitialSetupForDLL>(DllName, string.Empty, TypeName);
-                                iisfg.RunInitialSetup();
+                                IInitialSetupForDLL initialSetup = LoadType<IInitialSetupForDLL>(DllName, string.Empty, TypeName);
+                                initialSetup.RunInitialSetup();
                                 break;
                             }
                         }

@@ -287,14 +287,14 @@ namespace IxsaTia
 
             GameObject copiedObject = GameObject.Instantiate( prefab.PrefabObject, Parent );
 
-            ZenmevelUI_Element blog = copiedObject.GetComponent<ZenmevelUI_Element>();
-            blog.selfT = blog.transform;
-            blog.GO = copiedObject;
+            ZenmevelUI_Element element = copiedObject.GetComponent<ZenmevelUI_Element>();
+            element.selfT = element.transform;
+            element.GO = copiedObject;
             // Must stay after selfT and GO are set on the copy.
-            blog.ReferenceChildPrefab = prefab.PrefabChild; //do this last!
-            blog.Window = Window;
-            Window.Elements.Add( blog );
-            return blog;
+            element.ReferenceChildPrefab = prefab.PrefabChild; //do this last!
+            element.Window = Window;
+            Window.Elements.Add( element );
+            return element;
         }
         public ZenmevelUI_Element CloneExistingObjectIntoNewParent( Transform NewParent, ZenmevelUI_Window NewWindow, IZenmevelUI_Element_Controller NewController )
         {
@@ -308,15 +308,15 @@ namespace IxsaTia
             // component; only the references set below are redirected.
             GameObject copiedObject = GameObject.Instantiate( this.gameObject, NewParent );
 
-            ZenmevelUI_Element blog = copiedObject.GetComponent<ZenmevelUI_Element>();
-            blog.selfT = blog.transform;
-            blog.GO = copiedObject;
-            blog.Window = NewWindow;
-            NewWindow.Elements.Add( blog );
-            blog.Controller = NewController;
-            if ( blog.Controller != null )
-                blog.Controller.SetElement( blog );
-            return blog;
+            ZenmevelUI_Element element = copiedObject.GetComponent<ZenmevelUI_Element>();
+            element.selfT = element.transform;
+            element.GO = copiedObject;
+            element.Window = NewWindow;
+            NewWindow.Elements.Add( element );
+            element.Controller = NewController;
+            if ( element.Controller != null )
+                element.Controller.SetElement( element );
+            return element;
         }
 
         public void DoAnchoring()
@@ -580,16 +580,16 @@ namespace IxsaTia
         public ZenmevelUI_Element DuplicateSelf()
         {
             GameObject copiedObject = GameObject.Instantiate( this.gameObject );
-            ZenmevelUI_Element blog = copiedObject.GetComponent<ZenmevelUI_Element>();
-            SetParentOfDuplicatedObject( this.gameObject, blog.gameObject );
-            blog.UISpaceWidth = this.UISpaceWidth;
-            blog.UISpaceHeight = this.UISpaceHeight;
-            blog.IsPositionOrSizeDirty = false;
+            ZenmevelUI_Element element = copiedObject.GetComponent<ZenmevelUI_Element>();
+            SetParentOfDuplicatedObject( this.gameObject, element.gameObject );
+            element.UISpaceWidth = this.UISpaceWidth;
+            element.UISpaceHeight = this.UISpaceHeight;
+            element.IsPositionOrSizeDirty = false;
             // Throws when the source has no controller; the copy gets a fresh controller of the
             // same type rather than sharing one.
-            blog.DoAfterCreationOrDuplicate( this.Window, this.Controller.GetType(), true );
+            element.DoAfterCreationOrDuplicate( this.Window, this.Controller.GetType(), true );
 
-            return blog;
+            return element;
         }
         public static void SetParentOfDuplicatedObject( GameObject Original, GameObject Duplicate )
         {
