@@ -565,7 +565,7 @@ namespace IxsaTia
             float G = C.g;
             float B = C.b;
 
-            float Highest = (float)Math.Max(R, Math.Max(G, B));
+            float Highest = Math.Max(R, Math.Max(G, B));
             float MinAllowed = Highest - MaxDifference;
             if (MinAllowed < 0)
                 MinAllowed = 0;
@@ -589,7 +589,7 @@ namespace IxsaTia
             float G = C.g;
             float B = C.b;
 
-            float Lowest = (float)Math.Min(R, Math.Min(G, B));
+            float Lowest = Math.Min(R, Math.Min(G, B));
             float MaxAllowed = Lowest + MaxDifference;
             if (MaxAllowed > 1)
                 MaxAllowed = 1;

@@ -786,7 +786,7 @@ namespace IxsaTia
                 case ZenmevelSerializationMode.CharArray:
                     // Only the occupied part of the buffer is returned; anything left over from
                     // before a Clear is not included.
-                    return new string( charBuffer, 0, (int)indexOfNextCharacterOrByte );
+                    return new string( charBuffer, 0, indexOfNextCharacterOrByte );
                 case ZenmevelSerializationMode.ByteArray:
                 case ZenmevelSerializationMode.PrivivoBinaryByteArray:
                     throw new Exception( "Tried to call ToString() on ZenmevelSerializationBuffer of mode " + Mode + ", which will sometimes have magical failures in unicode.  Call WriteToStream() instead." );

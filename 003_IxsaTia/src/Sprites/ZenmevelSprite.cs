@@ -43,8 +43,8 @@ namespace IxsaTia.Sprites {
       HalfWidth = Width >> 1; //shifting is faster
       HalfHeight = Height >> 1;
       // The parent Width and Height must already be set, or these divisions give infinity or NaN.
-      XPercentForDraw = (float)X / this.Parent.Width;
-      YPercentForDraw = (float)Y / this.Parent.Height;
+      XPercentForDraw = X / this.Parent.Width;
+      YPercentForDraw = Y / this.Parent.Height;
       // The XML Y counts from the top while UVs count from the bottom. In a 256-high atlas, y=64
       // gives 0.25 and then 0.75, which is the sprite's top edge in UV space.
       YPercentForDraw = 1f - YPercentForDraw; //Need to be from the bottom left though, not top left
