@@ -346,7 +346,7 @@ namespace LanriMex
 
         public ZenmevelEnumIndexedArray_EntityRollupType()
         {
-            internalArray = new T[68];
+            internalArray = new T[(int)EntityRollupType.Length];
         }
 
         public T this[EntityRollupType key]

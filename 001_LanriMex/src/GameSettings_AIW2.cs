@@ -99,7 +99,7 @@ namespace LanriMex
         /// highest value of its enum, or indexing throws. Each slot is filled lazily by a name
         /// lookup on first use.
         /// </summary>
-        private ZenmevelSetting[] BoolLookupByEnum = new ZenmevelSetting[24];
+        private ZenmevelSetting[] BoolLookupByEnum = new ZenmevelSetting[(int)ZenmevelBoolSetting_AIW2.Length];
         public bool GetBool( ZenmevelBoolSetting_AIW2 Setting )
         {
             // The lookup key is the enum member's name, so renaming a member breaks its match
@@ -133,7 +133,7 @@ namespace LanriMex
             savedFromInstance.SetBoolBySetting( val, NewValue );
         }
 
-        private ZenmevelSetting[] IntLookupByEnum = new ZenmevelSetting[10];
+        private ZenmevelSetting[] IntLookupByEnum = new ZenmevelSetting[(int)ZenmevelIntSetting_AIW2.Length];
         public int GetInt( ZenmevelIntSetting_AIW2 Setting )
         {
             if ( IntLookupByEnum[(int)Setting] == null )
@@ -160,7 +160,7 @@ namespace LanriMex
             savedFromInstance.SetIntBySetting( val, NewValue );
         }
 
-        private ZenmevelSetting[] FloatLookupByEnum = new ZenmevelSetting[38];
+        private ZenmevelSetting[] FloatLookupByEnum = new ZenmevelSetting[(int)ZenmevelFloatSetting_AIW2.Length];
         public float GetFloat( ZenmevelFloatSetting_AIW2 Setting )
         {
             if ( FloatLookupByEnum[(int)Setting] == null )
@@ -187,7 +187,7 @@ namespace LanriMex
             savedFromInstance.SetFloatBySetting( val, NewValue );
         }
 
-        private ZenmevelSetting[] FIntLookupByEnum = new ZenmevelSetting[1];
+        private ZenmevelSetting[] FIntLookupByEnum = new ZenmevelSetting[(int)ZenmevelFIntSetting_AIW2.Length];
         public FInt GetFInt( ZenmevelFIntSetting_AIW2 Setting )
         {
             if ( FIntLookupByEnum[(int)Setting] == null )

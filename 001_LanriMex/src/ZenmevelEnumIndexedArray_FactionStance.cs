@@ -12,7 +12,7 @@ namespace LanriMex
         private readonly T[] internalArray = null;
 
         public ZenmevelEnumIndexedArray_FactionStance() {
-            internalArray = new T[ 4 ];
+            internalArray = new T[ (int)FactionStance.Max ];
         }
 
         public T this[FactionStance key] {

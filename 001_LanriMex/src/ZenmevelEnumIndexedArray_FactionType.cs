@@ -10,7 +10,7 @@ namespace LanriMex
 		private readonly T[] internalArray = null;
 		public ZenmevelEnumIndexedArray_FactionType()
 		{
-			internalArray = new T[4];
+			internalArray = new T[(int)FactionType.Length];
 		}
 		public T this[FactionType key]
 		{

@@ -10,7 +10,7 @@ namespace LanriMex
 		public ZenmevelEnumIndexedArray_OtherSpecialEntityType()
 		{
 			// Sized for two keys only; an enum value of 2 or more is out of range.
-			internalArray = new T[2];
+			internalArray = new T[(int)OtherSpecialEntityType.Length];
 		}
 
 		public T this[OtherSpecialEntityType key]

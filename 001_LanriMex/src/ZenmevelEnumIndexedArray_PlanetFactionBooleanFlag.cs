@@ -10,7 +10,7 @@ namespace LanriMex
 		private readonly T[] internalArray = null;
 		public ZenmevelEnumIndexedArray_PlanetFactionBooleanFlag()
 		{
-			internalArray = new T[3];
+			internalArray = new T[(int)PlanetFactionBooleanFlag.Length];
 		}
 		public T this[PlanetFactionBooleanFlag key]
 		{

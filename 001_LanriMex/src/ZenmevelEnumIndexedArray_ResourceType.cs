@@ -12,7 +12,7 @@ namespace LanriMex
         private readonly T[] internalArray = null;
 
         public ZenmevelEnumIndexedArray_ResourceType() {
-            internalArray = new T[ 5 ];
+            internalArray = new T[ (int)ResourceType.Length ];
         }
 
         public T this[ResourceType key] {

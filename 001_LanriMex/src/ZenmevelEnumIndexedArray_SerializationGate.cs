@@ -13,7 +13,7 @@ namespace LanriMex
         private readonly T[] internalArray = null;
 
         public ZenmevelEnumIndexedArray_SerializationGate() {
-            internalArray = new T[2];
+            internalArray = new T[(int)SerializationGate.Length];
         }
 
         public T this[SerializationGate key] {

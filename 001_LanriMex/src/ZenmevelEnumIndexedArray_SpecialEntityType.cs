@@ -10,7 +10,7 @@ namespace LanriMex
 		public ZenmevelEnumIndexedArray_SpecialEntityType()
 		{
 			// Holds only enum values 0-29; any higher value is out of range.
-			internalArray = new T[30];
+			internalArray = new T[(int)SpecialEntityType.Length];
 		}
 
 		public T this[SpecialEntityType key]

@@ -55,11 +55,11 @@ namespace IxsaTia
         /// The array lengths must cover every value of the matching _Universal enum, because the
         /// values are used directly as indexes. A value past the end throws.
         /// </summary>
-        private ZenmevelSetting[] BoolLookupByEnum = new ZenmevelSetting[7];
-        private ZenmevelSetting[] IntLookupByEnum = new ZenmevelSetting[23];
-        private ZenmevelSetting[] FloatLookupByEnum = new ZenmevelSetting[2];
-        private ZenmevelSetting[] FIntLookupByEnum = new ZenmevelSetting[1];
-        private ZenmevelSetting[] StringLookupByEnum = new ZenmevelSetting[1];
+        private ZenmevelSetting[] BoolLookupByEnum = new ZenmevelSetting[(int)ZenmevelBoolSetting_Universal.Length];
+        private ZenmevelSetting[] IntLookupByEnum = new ZenmevelSetting[(int)ZenmevelIntSetting_Universal.Length];
+        private ZenmevelSetting[] FloatLookupByEnum = new ZenmevelSetting[(int)ZenmevelFloatSetting_Universal.Length];
+        private ZenmevelSetting[] FIntLookupByEnum = new ZenmevelSetting[(int)ZenmevelFIntSetting_Universal.Length];
+        private ZenmevelSetting[] StringLookupByEnum = new ZenmevelSetting[(int)ZenmevelStringSetting_Universal.Length];
         #endregion
         #region Last Used States
         public string UpdateCheckFilenameWithoutExtension = string.Empty;

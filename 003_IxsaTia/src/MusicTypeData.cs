@@ -6,7 +6,7 @@ namespace IxsaTia {
         /// Indexed by (int)MusicType; the size 6 must match the loop bound in Initialize and the
         /// number of values in the enum.
         /// </summary>
-        public static MusicTypeData[] Lookup = new MusicTypeData[6];
+        public static MusicTypeData[] Lookup = new MusicTypeData[(int)MusicType.Length];
         public static MusicTypeData currentMusicTypeData = null;
 
         public MusicType Type;
@@ -37,7 +37,7 @@ namespace IxsaTia {
         public static void Initialize() {
             // Lookup is filled before the table loads, because NodeProcessor adds each track
             // through it.
-            for ( MusicType t = MusicType.None; (int)t < 6; t++ )
+            for ( MusicType t = MusicType.None; t < MusicType.Length; t++ )
                 Lookup[(int)t] = new MusicTypeData( t );
             MusicTrackTable.Instance.Initialize( XmlLoadType.LoadBaseAndExpansionsAndMods );
         }

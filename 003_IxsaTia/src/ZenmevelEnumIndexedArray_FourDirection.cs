@@ -12,7 +12,7 @@ namespace IxsaTia
         /// </summary>
         public ZenmevelEnumIndexedArray_FourDirection()
         {
-            internalArray = new T[4];
+            internalArray = new T[(int)FourDirection.Length];
         }
 
         public T this[FourDirection key]

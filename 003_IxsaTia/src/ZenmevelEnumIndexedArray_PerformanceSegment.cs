@@ -10,7 +10,7 @@ namespace IxsaTia
         {
             // Fixed at 31 slots; any PerformanceSegment value of 31 or more, or below zero, throws
             // IndexOutOfRangeException.
-            internalArray = new T[31];
+            internalArray = new T[(int)PerformanceSegment.Length];
         }
 
         public T this[PerformanceSegment key]
