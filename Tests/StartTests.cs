@@ -40,6 +40,7 @@ namespace Tests
             public readonly List<Exception> ExceptionsAtStart;
             public readonly RunStatus RunStatusAtStart;
             public readonly GameViewMode ViewModeAtStart;
+            public readonly List<SpecialFactionData> LastSetupFactionsAtStart;
 
             public StartedGame()
             {
@@ -47,6 +48,9 @@ namespace Tests
                 Engine_Universal.CurrentGameDataDirectory = AppContext.BaseDirectory + "GameData/";
                 Engine_Universal.CurrentPlayerDataDirectory = PlayerDataDirectory;
                 Engine_Universal.LastErrorText = string.Empty;
+                // The settings an earlier game left, whose last setup names rows of the game's tables.
+                Directory.CreateDirectory( PlayerDataDirectory );
+                File.WriteAllText( PlayerDataDirectory + "newsettings.dat", "<root GameVersion=\"1.008\" AllTimeStatistics=\"i2026,i348,i69,\" LastSetup_Scenario=\"Standard\" LastSetup_FactionConfigurations=\"i1,si6,Player,si11,HumanPlayer,si4,Blue,si5,White,si12,StarterFleet,si20,StarterBattlestation,si19,StarterSupportFleet,b1,i-1,,\" />" );
                 GameScene.Build();
                 for ( int frame = 0; frame < 1000 && !Engine_Universal.HasFinishedInitialization; frame++ )
                     PlayerLoop.RunFrame( 0.016f );
@@ -57,6 +61,7 @@ namespace Tests
                 ExceptionsAtStart = PlayerLoop.Exceptions.ToList();
                 RunStatusAtStart = Engine_Universal.RunStatus;
                 ViewModeAtStart = Engine_AIW2.Instance.CurrentGameViewMode;
+                LastSetupFactionsAtStart = GameSettings_AIW2.Current.LastSetup.FactionConfigurations.ConvertAll( Configuration => Configuration.FactionData );
             }
 
             public static void RunFrames( int Count )
@@ -113,6 +118,8 @@ namespace Tests
             Assert.True( Engine_Universal.HasFinishedInitialization );
             Assert.Equal( RunStatus.OnMainMenu, game.RunStatusAtStart );
             Assert.Equal( GameViewMode.ModalMenu, game.ViewModeAtStart );
+            // The last game's setup came back from the settings, its rows found by name.
+            Assert.Equal( new[] { SpecialFactionDataTable.Instance.GetRowByName( "HumanPlayer" ) }, game.LastSetupFactionsAtStart );
             // Every ship model passed the visual layer's check as its type loaded.
             string log = File.ReadAllText( game.PlayerDataDirectory + "ZenmevelDebugLog.txt" );
             Assert.Contains( "Init stage: World", log );

@@ -514,7 +514,6 @@ namespace IxsaTia
 
             yield return WriteNextInitStage( "Settings" );
             ZenmevelSettingTable.Instance.Initialize( XmlLoadType.Directory );
-            GameSettings.LoadFromDisk();
 
             yield return WriteNextInitStage( "Input" );
             InputActionTypeDataTable.Instance.Initialize( XmlLoadType.Directory );
@@ -541,8 +540,10 @@ namespace IxsaTia
             yield return SafelyWrappedStartCoroutine( GameSpecificEngine.LoadExternalDataLate() );
 
             yield return WriteNextInitStage( "Profile" );
-            // The profile used last time, or a new one on the first start. The game's part of a
-            // profile refers to the game's tables, so this waits for them.
+            // The settings, then the profile used last time, or a new one on the first start. The
+            // game's part of each (the last game's setup, a profile's) refers to the game's
+            // tables, so this waits for them.
+            GameSettings.LoadFromDisk();
             PlayerProfile profile = null;
             if ( !ZenmevelStrings.IsEmpty( GameSettings.Current.LastProfileNameSelected ) )
                 profile = PlayerProfile.LoadFromDisk( GameSettings.Current.LastProfileNameSelected, false );
