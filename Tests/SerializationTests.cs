@@ -105,6 +105,19 @@ namespace Tests
             Assert.Equal( string.Empty, reader.ReadString() );
         }
 
+        [Fact]
+        public void BitPackedValuesEndingPastTheBuffersLastByteComeBackAsWritten()
+        {
+            //each value takes 41 bits, and the 100th starts in byte 507 of the first 512 and ends in byte 512
+            ZenmevelSerializationBuffer writer = new ZenmevelSerializationBuffer( ZenmevelSerializationMode.PrivivoBinaryByteArray, false, false );
+            for( int i = 0; i < 200; i++ )
+                writer.AddItem( int.MinValue );
+
+            ZenmevelDeserializationBuffer reader = ReaderFor( writer );
+            for( int i = 0; i < 200; i++ )
+                Assert.Equal( int.MinValue, reader.ReadInt32() );
+        }
+
         private class Entry : IZenmevelSerializable
         {
             public int Number;

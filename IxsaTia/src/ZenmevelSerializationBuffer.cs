@@ -674,10 +674,10 @@ namespace IxsaTia
         /// </summary>
         private void WriteBits( long Item, int byteCount )
         {
-            // Checks room for byteCount whole bytes; the header bits and the bit offset can add
-            // roughly two more, and the >= test leaves one spare byte.
-            if( ( indexOfNextCharacterOrByte + byteCount ) >= byteBuffer.Length )
-                ResizeForAdditionalLength( byteCount );
+            // The header bits and the bit offset can take the value's bytes one byte past
+            // byteCount, so room is checked for byteCount + 2 bytes from the current one.
+            if( ( indexOfNextCharacterOrByte + byteCount + 1 ) >= byteBuffer.Length )
+                ResizeForAdditionalLength( byteCount + 1 );
 
             if( Item == 0 ) //just 1 bit
             {

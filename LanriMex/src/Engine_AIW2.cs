@@ -292,15 +292,14 @@ namespace LanriMex
                 // and deselect lists just wait while on menus or during loading.
                 if (World.Instance.GetIsLoaded())
                 {
-                    // Squads queued for deselection are handled with Select(true), the same call
-                    // the select list below uses; the list is cleared only after the loop, so
-                    // nulls are skipped instead of removed mid-iteration.
+                    // Each list is cleared only after its loop, so nulls are skipped instead of
+                    // removed mid-iteration.
                     for (int i = 0; i < World_AIW2.Instance.EntitiesToDeselectNextFrame.Count; i++)
                     {
                         GameEntity_Squad squad = World_AIW2.Instance.EntitiesToDeselectNextFrame[i];
                         if (squad == null)
                             continue;
-                        squad.Select(true);
+                        squad.Unselect(true);
                     }
                     World_AIW2.Instance.EntitiesToDeselectNextFrame.Clear();
                     for (int i = 0; i < World_AIW2.Instance.EntitiesToSelectNextFrame.Count; i++)
